@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using JetBrains.Annotations;
 using Newtonsoft.Json;
 using Photon.Pun;
-using Unity.Mathematics;
 using UnityEngine;
 
 /// <summary>

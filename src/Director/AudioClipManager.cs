@@ -38,6 +38,7 @@ namespace Director
         {
             string[] files = Directory.GetFiles(TextToSpeech.OutputFilePath);
             _nextClip = 0;
+            _audioClips.Clear();
             foreach (string audio in files)
             {
                 File.Delete(audio);

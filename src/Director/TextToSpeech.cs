@@ -37,8 +37,8 @@ namespace Director
             _id = GetInstanceID();
             _pv = GetComponent<PhotonView>();
             _clipManager = GetComponent<AudioClipManager>();
-            _pythonScriptPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", "main.exe").Replace('/','\\');
-            OutputFilePath = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", "TTS_Files").Replace('/', '\\');
+            _pythonScriptPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", "main.exe");
+            OutputFilePath = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", "TTS_Files");
         }
         
         /// <summary>
@@ -100,7 +100,7 @@ namespace Director
                     myProcess.StartInfo.Arguments = String.Format("{0} \"{1}\" \"{2}\" \"{3}\" \"{4}\"", quotedMsg, language,OutputFilePath,id, gender);
 
                     myProcess.Start();
-                    string path = OutputFilePath + $@"\output{id}.wav";
+                    string path = Path.Combine(OutputFilePath, $"output{id}.wav");
                     WaitUntil wait = new WaitUntil(() => myProcess.HasExited);
                     StartCoroutine(RegisterAudioClip(executor, path, genero));
                 }

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using Photon.Pun;
-using ProcessTeam.Agora;
 namespace Menu
 {
 	/// <summary>

@@ -1,4 +1,3 @@
-using ProcessTeam.DynamicRooms.ObjectManager;
 using UnityEngine;
 
 namespace Menu{

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using UnityEngine;
 using Photon.Realtime;
 using Hashtable = System.Collections.Hashtable;
-using PriraRa.DynamicRooms.BuildingManager;
+using ProcessTeam.DynamicRooms.BuildingManager;
 using UnityEngine.AI;
 using Director.Manager;
 

@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Photon.Pun;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityStandardAssets.Characters.FirstPerson;
 using Object = UnityEngine.Object;
 
 namespace Director.Scripts

@@ -55,7 +55,12 @@ namespace UnityEngine.AI
 
         void IEngineUpdate.EngineUpdate()
         {
-            if (updatePosition) _position = null;
+            // Turning updatePosition back on brings the transform to the simulated position.
+            if (updatePosition && _position != null)
+            {
+                transform.position = _position.Value;
+                _position = null;
+            }
             if (!hasPath || isStopped)
             {
                 velocity = Vector3.zero;

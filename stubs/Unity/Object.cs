@@ -101,11 +101,7 @@ namespace UnityEngine
             }
 
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject clone = CloneHierarchy(source, map);
-            foreach (var pair in map.ToList())
-            {
-                if (pair.Key is Component oc && !(oc is Transform)) CopyFields(oc, (Component)pair.Value, map);
-            }
+            GameObject clone = CopyHierarchy(source, map);
             clone.name = source.name + "(Clone)";
 
             Transform t = clone.transform;
@@ -122,6 +118,17 @@ namespace UnityEngine
 
             clone.AttachToScene(source.IsInScene ? source.transform.root.gameObject.dontDestroyOnLoad : false);
             return original is GameObject ? clone : (Object)map[original];
+        }
+
+        /// <summary>A copy of the hierarchy outside the scene, its references pointing into the copy.</summary>
+        internal static GameObject CopyHierarchy(GameObject source, Dictionary<object, object> map)
+        {
+            GameObject clone = CloneHierarchy(source, map);
+            foreach (var pair in map.ToList())
+            {
+                if (pair.Key is Component oc && !(oc is Transform)) CopyFields(oc, (Component)pair.Value, map);
+            }
+            return clone;
         }
 
         private static GameObject CloneHierarchy(GameObject src, Dictionary<object, object> map)

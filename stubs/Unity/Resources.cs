@@ -2,7 +2,8 @@
 // directory by the same paths the code uses, by their file type as the engine imports them:
 // .prefab (JSON: name, tag, active, position/rotation/scale, components with field values,
 // children), .asset (JSON: "$type" and the ScriptableObject's fields), .mat (JSON material),
-// .png/.jpg (Texture2D or Sprite), .wav (AudioClip), anything else a TextAsset.
+// .png/.jpg (Texture2D or Sprite), .wav (AudioClip), anything else a TextAsset. A child
+// {"prefab": "path", ...} is a copy of another prefab (nested prefab).
 // A field value {"ref": "child/path"} points at an object (or one of its components) inside the
 // same prefab, {"asset": "path"} at another asset.
 using System;
@@ -109,14 +110,29 @@ namespace UnityEngine
         public static Type FindType(string name)
         {
             if (types.TryGetValue(name, out Type t)) return t;
+            t = Search(name);
+            if (t == null)
+            {
+                // Assemblies load lazily: bring in every one the loaded assemblies reference, then look again.
+                foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies().ToList())
+                foreach (AssemblyName r in a.GetReferencedAssemblies())
+                {
+                    try { Assembly.Load(r); }
+                    catch (Exception) { }
+                }
+                t = Search(name) ?? throw new ArgumentException($"No type named {name}");
+            }
+            return types[name] = t;
+        }
+
+        private static Type Search(string name)
+        {
             IEnumerable<Type> all = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
             {
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null); }
             });
-            t = all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name)
-                ?? throw new ArgumentException($"No type named {name}");
-            return types[name] = t;
+            return all.FirstOrDefault(x => x.FullName == name) ?? all.FirstOrDefault(x => x.Name == name);
         }
 
         public static GameObject Read(JObject data, string name)
@@ -129,7 +145,12 @@ namespace UnityEngine
 
         private static GameObject Build(JObject data, string name, List<(Object, JObject)> pending)
         {
-            var go = new GameObject((string)data["name"] ?? name, false);
+            // A nested prefab: a copy of another prefab asset, optionally renamed and placed.
+            GameObject go = data["prefab"] != null
+                ? Object.CopyHierarchy(Resources.Load<GameObject>((string)data["prefab"])
+                                       ?? throw new ArgumentException($"No prefab {data["prefab"]}"), new Dictionary<object, object>(ReferenceEqualityComparer.Instance))
+                : new GameObject(name, false);
+            go.name = (string)data["name"] ?? go.name;
             if (data["tag"] != null) go.tag = (string)data["tag"];
             if (data["layer"] != null) go.layer = (int)data["layer"];
             if (data["active"] != null) go.SetActiveFlag((bool)data["active"]);

@@ -1,5 +1,14 @@
-// The host's part: registers the scenes and runs the loop (filled in with the scenes below).
+// The host's part: registers the scenes, runs the loop from the Menu scene, creates the room as
+// the menu's buttons would, then loads and plays the guion given by id in the Test scene,
+// printing the subtitles as they change.
 using System;
+using System.IO;
+using Director.Manager;
+using Menu;
+using Photon.Pun;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Example
 {
@@ -7,8 +16,57 @@ namespace Example
     {
         public static int Main(string[] args)
         {
-            Console.Error.WriteLine("usage: dotnet run --project example -- <guion id>");
-            return 2;
+            if (args.Length != 1)
+            {
+                Console.Error.WriteLine("usage: dotnet run --project example -- <guion id>");
+                return 2;
+            }
+            Directory.CreateDirectory(Path.Combine("Assets", "Resources", "TTS_Files"));
+            return Run(args[0]) ? 0 : 1;
+        }
+
+        /// <summary>Menu -> connect -> room -> Test -> load and play the guion until it ends.</summary>
+        public static bool Run(string guionId, float maxSeconds = 3600)
+        {
+            Scenes.Register();
+            SceneManager.LoadNow("Menu");
+            var launcher = UnityEngine.Object.FindObjectOfType<Launcher>();
+            if (!Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 10)) return Fail("no connection to the lobby");
+
+            // What the options screen saves, then the create-room button.
+            OptionsManager.nickname = "Director";
+            OptionsManager.nombreapellido = "Director Escena";
+            OptionsManager.SaveSettings();
+            launcher.CreateRoom(1);
+            if (!Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.Find("Director") != null, 10))
+                return Fail("the room's scene did not load");
+
+            var ended = false;
+            Application.logMessageReceived += (text, stack, type) => ended |= text == "Notificando Completado el guion";
+            var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TextMeshProUGUI>();
+            string shown = "";
+            Engine.frameHooks.Add(() =>
+            {
+                if (subtitle && subtitle.text != shown && subtitle.text != "") Console.WriteLine($"[{Time.time,7:F1}s] {subtitle.text}");
+                if (subtitle) shown = subtitle.text;
+            });
+
+            GuionLoader.Instance.LoadGuion(guionId);
+            if (!File.Exists(Path.Combine("Assets", "Resources", "CustomActions", guionId + ".json")))
+            {
+                Engine.Step();
+                return true;
+            }
+            GuionLoader.Instance.PlayScript();
+            bool done = Engine.RunUntil(() => ended, maxSeconds);
+            Engine.Step();
+            return done || Fail("the guion did not end");
+        }
+
+        private static bool Fail(string why)
+        {
+            Console.Error.WriteLine(why);
+            return false;
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's math types (Vector2/3/4, Quaternion, Matrix4x4, Color, Rect, Bounds, Mathf,
 // Random): plain value types with Unity's conventions (left-handed, Y up, Euler order Z, X, Y).
 using System;
+using Newtonsoft.Json;
 using SysMath = System.Math;
 
 namespace UnityEngine
@@ -24,9 +25,9 @@ namespace UnityEngine
         public static Vector3 right => new Vector3(1, 0, 0);
         public static Vector3 forward => new Vector3(0, 0, 1);
         public static Vector3 back => new Vector3(0, 0, -1);
-        public float magnitude => (float)SysMath.Sqrt(x * x + y * y + z * z);
-        public float sqrMagnitude => x * x + y * y + z * z;
-        public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        [JsonIgnore] public float magnitude => (float)SysMath.Sqrt(x * x + y * y + z * z);
+        [JsonIgnore] public float sqrMagnitude => x * x + y * y + z * z;
+        [JsonIgnore] public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public void Normalize() => this = normalized;
         public void Set(float nx, float ny, float nz) { x = nx; y = ny; z = nz; }
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
@@ -82,9 +83,9 @@ namespace UnityEngine
         public static Vector2 down => new Vector2(0, -1);
         public static Vector2 left => new Vector2(-1, 0);
         public static Vector2 right => new Vector2(1, 0);
-        public float magnitude => (float)SysMath.Sqrt(x * x + y * y);
-        public float sqrMagnitude => x * x + y * y;
-        public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+        [JsonIgnore] public float magnitude => (float)SysMath.Sqrt(x * x + y * y);
+        [JsonIgnore] public float sqrMagnitude => x * x + y * y;
+        [JsonIgnore] public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
         public void Set(float nx, float ny) { x = nx; y = ny; }
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
         public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
@@ -139,7 +140,7 @@ namespace UnityEngine
         public static Quaternion Euler(float x, float y, float z) => AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public Vector3 eulerAngles
+        [JsonIgnore] public Vector3 eulerAngles
         {
             get
             {
@@ -220,7 +221,7 @@ namespace UnityEngine
             return AngleAxis(angle, axis);
         }
 
-        public Quaternion normalized
+        [JsonIgnore] public Quaternion normalized
         {
             get
             {

@@ -1,0 +1,132 @@
+// The scenes of the game as code that creates their objects, with the components, tags, names and
+// fields the scripts look up (the host's part: Unity would load them from scene files).
+using System;
+using System.Collections.Generic;
+using ACTool;
+using Director;
+using Director.Manager;
+using Menu;
+using Photon.Pun;
+using ProcessTeam.DynamicRooms.BuildingManager;
+using TMPro;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+
+namespace Example
+{
+    public static class Scenes
+    {
+        /// <summary>Menu at build index 0, Test at 1.</summary>
+        public static void Register()
+        {
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("Menu", BuildMenu);
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("Test", BuildTest);
+        }
+
+        public static GameObject Make(string name, Transform parent = null, params Type[] components)
+        {
+            var go = new GameObject(name);
+            if (parent != null) go.transform.SetParent(parent, false);
+            foreach (Type t in components) go.AddComponent(t);
+            return go;
+        }
+
+        private static void Set(object target, string field, object value)
+            => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
+                .SetValue(target, value);
+
+        /// <summary>The launcher and its menus; the avatar list lives on (DontDestroyOnLoad).</summary>
+        public static void BuildMenu()
+        {
+            Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
+            GameObject canvas = Make("Canvas", null, typeof(Canvas));
+            var menus = new Dictionary<string, GameObject>();
+            foreach (string m in new[] { "loadingMenu", "titleMenu", "createProjectMenu", "errorMenu", "optionsMenu", "avatarMenu" })
+            {
+                menus[m] = Make(m, canvas.transform);
+                menus[m].SetActive(m == "loadingMenu");
+            }
+            GameObject error = Make("ErrorMessageContainer", canvas.transform);
+            error.SetActive(false);
+
+            GameObject launcher = Make("Launcher");
+            launcher.SetActive(false);
+            var menuManager = launcher.AddComponent<MenuManager>();
+            foreach (var m in menus) Set(menuManager, m.Key, m.Value);
+            var l = launcher.AddComponent<Launcher>();
+            Set(l, "ErrorMessageContainer", error);
+            launcher.SetActive(true);
+        }
+
+        /// <summary>The room: the player's spawn, the director (PlayGuion), the speech and subtitle
+        /// objects, cameras, sound, the libraries the steps use, the dynamic-rooms builder, the
+        /// cash machine and the places and objects the guiones name.</summary>
+        public static void BuildTest()
+        {
+            Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
+            Make("RoomManager", null, typeof(RoomManager));
+            Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
+
+            GameObject canvas = Make("Show_Image", null, typeof(Canvas));
+            var pauseSprites = new[] { Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero) };
+            pauseSprites[0].name = "Pausar";
+            pauseSprites[1].name = "Reanudar";
+            Make("Btn_Pausar", canvas.transform, typeof(Image), typeof(Button));
+            GameObject input = Make("InputGuion", canvas.transform, typeof(InputField));
+            GameObject load = Make("BtnCargar", canvas.transform, typeof(Image), typeof(Button));
+            GameObject subtitle = Make("Sugerencia", canvas.transform, typeof(TextMeshProUGUI), typeof(ScriptSugerencia));
+            subtitle.tag = "SugerenciaGL";
+
+            GameObject speech = new GameObject("AudioClipManager") { tag = "AudioClipManager" };
+            speech.AddComponent<PhotonView>();
+            speech.AddComponent<TextToSpeech>();
+            speech.AddComponent<AudioClipManager>();
+
+            GameObject play = Make("PlayGuion");
+            play.SetActive(false);
+            play.AddComponent<PhotonView>();
+            play.AddComponent<NavMeshSurface>();
+            var loader = play.AddComponent<GuionLoader>();
+            loader.textInput = input;
+            loader.loadButton = load;
+            loader.pauseButtonState = pauseSprites;
+            load.GetComponent<Button>().onClick.AddListener(() => loader.LoadGuion());
+            canvas.transform.Find("Btn_Pausar").GetComponent<Button>().onClick.AddListener(loader.PauseGuion);
+            play.SetActive(true);
+
+            Make("CameraManager", null, typeof(CameraManager));
+
+            GameObject sound = Make("AudioManager");
+            sound.SetActive(false);
+            var audio = sound.AddComponent<AudioManagerSequence>();
+            Set(audio, "aud", sound.AddComponent<AudioSource>());
+            Set(audio, "audMusic", sound.AddComponent<AudioSource>());
+            audio.btnSound = Make("BtnSonido", canvas.transform, typeof(Image), typeof(Button)).GetComponent<Image>();
+            audio.btnSound.GetComponent<Button>().onClick.AddListener(audio.SoundOnOff);
+            audio.soundBtnState = pauseSprites;
+            Set(audio, "musicClips", new List<AudioClip> { Resources.Load<AudioClip>("Music/Ambiente") });
+            sound.SetActive(true);
+
+            Make("AnimationLibrary", null, typeof(AnimationLibrary));
+            Make("ObjectInstantiator", null, typeof(ObjectInstantiator));
+            Make("AvatarSpawner", null, typeof(PhotonView), typeof(AvatarSpawner));
+            Make("BuildingManager", null, typeof(PhotonView), typeof(BuildingManager)).tag = "BuildingManager";
+
+            GameObject cajero = Resources.Load<GameObject>("Prefabs/Cajero/Cajero");
+            if (cajero != null) UnityEngine.Object.Instantiate(cajero, new Vector3(6, 0, 4), Quaternion.identity).name = "Cajero";
+
+            foreach (var (name, pos) in Places) Make(name).transform.position = pos;
+        }
+
+        /// <summary>The named places of the room that the guiones refer to.</summary>
+        public static readonly (string name, Vector3 position)[] Places =
+        {
+            ("Escritorio", new Vector3(-10, 0, -8)),
+            ("Silla", new Vector3(-10, 0, -6)),
+            ("Puerta", new Vector3(-14, 0, -4)),
+            ("Mesa", new Vector3(-8, 0.8f, -6)),
+            ("Ventanilla", new Vector3(6, 0, 2)),
+        };
+    }
+}

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using System.IO;
+using Example;
+using ExitGames.Client.Photon;
+using Menu;
+using Photon.Pun;
+using Photon.Realtime;
+using TMPro;
+using Tests.Support;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 1 and 3: the menu's launcher, the room and the player in the Test scene.</summary>
+    public class StartTests : EngineTest
+    {
+        private static string Guion(string id) => Path.Combine(Root, "Assets", "Resources", "CustomActions", id + ".json");
+
+        [Fact]
+        public void StartGoesFromTheMenuToTheRoomAndPlaysTheGuionToItsEnd()
+        {
+            File.WriteAllText(Guion("TestStart"), "[{\"key\":\"Accion_Hablar\",\"data\":{\"avatar\":\"Director\",\"texto\":\"Hola a todos\",\"genero\":\"Hombre\",\"modo\":0}},"
+                                                 + "{\"key\":\"Accion_Esperar\",\"data\":{\"tiempo\":1}}]");
+            var subtitles = new List<string>();
+            Engine.frameHooks.Add(() =>
+            {
+                var text = GameObject.FindGameObjectWithTag("SugerenciaGL")?.GetComponent<TextMeshProUGUI>().text;
+                if (!string.IsNullOrEmpty(text) && (subtitles.Count == 0 || subtitles[^1] != text)) subtitles.Add(text);
+            });
+            try
+            {
+                Assert.True(Program.Run("TestStart", 120));
+            }
+            finally
+            {
+                File.Delete(Guion("TestStart"));
+                Engine.frameHooks.RemoveAt(Engine.frameHooks.Count - 1);
+            }
+            Assert.Equal("Test", SceneManager.GetActiveScene().name);
+            Assert.Equal("Director Escena", PlayerPrefs.GetString("nombreapellido"));
+            GameObject player = GameObject.Find("Director");
+            Assert.True(player.CompareTag("Player") && player.GetComponent<PhotonView>().IsMine);
+            Assert.Contains("Director: Hola a todos", subtitles);
+            Assert.Equal(1, GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<Director.AudioClipManager>().GetAmountClips());
+            // The guion ended: the load controls are back.
+            Assert.True(GameObject.Find("InputGuion").activeSelf);
+
+            // A guion that does not exist shows the code's own error and the program goes on.
+            Engine.Reset();
+            Assert.True(Program.Run("NoExiste", 30));
+            Assert.Contains("el guion especificado no existe", GameObject.Find("Sugerencia").GetComponent<TextMeshProUGUI>().text);
+        }
+
+        private static Launcher OpenMenu()
+        {
+            Scenes.Register();
+            SceneManager.LoadNow("Menu");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
+            return Object.FindObjectOfType<Launcher>();
+        }
+
+        [Fact]
+        public void LauncherNeedsASavedNameAndRejoinsTheRememberedRoomAndSavesOnQuit()
+        {
+            var realtime = new RoomOptions { CustomRoomProperties = new Hashtable { { "Gamemode", Launcher.RealtimeRoom } }, CustomRoomPropertiesForLobby = new[] { "Gamemode" } };
+            PhotonServer.AddRoom("SalaKanban", realtime, "Ana");
+            Launcher launcher = OpenMenu();
+
+            // Without a saved name the error container shows and no room is joined.
+            launcher.CreateRoom(1);
+            Engine.RunFor(0.2f);
+            Assert.True(GameObject.Find("Canvas").transform.Find("ErrorMessageContainer").gameObject.activeSelf);
+            Assert.False(PhotonNetwork.InRoom);
+
+            // Leaving shows "loading"; the server's word that the room is left brings back the title.
+            launcher.LeaveRoom();
+            Assert.NotNull(GameObject.Find("loadingMenu"));
+            launcher.OnLeftRoom();
+            Assert.NotNull(GameObject.Find("titleMenu"));
+            Assert.Null(GameObject.Find("loadingMenu"));
+
+            // A create that fails because the room exists joins the Realtime room from the list.
+            PhotonNetwork.CreateRoom("SalaKanban");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test", 5));
+            Assert.Equal("SalaKanban", PhotonNetwork.CurrentRoom.Name);
+            Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
+
+            // Quit saves the settings before ending.
+            SceneManager.LoadNow("Menu");
+            OptionsManager.nickname = "Bruno";
+            Object.FindObjectOfType<Launcher>().Quit();
+            Assert.Equal("Bruno", PlayerPrefs.GetString("nickname"));
+            Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void ALeavingPlayerIsRemovedAndItsAvatarDestroyed()
+        {
+            PhotonNetwork.NickName = "Director";
+            PhotonNetwork.ConnectUsingSettings();
+            Engine.RunFor(0.1f);
+            PhotonNetwork.JoinOrCreateRoom("Sala", new RoomOptions(), TypedLobby.Default);
+            Assert.True(Engine.RunUntil(() => PhotonNetwork.InRoom, 2));
+            Scenes.Register();
+            SceneManager.LoadNow("Test");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Director") != null, 2));
+
+            Player ana = PhotonServer.PlayerJoins("Ana");
+            Engine.RunFor(0.1f);
+            PhotonServer.InstantiateFor(ana, "PhotonPrefabs/Elegible_Avatars/Avatar Template", Vector3.one, Quaternion.identity);
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Ana") != null, 2));
+            Assert.Equal(2, GameObject.FindGameObjectsWithTag("Player").Length);
+
+            PhotonServer.PlayerLeaves(ana);
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Ana") == null, 2));
+            Assert.NotNull(GameObject.Find("Director"));
+            Assert.Equal(1, PhotonNetwork.CurrentRoom.PlayerCount);
+        }
+    }
+}

@@ -223,7 +223,10 @@ namespace UnityEngine
                     found.Add(c);
                 }
             }
-            return found.ToArray();
+            // As in the engine, the array is of the requested type, so `as T[]` works.
+            var result = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), found.Count);
+            found.CopyTo(result);
+            return result;
         }
     }
 

@@ -81,7 +81,7 @@ namespace Eventos
         public void ChangeTitleColumnLog(string kanbanId, string columnId, string title)
         {
             string log = MessageUtil.CreateColumnMethod("AgregarColumna", kanbanId, "update_columna", columnId, title);    
-            int logId = SearchForLogIndex(0, (l) => l.Contains("CambiarMaterial") && l.Contains(kanbanId) && l.Contains(columnId));
+            int logId = SearchForLogIndex(0, (l) => l.Contains("update_columna") && l.Contains(kanbanId) && l.Contains(columnId));
             if (logId != -1)
             {
                 _logger.RemoveAt(logId);

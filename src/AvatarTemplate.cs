@@ -50,9 +50,9 @@ public class AvatarTemplate : MonoBehaviour
         if (!_pv.IsMine) return;
         
         var avatarToLoad = "";
-        if (PlayerPrefs.HasKey("avatar"))
+        if (PlayerPrefs.HasKey("avatarName"))
         {
-            avatarToLoad = PlayerPrefs.GetString("avatar");
+            avatarToLoad = PlayerPrefs.GetString("avatarName");
         }
 
         if (AvatarAvailableList.avatarAvailableList.GetAvatar(avatarToLoad) != null)

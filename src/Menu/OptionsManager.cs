@@ -137,7 +137,7 @@ namespace Menu
 		public void LoadAvatarPreVisualization(){
 			// Preset options are listed men first, then women. UpdateSelection relies on this
 			// order and on the two counts.
-			List<Transform> listH = AvatarAvailableList.avatarAvailableList.GetAvatarListH();
+			List<Transform> listH = new List<Transform>(AvatarAvailableList.avatarAvailableList.GetAvatarListH());
 			cantHombres = listH.Count;
 			List<Transform> listM = AvatarAvailableList.avatarAvailableList.GetAvatarListM();
 			cantMujeres = listM.Count;

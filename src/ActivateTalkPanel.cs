@@ -391,12 +391,14 @@ public class ActivateTalkPanel : MonoBehaviour
                     string trackerMessageStr = text.Substring(0, text.IndexOf("|") - 1);
                     string trackerMessageFixed = "{\"intents\":" + trackerMessageStr.Replace("'", "\"") + "}";
                     TrackerMessageFromRasa trackerMessage = JsonUtility.FromJson<TrackerMessageFromRasa>(trackerMessageFixed);
-                    _storysManager.getUtter(trackerMessage.getIntents());
+                    // The utterance, "<handler> <rest>", is run by HandleAction: "text ..." is shown,
+                    // "agileroom ..." builds.
+                    new HandleAction(this).execute(_storysManager.getUtter(trackerMessage.getIntents()), SlotsDict);
                 }
 
                 // Return textual response messages here
 
-                if (_responseHandler != null)
+                else if (_responseHandler != null)
                 {
                     // The handler receives only the text before the first "|". Without a handler,
                     // the full raw text, slots included, is shown.

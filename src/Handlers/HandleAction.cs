@@ -27,6 +27,9 @@ namespace Handlers
                     AgileroomActionsHandler agileHandler = new AgileroomActionsHandler(_talkPanel);
                     agileHandler.execute(action, slots);
                     break;
+                case "text":
+                    new HandleText(_talkPanel).execute(action, slots);
+                    break;
                 default:
                     //Just not handle
                     break; 

@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text;
+using System.Threading;
+using Tests.Support;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>charlaTAN_SERVER with the cmd.exe and taskkill stand-ins on the PATH.</summary>
+    public class ChatProcessTests : EngineTest
+    {
+        private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
+
+        private static bool Answers(int port)
+        {
+            try
+            {
+                var body = new StringContent("{\"sender\":\"t\",\"message\":\"/hola\"}", Encoding.UTF8, "application/json");
+                return Http.PostAsync($"http://localhost:{port}/webhooks/rest/webhook/", body).Result.IsSuccessStatusCode;
+            }
+            catch (Exception) { return false; }
+        }
+
+        [Fact]
+        public void StartsTheChatbotAndOneActionServerPerAgentThenEndsThemAtQuit()
+        {
+            string path = Environment.GetEnvironmentVariable("PATH");
+            Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "windows") + Path.PathSeparator + path);
+            int[] ports = { 5012, 5055, 5056 };
+            try
+            {
+                new GameObject("charlaTAN").AddComponent<charlaTAN_SERVER>();
+                Engine.Step();
+                Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 8000));
+                Assert.False(Answers(5057));
+            }
+            finally
+            {
+                Application.Quit();
+                Environment.SetEnvironmentVariable("PATH", path);
+            }
+            Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 3000));
+        }
+    }
+}

@@ -29,7 +29,8 @@ namespace ACTool
         /// Its keys are the block's distinct layers.
         /// </summary>
         private readonly Dictionary<int, float> _previousWeights = new Dictionary<int, float>();
-        private int _pendingLayers;
+        /// <summary>Layers of the current block whose state has reached the end of this pass.</summary>
+        private readonly HashSet<int> _endedLayers = new HashSet<int>();
         private int _repeatsLeft;
         private bool _holding;
 
@@ -91,7 +92,9 @@ namespace ACTool
 
         /// <summary>
         /// Each layer of the block reports the end of its state; the pass ends with the last one,
-        /// then the block loops again or ends.
+        /// then the block loops again or ends. The signal does not say which state sent it, so the
+        /// layers of the block whose state is at the end of its pass are taken as ended: a state
+        /// left running by a cleared block, on another layer, does not count.
         /// </summary>
         public void SignalAnimationComplete()
         {
@@ -99,8 +102,12 @@ namespace ACTool
             // block.
             if (_current == null || _holding)
                 return;
-            _pendingLayers--;
-            if (_pendingLayers > 0)
+            foreach (int layer in _previousWeights.Keys)
+            {
+                if (_animator.GetCurrentAnimatorStateInfo(layer).normalizedTime % 1f > 0.99f)
+                    _endedLayers.Add(layer);
+            }
+            if (_endedLayers.Count < _previousWeights.Count)
                 return;
 
             // A negative count keeps looping until ClearAnims.
@@ -165,7 +172,7 @@ namespace ACTool
 
         private void StartPass()
         {
-            _pendingLayers = _previousWeights.Count;
+            _endedLayers.Clear();
             foreach (var clip in _currentClips)
             {
                 _animator.SetTrigger(clip.trigger);
@@ -217,7 +224,7 @@ namespace ACTool
             _previousWeights.Clear();
             _current = null;
             _currentClips = null;
-            _pendingLayers = 0;
+            _endedLayers.Clear();
             _holding = false;
         }
     }

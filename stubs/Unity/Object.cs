@@ -171,11 +171,25 @@ namespace UnityEngine
                 if (EngineBases.Contains(t) && t != stopAt) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(EngineStateAttribute))) continue;
+                    if (f.IsDefined(typeof(EngineStateAttribute)) || !KeptByEngine(f)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
                 if (t == stopAt) break;
             }
+        }
+
+        private static readonly HashSet<string> StandIns = new HashSet<string> { "UnityEngine", "Photon", "TextMeshPro", "LeanTween", "Agora" };
+
+        /// <summary>A script's field of a type the engine does not serialize (dictionaries, sets,
+        /// queues, interfaces, delegates, classes without [Serializable]) is not copied: the copy
+        /// keeps what its own initializer gave it, instead of sharing the original's object.</summary>
+        private static bool KeptByEngine(FieldInfo f)
+        {
+            Type ft = f.FieldType;
+            if (StandIns.Contains(f.DeclaringType.Assembly.GetName().Name) || ft.IsValueType || ft == typeof(string)
+                || ft.IsArray || typeof(Object).IsAssignableFrom(ft) || typeof(Events.UnityEventBase).IsAssignableFrom(ft)
+                || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return true;
+            return ft.IsDefined(typeof(SerializableAttribute), false) && !(ft.Namespace ?? "").StartsWith("System");
         }
 
         private static object Remap(object value, Dictionary<object, object> map)

@@ -210,6 +210,17 @@ namespace UnityEngine
                 foreach (object o in list) copy.Add(Remap(o, map));
                 return copy;
             }
+            Type vt = value.GetType();
+            if (!vt.IsValueType && !(value is Object) && vt.IsDefined(typeof(SerializableAttribute), false) && !(vt.Namespace ?? "").StartsWith("System"))
+            {
+                // The engine copies a script's [Serializable] objects by value.
+                object copy = vt.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                    ? Activator.CreateInstance(vt, true)
+                    : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(vt);
+                map[value] = copy;
+                CopyFields(value, copy, map);
+                return copy;
+            }
             return value;
         }
 

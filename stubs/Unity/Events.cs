@@ -1,7 +1,11 @@
-// Stand-in for UnityEngine.Events: listeners added at run time and invoked in order.
+// Stand-in for UnityEngine.Events: listeners added at run time and invoked in order, after the
+// persistent calls that a prefab sets (as the editor does: a target, a method, a fixed argument or
+// the event's own).
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
 
 namespace UnityEngine.Events
 {
@@ -13,8 +17,39 @@ namespace UnityEngine.Events
     [Serializable]
     public abstract class UnityEventBase
     {
-        /// <summary>A copied object gets an event of its own, without the original's run-time listeners.</summary>
-        internal UnityEventBase CloneEvent() => (UnityEventBase)Activator.CreateInstance(GetType());
+        /// <summary>Calls set in the editor: target, method name, fixed arguments (null: the event's).</summary>
+        internal readonly List<(UnityEngine.Object target, string method, object[] args)> persistent =
+            new List<(UnityEngine.Object, string, object[])>();
+
+        /// <summary>A copied object gets an event of its own, without the original's run-time listeners;
+        /// its persistent calls point into the copy where the map has their targets.</summary>
+        internal UnityEventBase CloneEvent(Dictionary<object, object> map = null)
+        {
+            var copy = (UnityEventBase)Activator.CreateInstance(GetType());
+            foreach (var (target, method, args) in persistent)
+                copy.persistent.Add((map != null && map.TryGetValue(target, out object t) ? (UnityEngine.Object)t : target, method, args));
+            return copy;
+        }
+
+        public int GetPersistentEventCount() => persistent.Count;
+
+        protected void InvokePersistent(params object[] eventArgs)
+        {
+            foreach (var (target, method, args) in persistent.ToList())
+            {
+                if (!target) continue;
+                object[] a = args ?? eventArgs;
+                MethodInfo m = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(x => x.Name == method).OrderByDescending(x => x.GetParameters().Length)
+                    .FirstOrDefault(x => x.GetParameters().Length <= a.Length)
+                    ?? throw new MissingMethodException(target.GetType().Name, method);
+                ParameterInfo[] ps = m.GetParameters();
+                object[] call = ps.Select((p, i) => a[i] is IConvertible && !p.ParameterType.IsInstanceOfType(a[i])
+                    ? Convert.ChangeType(a[i], p.ParameterType) : a[i]).ToArray();
+                try { m.Invoke(target, call); }
+                catch (TargetInvocationException e) { ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
+            }
+        }
     }
 
     [Serializable]
@@ -24,8 +59,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) => _calls.Add(call);
         public void RemoveListener(UnityAction call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
-        public int GetPersistentEventCount() => 0;
-        public void Invoke() { foreach (UnityAction c in _calls.ToList()) c(); }
+        public void Invoke() { InvokePersistent(); foreach (UnityAction c in _calls.ToList()) c(); }
     }
 
     [Serializable]
@@ -35,7 +69,7 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> c in _calls.ToList()) c(arg0); }
+        public void Invoke(T0 arg0) { InvokePersistent(arg0); foreach (UnityAction<T0> c in _calls.ToList()) c(arg0); }
     }
 
     [Serializable]
@@ -45,6 +79,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0, T1> call) => _calls.Add(call);
         public void RemoveListener(UnityAction<T0, T1> call) => _calls.Remove(call);
         public void RemoveAllListeners() => _calls.Clear();
-        public void Invoke(T0 a, T1 b) { foreach (UnityAction<T0, T1> c in _calls.ToList()) c(a, b); }
+        public void Invoke(T0 a, T1 b) { InvokePersistent(a, b); foreach (UnityAction<T0, T1> c in _calls.ToList()) c(a, b); }
     }
 }

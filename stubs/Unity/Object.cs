@@ -95,7 +95,11 @@ namespace UnityEngine
             if (source == null)
             {
                 Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, null);
+                // The engine copies an asset through its serialized data: plain [Serializable] values,
+                // and lists and arrays of them, become the copy's own.
+                for (Type st = original.GetType(); st != null && !EngineBases.Contains(st); st = st.BaseType)
+                    foreach (FieldInfo f in st.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (Copied(f) && !f.IsDefined(typeof(EngineStateAttribute))) f.SetValue(copy, SerializedCopy(f.GetValue(original)));
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -171,18 +175,24 @@ namespace UnityEngine
                 if (EngineBases.Contains(t) && t != stopAt) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(EngineStateAttribute))) continue;
+                    if (f.IsDefined(typeof(EngineStateAttribute)) || !Copied(f)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
                 if (t == stopAt) break;
             }
         }
 
+        /// <summary>A game script (Assembly-CSharp) is copied through what the engine serializes: its public or
+        /// [SerializeField] fields, not [NonSerialized] nor readonly; the others keep the value a new object
+        /// starts with. The stand-ins' own classes copy every field.</summary>
+        private static bool Copied(FieldInfo f) => f.DeclaringType.Assembly.GetName().Name != "Assembly-CSharp"
+            || !f.IsNotSerialized && !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField)) || f.IsDefined(typeof(SerializeReference)));
+
         private static object Remap(object value, Dictionary<object, object> map)
         {
             if (value == null) return null;
             if (map != null && map.TryGetValue(value, out object mapped)) return mapped;
-            if (value is Events.UnityEventBase ev) return ev.CloneEvent();
+            if (value is Events.UnityEventBase ev) return ev.CloneEvent(map);
             if (map == null) return value;
             if (value is Array arr && !arr.GetType().GetElementType().IsPrimitive)
             {
@@ -197,6 +207,31 @@ namespace UnityEngine
                 return copy;
             }
             return value;
+        }
+
+        private static object SerializedCopy(object value)
+        {
+            Type t = value?.GetType();
+            if (t == null || value is Object || t.IsValueType || t == typeof(string)) return value;
+            if (value is Array arr)
+            {
+                Array copy = (Array)arr.Clone();
+                for (int i = 0; i < arr.Length; i++) copy.SetValue(SerializedCopy(arr.GetValue(i)), i);
+                return copy;
+            }
+            if (value is IList list && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList copy = (IList)Activator.CreateInstance(t);
+                foreach (object o in list) copy.Add(SerializedCopy(o));
+                return copy;
+            }
+            if (value is Events.UnityEventBase ev) return ev.CloneEvent();
+            if (!t.IsSerializable || t.Assembly == typeof(object).Assembly) return value;
+            object c = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(t);
+            for (; t != null && t != typeof(object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    f.SetValue(c, SerializedCopy(f.GetValue(value)));
+            return c;
         }
 
         // --- Find ----------------------------------------------------------------------------

@@ -5,7 +5,9 @@
 // .png/.jpg (Texture2D or Sprite), .wav (AudioClip), anything else a TextAsset. A child
 // {"prefab": "path", ...} is a copy of another prefab (nested prefab).
 // A field value {"ref": "child/path"} points at an object (or one of its components) inside the
-// same prefab, {"asset": "path"} at another asset.
+// same prefab, {"asset": "path"} at another asset (a component type gives the component on a
+// prefab's root, as Resources.Load<T> does), {"$type": "Class", ...} is a [SerializeReference]
+// value; an event field takes its persistent calls as [{"ref", "component", "method", "arg"}].
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,6 +74,8 @@ namespace UnityEngine
                 asset.name = Path.GetFileNameWithoutExtension(file);
                 cache[key] = asset;
             }
+            // A component type asked of a prefab gives the component on its root.
+            if (asset is GameObject prefab && typeof(Component).IsAssignableFrom(type)) return prefab.GetComponent(type);
             return type.IsInstanceOfType(asset) ? asset : null;
         }
 
@@ -211,6 +215,22 @@ namespace UnityEngine
                 return o["component"] != null ? t.gameObject.GetComponent(FindType((string)o["component"])) : t.gameObject.GetComponent(type);
             }
             if (value is JObject a && a["asset"] != null) return Resources.Load((string)a["asset"], type);
+            // A [SerializeReference] value names its class; the object is made without a constructor.
+            if (value is JObject sr && sr["$type"] != null)
+            {
+                object made = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(FindType((string)sr["$type"]));
+                SetFields(made, sr, root);
+                return made;
+            }
+            // An event's persistent calls: [{"ref": "child/path", "component": "Type", "method": "Name", "arg": value}].
+            if (typeof(Events.UnityEventBase).IsAssignableFrom(type) && value is JArray calls)
+            {
+                var ev = (Events.UnityEventBase)Activator.CreateInstance(type);
+                foreach (JObject c in calls.OfType<JObject>())
+                    ev.persistent.Add(((Object)Convert(c, c["component"] != null ? typeof(Component) : typeof(GameObject), root),
+                        (string)c["method"], c["arg"] is JValue arg ? new[] { arg.Value } : null));
+                return ev;
+            }
             if (type.IsArray && value is JArray arr)
             {
                 Type et = type.GetElementType();

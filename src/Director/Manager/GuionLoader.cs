@@ -434,7 +434,7 @@ namespace Director.Manager
             textInput.gameObject.SetActive(true);
             CameraManager.Instance?.Desactivar();
             AudioManagerSequence.audManager.StopAll();
-            pauseButton.gameObject.SetActive(false);
+            pauseButton?.gameObject.SetActive(false);
             _executing = false;
             GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<AudioClipManager>().ResetNextClip();
             _counter = 0;
@@ -563,7 +563,7 @@ namespace Director.Manager
                 Debug.Log("El guion esta vacio");
                 return;
             }
-            pauseButton.sprite = _paused ? pauseButtonState[1] : pauseButtonState[0];
+            if (pauseButton) pauseButton.sprite = _paused ? pauseButtonState[1] : pauseButtonState[0];
             SlPv.RPC("PlayScriptRPC", RpcTarget.All);
             PlayAction(_actions[_counter]);
         }

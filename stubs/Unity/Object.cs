@@ -95,7 +95,9 @@ namespace UnityEngine
             if (source == null)
             {
                 Object copy = (Object)Activator.CreateInstance(original.GetType(), true);
-                CopyFields(original, copy, null);
+                // The engine copies an asset through its serialized data: plain [Serializable] values,
+                // and lists and arrays of them, become the copy's own.
+                CopyFields(original, copy, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
                 copy.name = original.name + "(Clone)";
                 return copy;
             }
@@ -171,7 +173,7 @@ namespace UnityEngine
                 if (EngineBases.Contains(t) && t != stopAt) continue;
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(EngineStateAttribute)) || !KeptByEngine(f)) continue;
+                    if (f.IsDefined(typeof(EngineStateAttribute)) || !Copied(f)) continue;
                     f.SetValue(to, Remap(f.GetValue(from), map));
                 }
                 if (t == stopAt) break;
@@ -180,26 +182,31 @@ namespace UnityEngine
 
         private static readonly HashSet<string> StandIns = new HashSet<string> { "UnityEngine", "Photon", "TextMeshPro", "LeanTween", "Agora" };
 
-        /// <summary>A script's field of a type the engine does not serialize (dictionaries, sets,
-        /// queues, interfaces, delegates, classes without [Serializable]) is not copied: the copy
-        /// keeps what its own initializer gave it, instead of sharing the original's object.</summary>
-        private static bool KeptByEngine(FieldInfo f)
+        /// <summary>A game script is copied through what the engine serializes: its public or [SerializeField]
+        /// fields (not [NonSerialized] nor readonly) of a serializable type (not dictionaries, sets, queues,
+        /// interfaces, delegates, classes without [Serializable]); the others keep the value a new object starts
+        /// with. The stand-ins' own classes copy every field.</summary>
+        private static bool Copied(FieldInfo f)
         {
+            if (StandIns.Contains(f.DeclaringType.Assembly.GetName().Name)) return true;
+            if (f.IsNotSerialized || f.IsInitOnly) return false;
+            if (f.IsDefined(typeof(SerializeReference))) return true;
+            if (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) return false;
             Type ft = f.FieldType;
-            if (StandIns.Contains(f.DeclaringType.Assembly.GetName().Name) || ft.IsValueType || ft == typeof(string)
-                || ft.IsArray || typeof(Object).IsAssignableFrom(ft) || typeof(Events.UnityEventBase).IsAssignableFrom(ft)
-                || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return true;
-            return ft.IsDefined(typeof(SerializableAttribute), false) && !(ft.Namespace ?? "").StartsWith("System");
+            return ft.IsValueType || ft == typeof(string) || ft.IsArray || typeof(Object).IsAssignableFrom(ft)
+                   || typeof(Events.UnityEventBase).IsAssignableFrom(ft) || ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)
+                   || ft.IsDefined(typeof(SerializableAttribute), false) && !(ft.Namespace ?? "").StartsWith("System");
         }
 
         private static object Remap(object value, Dictionary<object, object> map)
         {
             if (value == null) return null;
             if (map != null && map.TryGetValue(value, out object mapped)) return mapped;
-            if (value is Events.UnityEventBase ev) return ev.CloneEvent();
+            if (value is Events.UnityEventBase ev) return ev.CloneEvent(map);
             if (map == null) return value;
-            if (value is Array arr && !arr.GetType().GetElementType().IsPrimitive)
+            if (value is Array arr)
             {
+                if (arr.GetType().GetElementType().IsPrimitive) return arr.Clone();
                 Array copy = Array.CreateInstance(arr.GetType().GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++) copy.SetValue(Remap(arr.GetValue(i), map), i);
                 return copy;
@@ -223,6 +230,7 @@ namespace UnityEngine
             }
             return value;
         }
+
 
         // --- Find ----------------------------------------------------------------------------
 

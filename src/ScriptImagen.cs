@@ -44,27 +44,27 @@ public class ScriptImagen : MonoBehaviour
     {
         Invoke(pantalla, 0);
     }
-    public void Login()
+    public void login()
     {
         pantalla.sprite = loginPantalla;
     }
-    public void Menu()
+    public void menu()
     {
         pantalla.sprite = menuPantalla;
     }
-    public void Inicio()
+    public void inicio()
     {
         pantalla.sprite = inicioPantalla;
     }
-    public void Extraccion()
+    public void extraccion()
     {
         pantalla.sprite = extraccionPantalla;
     }
-    public void ExtraccionParticular()
+    public void extraccionParticular()
     {
         pantalla.sprite = extraccionParticularPantalla;
     }
-    public void Continuar()
+    public void continuar()
     {
         pantalla.sprite = continuarPantalla;
     }

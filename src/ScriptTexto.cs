@@ -46,8 +46,8 @@ public class ScriptTexto : MonoBehaviour
                 AddLetra(acciones[0]);
                 acciones = acciones.Remove(0, 1);
             }
+            Invoke("alreadyDelayed", 0.1f);
         }
-        Invoke("alreadyDelayed", 0.1f);
     }
 
     private void alreadyDelayed()

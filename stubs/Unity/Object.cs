@@ -196,6 +196,13 @@ namespace UnityEngine
                 foreach (object o in list) copy.Add(Remap(o, map));
                 return copy;
             }
+            // A dictionary is the copy's own too, not shared with its original (the prefab asset).
+            if (value is IDictionary dict && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(Dictionary<,>))
+            {
+                IDictionary copy = (IDictionary)Activator.CreateInstance(value.GetType());
+                foreach (DictionaryEntry e in dict) copy.Add(Remap(e.Key, map), Remap(e.Value, map));
+                return copy;
+            }
             return value;
         }
 

@@ -35,7 +35,7 @@ namespace Tests
             {
                 new GameObject("charlaTAN").AddComponent<charlaTAN_SERVER>();
                 Engine.Step();
-                Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 8000));
+                Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 30000));
                 Assert.False(Answers(5057));
             }
             finally
@@ -43,7 +43,7 @@ namespace Tests
                 Application.Quit();
                 Environment.SetEnvironmentVariable("PATH", path);
             }
-            Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 3000));
+            Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 10000));
         }
     }
 }

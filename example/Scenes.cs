@@ -106,6 +106,7 @@ namespace Example
             audio.btnSound.GetComponent<Button>().onClick.AddListener(audio.SoundOnOff);
             audio.soundBtnState = pauseSprites;
             Set(audio, "musicClips", new List<AudioClip> { Resources.Load<AudioClip>("Music/Ambiente") });
+            Set(audio, "audioClips", Sounds.ConvertAll(s => Resources.Load<AudioClip>("Sounds/" + s)));
             sound.SetActive(true);
 
             Make("AnimationLibrary", null, typeof(AnimationLibrary));
@@ -117,7 +118,20 @@ namespace Example
             if (cajero != null) UnityEngine.Object.Instantiate(cajero, new Vector3(6, 0, 4), Quaternion.identity).name = "Cajero";
 
             foreach (var (name, pos) in Places) Make(name).transform.position = pos;
+            foreach (var (name, prefab, pos) in Objects)
+                UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), pos, Quaternion.identity).name = name;
         }
+
+        /// <summary>The sounds of AudioManagerSequence by index: cash machine keys, cash, card in,
+        /// phone received and sent, card out.</summary>
+        public static readonly List<string> Sounds = new List<string> { "Boton", "Billetes", "TarjetaEntra", "MsgRecibido", "MsgEnviado", "TarjetaSale" };
+
+        /// <summary>The named objects of the room (ReproducirAnimacionObjeto plays the cabinet's "Abrir").</summary>
+        public static readonly (string name, string prefab, Vector3 position)[] Objects =
+        {
+            ("Archivador", "Prefabs/Objetos/Archivador", new Vector3(-12, 0, -9)),
+            ("Carpeta", "Prefabs/Objetos/Carpeta", new Vector3(-8, 0.8f, -6)),
+        };
 
         /// <summary>The named places of the room that the guiones refer to.</summary>
         public static readonly (string name, Vector3 position)[] Places =
@@ -127,6 +141,8 @@ namespace Example
             ("Puerta", new Vector3(-14, 0, -4)),
             ("Mesa", new Vector3(-8, 0.8f, -6)),
             ("Ventanilla", new Vector3(6, 0, 2)),
+            ("Entrada", new Vector3(-14.25f, 0, -11.9f)),
+            ("Sala", new Vector3(-4, 0, -10)),
         };
     }
 }

@@ -74,6 +74,8 @@ public class AvatarSpawner : MonoBehaviour
     {
         // El nombre va antes que el chat: ActivateTalkPanel decide en su Start según el nombre del objeto.
         avatar.name = nombre;
+        // Usuario es el control del jugador: en su Start le daría el nombre del dueño y leería su entrada.
+        avatar.GetComponent<Usuario>().enabled = false;
 
         var escalaPrefab = avatar.transform.localScale;
         avatar.transform.localScale = new Vector3(

@@ -35,9 +35,8 @@ namespace ACTool
             }
             else
             {
-                // Compares normalized time with the clip length in seconds, e.g. a 2 s clip
-                // signals once normalizedTime reaches 2, its second full pass.
-                if (stateInfo.normalizedTime >= stateInfo.length)
+                // Signals once the first full pass is done.
+                if (stateInfo.normalizedTime >= 1f)
                 {
                     compositionController.SignalAnimationComplete();
                     _notified = true;

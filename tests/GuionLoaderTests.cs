@@ -1,0 +1,175 @@
+using System.IO;
+using System.Linq;
+using Director;
+using Director.Manager;
+using Newtonsoft.Json.Linq;
+using Tests.Support;
+using TMPro;
+using UnityEngine;
+using UnityEngine.AI;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>GuionLoader's controls (load, pause, skip, reset, save, remove, end) and the sound
+    /// manager the Test scene plays through.</summary>
+    public class GuionLoaderTests : GuionTest
+    {
+        private static string CustomActions => Path.Combine("Assets", "Resources", "CustomActions");
+
+        [Fact]
+        public void LoadReadsTheTextFieldAndAMissingFileShowsAnError()
+        {
+            var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TextMeshProUGUI>();
+            var field = Ui("InputGuion").GetComponent<InputField>();
+            field.text = "NoExiste";
+            Ui("BtnCargar").GetComponent<Button>().onClick.Invoke();
+            Assert.Equal("Error, el guion especificado no existe", subtitle.text);
+            Assert.Equal("", field.text);
+
+            field.text = Write(Wait(0.5f));
+            Ui("BtnCargar").GetComponent<Button>().onClick.Invoke();
+            Assert.False(field.gameObject.activeSelf);
+            Assert.True(Ui("Btn_Pausar").activeSelf);
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 1));
+            Assert.True(field.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void PauseHoldsTheStepAndItsCameraUntilResumed()
+        {
+            var pause = Ui("Btn_Pausar").GetComponent<Button>();
+            var view = Player.transform.Find("Camera").GetComponent<Camera>();
+            Start(Walk("Director", "Escritorio", 2, 3));
+            Engine.RunFor(0.5f);
+            pause.onClick.Invoke();
+            Assert.Equal("Reanudar", pause.GetComponent<Image>().sprite.name);
+            Vector3 stopped = Player.transform.position;
+            Engine.RunFor(2);
+            Assert.Equal(stopped, Player.transform.position);
+            Assert.False(view.enabled);
+            Assert.False(Ended);
+
+            pause.onClick.Invoke();
+            Assert.Equal("Pausar", pause.GetComponent<Image>().sprite.name);
+            Assert.True(view.enabled);
+            Assert.True(Engine.RunUntil(() => Ended, 5));
+            Assert.InRange(Vector3.Distance(Player.transform.position, Find("Escritorio").transform.position), 0.9f, 1.1f);
+        }
+
+        [Fact]
+        public void SkipPassesOverTheFirstStepsBringingTheSceneToTheirEnd()
+        {
+            Load(Wait(30), Step("Accion_MoverObjeto", "{\"objeto\":\"Carpeta\",\"ubicacion\":\"Puerta\",\"tiempo\":5}"), Wait(30), Wait(0.5f));
+            Loader.SetSkippingCounter(3);
+            Loader.Skip();
+            Engine.Step();
+            Assert.Equal(Find("Puerta").transform.position, Find("Carpeta").transform.position);
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 0.6f));
+        }
+
+        [Fact]
+        public void LoadingTheSameGuionAgainReplaysItWithAvatarsBackAtTheirStartAndNoRebuild()
+        {
+            string id = Load(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"), Walk("Cliente", "Puerta"),
+                Step("Accion_DinamicRoom", "{\"accion\":\"UpdateNavMesh\"}"));
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 10));
+            Transform cliente = Find("Cliente").transform;
+            Assert.True(Vector3.Distance(cliente.position, Find("Puerta").transform.position) < 1.1f);
+
+            Ended = false;
+            Loader.LoadGuion(id);
+            Engine.Step();
+            Assert.True(Vector3.Distance(cliente.position, new Vector3(-12, 0, -11)) < 0.1f);
+            Assert.True(Engine.RunUntil(() => Ended, 10));
+            Assert.True(Vector3.Distance(cliente.position, Find("Puerta").transform.position) < 1.1f);
+            Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Cliente");
+            Assert.Equal(1, Find("PlayGuion").GetComponent<NavMeshSurface>().bakeCount);
+        }
+
+        [Fact]
+        public void SaveWritesTheGuionNamedOrUnderANewName()
+        {
+            string[] before = Directory.GetFiles(CustomActions);
+            Load(Wait(0.5f), Step("Accion_Musica", "{\"nombrePlaylist\":\"Suspenso\"}"));
+            Owns(Path.Combine(CustomActions, "TestGuardado.json"));
+            Loader.SaveGuion("TestGuardado");
+            Loader.SaveGuion();
+            string unnamed = Directory.GetFiles(CustomActions).Except(before).Single(f => f.EndsWith(".json") && Path.GetFileName(f).StartsWith("Guion_"));
+            Owns(unnamed);
+            var saved = JArray.Parse(File.ReadAllText(unnamed));
+            Assert.Equal(new[] { "Accion_Esperar", "Accion_Musica" }, saved.Select(a => (string)a["key"]));
+            Assert.Equal("Suspenso", (string)saved[1]["data"]["nombrePlaylist"]);
+
+            Ended = false;
+            Loader.LoadGuion("TestGuardado");
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 1));
+        }
+
+        [Fact]
+        public void RemoveScriptEmptiesALoadedGuionButNotAPlayingOne()
+        {
+            Start(Wait(0.5f));
+            Loader.RemoveScript();
+            Assert.True(Engine.RunUntil(() => Ended, 1));
+
+            Ended = false;
+            Loader.RemoveScript();
+            Loader.PlayScript();
+            Engine.RunFor(1);
+            Assert.Contains("El guion esta vacio", Logs);
+            Assert.False(Ended);
+        }
+
+        [Fact]
+        public void TheEndRewindsTheSpeechClipsSoPlayingAgainSpeaksTheSameLines()
+        {
+            var voice = Player.GetComponent<AudioSource>();
+            string Say(string text) => Step("Accion_Hablar", $"{{\"avatar\":\"Director\",\"texto\":\"{text}\",\"genero\":\"Hombre\"}}");
+            Start(Say("Primera línea"), Say("Segunda línea del guion"));
+            Assert.True(RunUntilReal(() => voice.isPlaying));
+            AudioClip first = voice.clip;
+            Assert.True(Engine.RunUntil(() => Ended, 20));
+            Assert.Equal(2, GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<AudioClipManager>().GetAmountClips());
+
+            // With nothing playing the pause button plays the guion again, from its first clip.
+            Ended = false;
+            Ui("Btn_Pausar").GetComponent<Button>().onClick.Invoke();
+            Engine.Step();
+            Assert.Same(first, voice.clip);
+            Assert.True(Engine.RunUntil(() => Ended, 20));
+        }
+
+        [Fact]
+        public void SoundManagerPlaysSoundsAndMusicAndTheToggleSilencesAll()
+        {
+            var sound = AudioManagerSequence.audManager;
+            AudioSource[] sources = Find("AudioManager").GetComponents<AudioSource>();
+            sound.ReproduceSound(2);
+            Assert.Equal("TarjetaEntra", sources[0].clip.name);
+            Assert.True(sources[0].isPlaying);
+            sound.ReproduceSound(6);
+            Assert.Contains("Invalid index", Logs);
+
+            // Playing a guion starts the room's music and shows the sound button; the end stops both.
+            Start(Wait(0.5f));
+            Assert.Equal("Ambiente", sources[1].clip.name);
+            Assert.True(sources[1].isPlaying && sound.btnSound.gameObject.activeSelf);
+            sound.btnSound.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(1, PlayerPrefs.GetInt("sound_state"));
+            Assert.True(AudioListener.pause);
+            Assert.False(sources[1].isPlaying);
+            Assert.Equal("Reanudar", sound.btnSound.sprite.name);
+            sound.btnSound.GetComponent<Button>().onClick.Invoke();
+            Assert.Equal(0, PlayerPrefs.GetInt("sound_state"));
+            Assert.True(sources[1].isPlaying);
+            Assert.True(Engine.RunUntil(() => Ended, 1));
+            Assert.False(sources[1].isPlaying || sound.btnSound.gameObject.activeSelf);
+        }
+    }
+}

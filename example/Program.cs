@@ -45,10 +45,21 @@ namespace Example
             Application.logMessageReceived += (text, stack, type) => ended |= text == "Notificando Completado el guion";
             var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TextMeshProUGUI>();
             string shown = "";
+            int step = -1;
             Engine.frameHooks.Add(() =>
             {
                 if (subtitle && subtitle.text != shown && subtitle.text != "") Console.WriteLine($"[{Time.time,7:F1}s] {subtitle.text}");
                 if (subtitle) shown = subtitle.text;
+                // The step the director plays, as its panel would show it.
+                var loader = GuionLoader.Instance;
+                if (!loader || !Field<bool>(loader, "_executing") || Field<bool>(loader, "preloading")) return;
+                // Steps that end at once are passed in the same frame: each one between is shown.
+                var actions = Field<System.Collections.Generic.List<Director.InfoAccion>>(loader, "_actions");
+                for (int counter = Field<int>(loader, "_counter"); step < counter;)
+                {
+                    step++;
+                    Console.WriteLine($"[{Time.time,7:F1}s] paso {step + 1}/{actions.Count}: {actions[step].Key} {actions[step].Description}");
+                }
             });
 
             GuionLoader.Instance.LoadGuion(guionId);
@@ -62,6 +73,9 @@ namespace Example
             Engine.Step();
             return done || Fail("the guion did not end");
         }
+
+        private static T Field<T>(object target, string name)
+            => (T)typeof(GuionLoader).GetField(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target);
 
         private static bool Fail(string why)
         {

@@ -113,6 +113,10 @@ namespace Example
             Make("ObjectInstantiator", null, typeof(ObjectInstantiator));
             Make("AvatarSpawner", null, typeof(PhotonView), typeof(AvatarSpawner));
             Make("BuildingManager", null, typeof(PhotonView), typeof(BuildingManager)).tag = "BuildingManager";
+            // The chat agent that builds rooms from what it is told (AgileroomActionsHandler).
+            var arquitecto = Make("Arquitecto").AddComponent<ActivateTalkPanel>();
+            arquitecto.agilebot_charlatan = "agileroom";
+            arquitecto.transform.position = new Vector3(-2, 0, 12);
 
             GameObject cajero = Resources.Load<GameObject>("Prefabs/Cajero/Cajero");
             if (cajero != null) UnityEngine.Object.Instantiate(cajero, new Vector3(6, 0, 4), Quaternion.identity).name = "Cajero";

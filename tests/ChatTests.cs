@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Director;
+using Example;
 using Photon.Pun;
 using ProcessTeam.DynamicRooms.BuildingManager;
 using Rasa;
@@ -115,35 +116,27 @@ namespace Tests
         }
 
         /// <summary>The Test scene's parts that GuionLoader uses, in a room.</summary>
-        private static TMP_Text GuionScene()
+        /// <summary>The Test scene as the program reaches it: room joined, the player "Director" spawned.</summary>
+        private static TMP_Text TestScene()
         {
-            SceneManager.RegisterScene("Test", () => { });
-            SceneManager.LoadNow("Test");
+            Scenes.Register();
+            PhotonNetwork.NickName = "Director";
             PhotonNetwork.ConnectUsingSettings();
             Engine.Step();
             PhotonNetwork.JoinOrCreateRoom("Sala", null, null);
             Assert.True(Engine.RunUntil(() => PhotonNetwork.InRoom, 1));
-            new GameObject("Show_Image").AddComponent<Image>();
-            new GameObject("Btn_Pausar").AddComponent<Image>().transform.SetParent(GameObject.Find("Show_Image").transform);
-            var hint = new GameObject("Sugerencia") { tag = "SugerenciaGL" };
-            hint.AddComponent<TextMeshProUGUI>();
-            hint.AddComponent<ScriptSugerencia>();
-            var clips = new GameObject("AudioClipManager", typeof(PhotonView), typeof(TextToSpeech), typeof(AudioClipManager)) { tag = "AudioClipManager" };
-            var loader = new GameObject("PlayGuion", typeof(PhotonView)).AddComponent<Director.Manager.GuionLoader>();
-            loader.textInput = new GameObject("Input", typeof(InputField));
-            loader.loadButton = new GameObject("Load");
-            loader.pauseButtonState = new Sprite[2];
-            return hint.GetComponent<TMP_Text>();
+            SceneManager.LoadNow("Test");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Director") != null, 5));
+            return GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TMP_Text>();
         }
 
         [Fact]
         public void ArquitectoBuildsWhatEachMessageAsksAndStartsTheGuion()
         {
-            TMP_Text hint = GuionScene();
-            var buildings = new GameObject("Buildings") { tag = "BuildingManager" }.AddComponent<BuildingManager>();
-            var agent = Agent("Arquitecto");
-            Engine.Step();
-            OpenChat(agent, Player());
+            TMP_Text hint = TestScene();
+            var buildings = GameObject.FindGameObjectWithTag("BuildingManager").GetComponent<BuildingManager>();
+            var agent = GameObject.Find("Arquitecto").GetComponent<ActivateTalkPanel>();
+            OpenChat(agent, GameObject.Find("Director"));
 
             // Without a whole position the command is dropped, silently.
             Assert.Null(Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"tamanio_building\":\"6x8\"}"));

@@ -19,9 +19,9 @@ namespace Tests
             Engine.Step();
 
             tts.StartCoroutine(tts.GenerateAudioClip("Buenos días", TextToSpeech.Language.es, "Hombre"));
-            Assert.True(Engine.RunUntil(() => !tts.IsActive() && clips.GetAmountClips() == 1, 120));
+            Assert.True(RunUntilReal(() => !tts.IsActive() && clips.GetAmountClips() == 1));
             tts.StartCoroutine(tts.GenerateAudioClip("Hasta luego, nos vemos mañana", TextToSpeech.Language.es, "Mujer"));
-            Assert.True(Engine.RunUntil(() => !tts.IsActive() && clips.GetAmountClips() == 2, 120));
+            Assert.True(RunUntilReal(() => !tts.IsActive() && clips.GetAmountClips() == 2));
 
             AudioClip first = clips.GetNextClip(), second = clips.GetNextClip();
             Assert.True(first.length > 0.3f && second.length > first.length);

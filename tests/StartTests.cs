@@ -31,7 +31,7 @@ namespace Tests
             });
             try
             {
-                Assert.True(Program.Run("TestStart", 120));
+                Assert.True(Program.Run("TestStart"));
             }
             finally
             {

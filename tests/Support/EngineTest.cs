@@ -25,6 +25,19 @@ namespace Tests.Support
 
         public virtual void Dispose() => Engine.Reset();
 
+        /// <summary>Runs frames until the condition holds, for up to the real seconds given: speech
+        /// clips come from a real process, however many frames it takes.</summary>
+        protected static bool RunUntilReal(Func<bool> condition, double seconds = 30)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                if (clock.Elapsed.TotalSeconds > seconds) return false;
+                Engine.Step();
+            }
+            return true;
+        }
+
         private static string FindRoot()
         {
             string dir = AppContext.BaseDirectory;

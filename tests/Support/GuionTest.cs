@@ -74,19 +74,6 @@ namespace Tests.Support
             return Engine.RunUntil(() => Ended, maxSeconds);
         }
 
-        /// <summary>Runs frames until the condition holds, for up to the real seconds given: speech
-        /// clips come from a real process, however many frames it takes.</summary>
-        protected static bool RunUntilReal(Func<bool> condition, double seconds = 30)
-        {
-            var clock = System.Diagnostics.Stopwatch.StartNew();
-            while (!condition())
-            {
-                if (clock.Elapsed.TotalSeconds > seconds) return false;
-                Engine.Step();
-            }
-            return true;
-        }
-
         protected static string Step(string key, string data) => $"{{\"key\":\"{key}\",\"data\":{data}}}";
 
         protected static string Wait(float seconds) => Step("Accion_Esperar", FormattableString.Invariant($"{{\"tiempo\":{seconds}}}"));

@@ -217,7 +217,9 @@ namespace UnityEngine
                 if (!i.target) { invokes.Remove(i); continue; }
                 if (i.repeat > 0) i.at += i.repeat;
                 else invokes.Remove(i);
-                if (i.target.isActiveAndEnabled || i.repeat <= 0) Invoke(i.target, i.method);
+                if (Method(i.target.GetType(), i.method, 0) == null)
+                    Debug.LogError($"Trying to Invoke method: {i.target.GetType().Name}.{i.method} couldn't be called.");
+                else if (i.target.isActiveAndEnabled || i.repeat <= 0) Invoke(i.target, i.method);
             }
         }
 
@@ -225,19 +227,25 @@ namespace UnityEngine
 
         private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
 
-        /// <summary>Calls a message method (public or private) by name, as the engine does; exceptions
-        /// are logged and the loop goes on.</summary>
-        internal static object Invoke(object target, string name, params object[] args)
+        /// <summary>The instance method (public or private, own or inherited) of that name and parameter count.</summary>
+        internal static MethodInfo Method(Type type, string name, int parameters)
         {
-            Type type = target.GetType();
-            var key = (type, name, args.Length);
+            var key = (type, name, parameters);
             if (!methods.TryGetValue(key, out MethodInfo m))
             {
                 for (Type t = type; t != null && m == null; t = t.BaseType)
                     m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args.Length);
+                        .FirstOrDefault(x => x.Name == name && x.GetParameters().Length == parameters);
                 methods[key] = m;
             }
+            return m;
+        }
+
+        /// <summary>Calls a message method (public or private) by name, as the engine does; exceptions
+        /// are logged and the loop goes on.</summary>
+        internal static object Invoke(object target, string name, params object[] args)
+        {
+            MethodInfo m = Method(target.GetType(), name, args.Length);
             if (m == null) return null;
             try
             {

@@ -119,8 +119,10 @@ namespace UnityEngine
 
         public void SendMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
-            foreach (MonoBehaviour mb in Live.OfType<MonoBehaviour>().ToList())
-                Engine.Invoke(mb, method, value == null ? Array.Empty<object>() : new[] { value });
+            object[] args = value == null ? Array.Empty<object>() : new[] { value };
+            List<MonoBehaviour> receivers = Live.OfType<MonoBehaviour>().Where(mb => Engine.Method(mb.GetType(), method, args.Length) != null).ToList();
+            if (receivers.Count == 0 && options == SendMessageOptions.RequireReceiver) Debug.LogError($"SendMessage {method} has no receiver!");
+            foreach (MonoBehaviour mb in receivers) Engine.Invoke(mb, method, args);
         }
 
         public void BroadcastMessage(string method, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)

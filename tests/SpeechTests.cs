@@ -17,6 +17,8 @@ namespace Tests
             var tts = go.AddComponent<TextToSpeech>();
             var clips = go.AddComponent<AudioClipManager>();
             Engine.Step();
+            // As the director's preload does first: no clips from before.
+            tts.DeleteAudioClips();
 
             tts.StartCoroutine(tts.GenerateAudioClip("Buenos días", TextToSpeech.Language.es, "Hombre"));
             Assert.True(RunUntilReal(() => !tts.IsActive() && clips.GetAmountClips() == 1));

@@ -23,7 +23,11 @@ namespace Tests.Support
             Engine.Reset();
         }
 
-        public virtual void Dispose() => Engine.Reset();
+        public virtual void Dispose()
+        {
+            Engine.Reset();
+            if (Directory.Exists(Engine.PersistentDataPath)) Directory.Delete(Engine.PersistentDataPath, true);
+        }
 
         /// <summary>Runs frames until the condition holds, for up to the real seconds given: speech
         /// clips come from a real process, however many frames it takes.</summary>

@@ -21,10 +21,12 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading;
+using System.Web;
 
 namespace Rasa
 {
@@ -49,48 +51,71 @@ namespace Rasa
         }
 
         private static readonly JsonSerializerOptions Plain = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
-        private readonly HttpListener _listener = new HttpListener();
+        private readonly TcpListener _listener;
         private readonly Dictionary<string, Tracker> _trackers = new Dictionary<string, Tracker>();
         public int Port { get; }
 
-        /// <summary>Listens on localhost:port at once; requests are answered on a background thread.</summary>
+        /// <summary>Listens on localhost:port at once; requests are answered on a background thread.
+        /// The address may be reused at once, so a server can start again right after another stopped.</summary>
         public RasaServer(int port = 5012)
         {
             Port = port;
-            _listener.Prefixes.Add($"http://localhost:{port}/");
+            _listener = new TcpListener(IPAddress.Loopback, port);
+            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             new Thread(Serve) { IsBackground = true, Name = "Rasa stand-in" }.Start();
         }
 
-        public void Dispose()
-        {
-            if (_listener.IsListening) _listener.Stop();
-            _listener.Close();
-        }
+        public void Dispose() => _listener.Stop();
 
         private void Serve()
         {
-            while (_listener.IsListening)
+            while (true)
             {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
+                TcpClient client;
+                try { client = _listener.AcceptTcpClient(); }
                 catch (Exception) { return; } // stopped
-                try { Answer(context); }
-                catch (Exception e) { Console.Error.WriteLine("Rasa stand-in: " + e.Message); }
+                using (client)
+                {
+                    try { Answer(client.GetStream()); }
+                    catch (Exception e) { Console.Error.WriteLine("Rasa stand-in: " + e.Message); }
+                }
             }
         }
 
-        private void Answer(HttpListenerContext context)
+        /// <summary>Reads one HTTP request (request line, headers, a Content-Length body) and writes the answer.</summary>
+        private void Answer(NetworkStream stream)
         {
-            HttpListenerRequest req = context.Request;
+            var head = new StringBuilder();
+            while (!head.ToString().EndsWith("\r\n\r\n"))
+            {
+                int c = stream.ReadByte();
+                if (c < 0) return;
+                head.Append((char)c);
+            }
+            string[] lines = head.ToString().Split("\r\n");
+            string[] requestLine = lines[0].Split(' ');
+            string method = requestLine[0], target = requestLine.Length > 1 ? requestLine[1] : "/";
+            int length = lines.Select(l => l.Split(':', 2)).Where(h => h.Length == 2 && h[0].Trim().Equals("Content-Length", StringComparison.OrdinalIgnoreCase))
+                .Select(h => int.Parse(h[1].Trim(), CultureInfo.InvariantCulture)).FirstOrDefault();
+            var content = new byte[length];
+            for (int read = 0; read < length;)
+            {
+                int n = stream.Read(content, read, length - read);
+                if (n <= 0) return;
+                read += n;
+            }
+            string path = target.Split('?')[0];
+            string receiver = HttpUtility.ParseQueryString(target.Contains('?') ? target.Substring(target.IndexOf('?')) : "")["receiver"];
+
             int status = 200;
             string body;
-            if (req.Url.AbsolutePath.TrimEnd('/') != "/webhooks/rest/webhook")
+            if (path.TrimEnd('/') != "/webhooks/rest/webhook")
             {
                 status = 404;
                 body = "{\"error\":\"not found\"}";
             }
-            else if (req.HttpMethod != "POST")
+            else if (method != "POST")
             {
                 status = 405;
                 body = "{\"error\":\"POST only\"}";
@@ -100,8 +125,7 @@ namespace Rasa
                 string sender, message;
                 try
                 {
-                    using var reader = new StreamReader(req.InputStream, Encoding.UTF8);
-                    using JsonDocument doc = JsonDocument.Parse(reader.ReadToEnd());
+                    using JsonDocument doc = JsonDocument.Parse(Encoding.UTF8.GetString(content));
                     sender = doc.RootElement.TryGetProperty("sender", out JsonElement s) ? s.GetString() ?? "" : "default";
                     message = doc.RootElement.GetProperty("message").GetString() ?? "";
                 }
@@ -116,17 +140,16 @@ namespace Rasa
                 }
                 else
                 {
-                    string text = Reply(req.QueryString["receiver"] ?? "", sender, message);
-                    Console.WriteLine($"[{req.QueryString["receiver"]}] {sender}: {message} -> {text ?? "(no answer)"}");
+                    string text = Reply(receiver ?? "", sender, message);
+                    Console.WriteLine($"[{receiver}] {sender}: {message} -> {text ?? "(no answer)"}");
                     body = text == null ? "[]" : JsonSerializer.Serialize(new[] { new { recipient_id = sender, text } }, Plain);
                 }
             }
             byte[] bytes = Encoding.UTF8.GetBytes(body);
-            context.Response.StatusCode = status;
-            context.Response.ContentType = "application/json";
-            context.Response.ContentLength64 = bytes.Length;
-            context.Response.OutputStream.Write(bytes, 0, bytes.Length);
-            context.Response.Close();
+            string reason = status == 200 ? "OK" : status == 404 ? "Not Found" : status == 405 ? "Method Not Allowed" : "Bad Request";
+            byte[] header = Encoding.ASCII.GetBytes($"HTTP/1.1 {status} {reason}\r\nContent-Type: application/json\r\nContent-Length: {bytes.Length}\r\nConnection: close\r\n\r\n");
+            stream.Write(header, 0, header.Length);
+            stream.Write(bytes, 0, bytes.Length);
         }
 
         /// <summary>The text answering the message in the conversation, or null when it is not understood.</summary>

@@ -164,8 +164,8 @@ namespace UnityEngine
         private static readonly HashSet<Type> EngineBases = new HashSet<Type>
             { typeof(Object), typeof(Component), typeof(Behaviour), typeof(MonoBehaviour), typeof(Transform) };
 
-        /// <summary>Copies every instance field declared below the engine's base classes, pointing
-        /// references into the copied hierarchy where the map has them.</summary>
+        /// <summary>Copies the fields the engine copies (see Copied) declared below the engine's base
+        /// classes, pointing references into the copied hierarchy where the map has them.</summary>
         internal static void CopyFields(object from, object to, Dictionary<object, object> map, Type stopAt = null)
         {
             for (Type t = from.GetType(); t != null && t != typeof(object); t = t.BaseType)

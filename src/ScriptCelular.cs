@@ -131,6 +131,7 @@ public class ScriptCelular : MonoBehaviour, IObserver
         if (menu.Find(menuActual + "-" + menuSiguiente) == null)
         {
             Debug.LogWarning("No existe el boton " + menuActual + "-" + menuSiguiente + " en el menu {menuActual} para pasar de ese menu a el que se desea");
+            this.Notify();
             return;
         }
 
@@ -159,6 +160,7 @@ public class ScriptCelular : MonoBehaviour, IObserver
         {
             Debug.LogWarning("No existe un menu con el nombre: " + this.menuActual);
             this.menuActual = "Principal";
+            this.Notify();
             return;
         }
 
@@ -343,6 +345,14 @@ public class ScriptCelular : MonoBehaviour, IObserver
         this.sonidosOn = sonidos;
         this.celularPantalla.SetActive(true);
 
+        // One clip per message, spoken while its first part shows.
+        if (sonidos)
+        {
+            _audio.volume = 1f;
+            _audio.clip = _audMang.GetNextClip();
+            _audio.Play();
+        }
+
         // First use of a chat name clones the template, names it "Chat"+name and starts its image
         // count at 0.
         if (chats.ContainsKey(chat))
@@ -461,10 +471,11 @@ public class ScriptCelular : MonoBehaviour, IObserver
     }
 
     /// <summary>
-    /// Cuts at the last space until at most 40 characters remain, posts that part and stores the
-    /// rest. A 55-character text whose only space is at index 38 posts 38 characters and keeps 17
-    /// starting with the space; Notify calls back here with those, the loop is skipped, t stays
-    /// empty and msgSiguiente becomes "", ending the chain.
+    /// Cuts at the last space (at 40 when the part has no space after its first character) until
+    /// at most 40 characters remain, posts that part and stores the rest. A 55-character text
+    /// whose only space is at index 38 posts 38 characters and keeps 17 starting with the space;
+    /// Notify calls back here with those, the loop is skipped, t stays empty and msgSiguiente
+    /// becomes "", ending the chain.
     /// </summary>
     public void ProcesarMsgLargo(bool enviar, string chat, string msg)
     {
@@ -473,8 +484,9 @@ public class ScriptCelular : MonoBehaviour, IObserver
         {
             // Each piece keeps its leading space; pieces are prepended so t stays in the original
             // order.
-            string text = "" + msg.Substring(msg.LastIndexOf(' '));
-            msg = msg.Remove(msg.LastIndexOf(' '));
+            int corte = msg.LastIndexOf(' ') > 0 ? msg.LastIndexOf(' ') : 40;
+            string text = "" + msg.Substring(corte);
+            msg = msg.Remove(corte);
             t = text + t;
         }
 
@@ -560,7 +572,7 @@ public class ScriptCelular : MonoBehaviour, IObserver
         // Cleared first so the following Notify does not post the same text again.
         this.enviarMsg = false;
 
-        // Second half of a send: the bubble is placed only now, after CrearMsgEnviado's audio has
+        // Second half of a send: the bubble is placed only now, after the message's audio has
         // finished.
         Espaciar(this.chatSiguiente, 1);
         GameObject mensaje = Instantiate(msgEnviadoEjemplo, this.chatActivo.transform);
@@ -583,14 +595,6 @@ public class ScriptCelular : MonoBehaviour, IObserver
         // No bubble is created here; the next Notify that finds enviarMsg set calls PostearMsg.
         this.enviarMsg = true;
 
-        if (sonidosOn)
-        {
-            AudioClip clip = _audMang.GetNextClip();
-            _audio.volume = 1f;
-            _audio.clip = clip;
-            _audio.Play();
-        }
-
         codigoTxt.addPalabra(texto);
     }
 
@@ -607,10 +611,6 @@ public class ScriptCelular : MonoBehaviour, IObserver
         if (sonidosOn)
         {
             AudioManagerSequence.audManager.ReproduceSound(3);
-            AudioClip clip = _audMang.GetNextClip();
-            _audio.volume = 1f;
-            _audio.clip = clip;
-            _audio.Play();
         }
         // The received message stays on screen tiempoEspera seconds before Notify.
         Invoke("EnviadoRecibido", tiempoEspera);

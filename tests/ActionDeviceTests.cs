@@ -17,7 +17,8 @@ namespace Tests
         {
             Transform phone = Player.transform.Find("Camera/Celular");
             Start(App("CrearMenu", "Banco"), App("CrearBoton", "Principal", "Banco"), App("CambiarAMenu", "Banco"),
-                App("EliminarBoton", "Principal", "Banco"), App("EliminarMenu", "Banco"));
+                App("EliminarBoton", "Principal", "Banco"), App("EliminarMenu", "Banco"),
+                App("CambiarAMenu", "Tienda"), App("CambiarAMenu", "Tienda"));
             Engine.Step();
             Transform banco = phone.Find("Banco");
             Assert.Equal("FondoBanco", banco.GetComponent<Image>().sprite.name);
@@ -26,6 +27,7 @@ namespace Tests
             Assert.True(phone.gameObject.activeSelf && phone.Find("Principal").gameObject.activeSelf);
             Assert.True(Engine.RunUntil(() => banco.gameObject.activeSelf, 1.1f));
             Assert.False(Ended);
+            // A switch to a missing menu, then one with no link from Principal, each end their step.
             Assert.True(Engine.RunUntil(() => Ended, 6));
             Assert.False(phone.gameObject.activeSelf);
             Engine.Step();
@@ -37,9 +39,12 @@ namespace Tests
         public void CelularShowsAReceivedImageThenSpeaksASentText()
         {
             Transform phone = Player.transform.Find("Camera/Celular");
-            string Msg(string tipo, string dir, string more) => Step("Accion_Celular",
-                $"{{\"avatar\":\"Director\",\"remitente\":\"Cliente\",\"tipoMsg\":\"{tipo}\",\"direccion\":\"{dir}\",\"genero\":\"Mujer\"{more}}}");
-            Start(Msg("Imagen", "Recibir", ",\"imagen\":\"FotoDocumento\""), Msg("Texto", "Enviar", ",\"texto\":\"Le mando el contrato firmado\""));
+            string Msg(string tipo, string dir, string more, string de = "Cliente") => Step("Accion_Celular",
+                $"{{\"avatar\":\"Director\",\"remitente\":\"{de}\",\"tipoMsg\":\"{tipo}\",\"direccion\":\"{dir}\",\"genero\":\"Mujer\"{more}}}");
+            const string link = "https://www.notaria-del-centro.cl/documentos/2024/contrato-firmado", largo = link + " y " + link;
+            Start(Msg("Imagen", "Recibir", ",\"imagen\":\"FotoDocumento\""), Msg("Texto", "Enviar", ",\"texto\":\"Le mando el contrato firmado\""),
+                Msg("Texto", "Recibir", $",\"texto\":\"{largo}\"", "Notaria"),
+                Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Ya casi llego\",\"genero\":\"Mujer\"}"));
             Assert.True(RunUntilReal(() => phone.Find("ChatCliente") != null));
             Transform chat = phone.Find("ChatCliente");
             Image image = chat.Find("ImgRecibida(Clone)/Marco/Imagen").GetComponent<Image>();
@@ -51,7 +56,18 @@ namespace Tests
             Assert.True(Engine.RunUntil(() => voice.isPlaying, 6));
             Assert.True(Engine.RunUntil(() => chat.Cast<Transform>().Any(c => c.name == "MsgEnviado(Clone)"), 10));
             Assert.Equal("Le mando el contrato firmado", chat.Find("MsgEnviado(Clone)/Texto").GetComponent<TMPro.TextMeshPro>().text);
-            Assert.True(Engine.RunUntil(() => Ended, 3));
+
+            // A text with long links arrives in parts and speaks its own clip; the next line keeps its own.
+            var clips = Find("AudioClipManager").GetComponent<Director.AudioClipManager>()._audioClips;
+            Assert.True(Engine.RunUntil(() => phone.Find("ChatNotaria") != null, 5));
+            Assert.Same(clips[1], voice.clip);
+            var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TMPro.TextMeshProUGUI>();
+            Assert.True(Engine.RunUntil(() => subtitle.text == "Director: Ya casi llego", 60));
+            Assert.True(voice.isPlaying && voice.clip == clips[2]);
+            string[] parts = phone.Find("ChatNotaria").Cast<Transform>().Skip(5).Select(c => c.Find("Texto").GetComponent<TMPro.TextMeshPro>().text).ToArray();
+            Assert.True(parts.Length == 4 && parts.All(p => p.Length <= 40), string.Join("|", parts));
+            Assert.Equal(largo, string.Concat(parts));
+            Assert.True(Engine.RunUntil(() => Ended, 10));
             Assert.False(phone.gameObject.activeSelf);
         }
 

@@ -43,11 +43,11 @@ public class Inventory : MonoBehaviour
     public void EquiparObjeto(GameObject objeto, Vector3 offset, Quaternion rotacion, Vector3 escala, string parteDelCuerpo)
     {
 
-        // When the slot is taken, the object is not stored or reparented. The transform below is
-        // still applied, relative to the object's current parent.
+        // When the slot is taken, the object is left as it is.
         if (GetObjeto(parteDelCuerpo) != null)
         {
             Debug.LogError("No se puede setear el objeto dado que la parte del cuerpo esta ocupada");
+            return;
         }
         else
         {

@@ -20,6 +20,7 @@ namespace Tests
             Start(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"),
                 Step("Accion_Agarrar", "{\"avatar\":\"Director\",\"objeto\":\"Auriculares\",\"parteDelCuerpo\":\"Cabeza\"" + Place + "}"),
                 Step("Accion_Agarrar", "{\"avatar\":\"Director\",\"objeto\":\"Carta_Menu\",\"parteDelCuerpo\":\"ManoDerecha\"" + Place + "}"),
+                Step("Accion_Agarrar", "{\"avatar\":\"Director\",\"objeto\":\"Carpeta\",\"parteDelCuerpo\":\"ManoDerecha\"" + Place + "}"),
                 Wait(1),
                 Step("Accion_DarObjeto", "{\"avatarA\":\"Director\",\"avatarB\":\"Cliente\",\"parteDelCuerpo\":\"Cabeza\"" + Place + "}"),
                 Wait(1),
@@ -30,6 +31,7 @@ namespace Tests
             Assert.Same(Player.transform.Find(Head), headset.transform.parent);
             Assert.Equal(new Vector3(0, 0.1f, 0), headset.transform.localPosition);
             Assert.Equal("RightHand", menu.transform.parent.name);
+            Assert.Equal(new Vector3(-8, 0.8f, -6), Find("Carpeta").transform.position);  // refused: the hand holds the menu
 
             Engine.RunFor(1);
             Assert.Same(Find("Cliente").transform.Find(Head), headset.transform.parent);

@@ -17,11 +17,13 @@ namespace Example
 {
     public static class Scenes
     {
-        /// <summary>Menu at build index 0, Test at 1.</summary>
+        /// <summary>Menu at build index 0, Test at 1, the director interface at 2, the animation composer at 3.</summary>
         public static void Register()
         {
             UnityEngine.SceneManagement.SceneManager.RegisterScene("Menu", BuildMenu);
             UnityEngine.SceneManagement.SceneManager.RegisterScene("Test", BuildTest);
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("Director", () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DirectorInterfaz/EscenaDirector")));
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("AnimationComposer", BuildAnimationComposer);
         }
 
         public static GameObject Make(string name, Transform parent = null, params Type[] components)
@@ -36,10 +38,15 @@ namespace Example
             => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)
                 .SetValue(target, value);
 
-        /// <summary>The launcher and its menus; the avatar list lives on (DontDestroyOnLoad).</summary>
+        /// <summary>The launcher and its menus; the avatar list lives on (DontDestroyOnLoad). The title
+        /// menu leads to the room (scene 1), the director interface (scene 2, in the room), the
+        /// animation composer (no room needed), the options and the avatar composer.</summary>
         public static void BuildMenu()
         {
             Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
+            GameObject camera = Make("Main Camera", null, typeof(Camera));
+            camera.tag = "MainCamera";
+            camera.transform.position = new Vector3(0, 1, -3);
             GameObject canvas = Make("Canvas", null, typeof(Canvas));
             var menus = new Dictionary<string, GameObject>();
             foreach (string m in new[] { "loadingMenu", "titleMenu", "createProjectMenu", "errorMenu", "optionsMenu", "avatarMenu" })
@@ -57,6 +64,46 @@ namespace Example
             var l = launcher.AddComponent<Launcher>();
             Set(l, "ErrorMessageContainer", error);
             launcher.SetActive(true);
+
+            void Control(string menu, string name, UnityEngine.Events.UnityAction click)
+                => Make(name, menus[menu].transform, typeof(Button)).GetComponent<Button>().onClick.AddListener(click);
+            Control("titleMenu", "Entrar", () => l.CreateRoom(1));
+            Control("titleMenu", "Director", () => l.CreateRoom(2));
+            GoToScene composer = Make("Compositor", menus["titleMenu"].transform, typeof(Button), typeof(GoToScene)).GetComponent<GoToScene>();
+            composer.GetComponent<Button>().onClick.AddListener(() => composer.LoadScene("AnimationComposer"));
+            Control("titleMenu", "Opciones", () => menuManager.OpenMenu("options"));
+            Control("titleMenu", "Avatares", () => menuManager.OpenMenu("avatar"));
+            Control("titleMenu", "Salir", l.Quit);
+
+            // The options panel: the fields, the avatar list and its two previews, turned by dragging over them.
+            var options = menus["optionsMenu"].AddComponent<OptionsManager>();
+            var list = Make("avatarList", options.transform, typeof(Dropdown)).GetComponent<Dropdown>();
+            list.captionText = Make("Label", list.transform, typeof(Text)).GetComponent<Text>();
+            Set(options, "avatarList", list);
+            foreach (string f in new[] { "nickname_input", "nombreapellido_input", "photonRoom_input", "agoraChannel_input", "agoraAppId_input", "agoraToken_input" })
+                Set(options, f, Make(f, options.transform, typeof(InputField)).GetComponent<InputField>());
+            foreach (string t in new[] { "avatarTemplateHombre", "avatarTemplateMujer" })
+            {
+                GameObject preview = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarPreview"), options.transform);
+                preview.name = t;
+                var body = preview.AddComponent<BoxCollider>();
+                body.center = Vector3.up;
+                body.size = new Vector3(1, 2, 1);
+                preview.AddComponent<RotateTeamMemberSelection>();
+                Set(options, t, preview);
+            }
+            Control("optionsMenu", "Aplicar", options.Apply);
+            Control("optionsMenu", "Volver", () => menuManager.OpenMenu("title"));
+
+            UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarComposer"), menus["avatarMenu"].transform).name = "AvatarComposer";
+            Control("avatarMenu", "Volver", () => menuManager.OpenMenu("title"));
+        }
+
+        /// <summary>The animation composer; its Menu button leads back to the Menu.</summary>
+        public static void BuildAnimationComposer()
+        {
+            var ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AnimationComposer/AnimationComposer")).GetComponentInChildren<ACUI.AnimatorComposerUI>();
+            ui.transform.Find("Menu").GetComponent<Button>().onClick.AddListener(ui.GoBackToMenu);
         }
 
         /// <summary>The room: the player's spawn, the director (PlayGuion), the speech and subtitle

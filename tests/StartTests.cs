@@ -9,6 +9,7 @@ using TMPro;
 using Tests.Support;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
@@ -53,33 +54,18 @@ namespace Tests
             Assert.Contains("el guion especificado no existe", GameObject.Find("Sugerencia").GetComponent<TextMeshProUGUI>().text);
         }
 
-        private static Launcher OpenMenu()
-        {
-            Scenes.Register();
-            SceneManager.LoadNow("Menu");
-            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
-            return Object.FindObjectOfType<Launcher>();
-        }
-
         [Fact]
         public void LauncherNeedsASavedNameAndRejoinsTheRememberedRoomAndSavesOnQuit()
         {
             var realtime = new RoomOptions { CustomRoomProperties = new Hashtable { { "Gamemode", Launcher.RealtimeRoom } }, CustomRoomPropertiesForLobby = new[] { "Gamemode" } };
             PhotonServer.AddRoom("SalaKanban", realtime, "Ana");
-            Launcher launcher = OpenMenu();
+            MenuScene.Open();
 
             // Without a saved name the error container shows and no room is joined.
-            launcher.CreateRoom(1);
+            MenuScene.Click("titleMenu/Entrar");
             Engine.RunFor(0.2f);
             Assert.True(GameObject.Find("Canvas").transform.Find("ErrorMessageContainer").gameObject.activeSelf);
             Assert.False(PhotonNetwork.InRoom);
-
-            // Leaving shows "loading"; the server's word that the room is left brings back the title.
-            launcher.LeaveRoom();
-            Assert.NotNull(GameObject.Find("loadingMenu"));
-            launcher.OnLeftRoom();
-            Assert.NotNull(GameObject.Find("titleMenu"));
-            Assert.Null(GameObject.Find("loadingMenu"));
 
             // A create that fails because the room exists joins the Realtime room from the list.
             PhotonNetwork.CreateRoom("SalaKanban");
@@ -89,10 +75,42 @@ namespace Tests
 
             // Quit saves the settings before ending.
             SceneManager.LoadNow("Menu");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
             OptionsManager.nickname = "Bruno";
-            Object.FindObjectOfType<Launcher>().Quit();
+            MenuScene.Click("titleMenu/Salir");
             Assert.Equal("Bruno", PlayerPrefs.GetString("nickname"));
             Assert.True(Engine.QuitRequested);
+        }
+
+        [Fact]
+        public void TitleMenuLeadsToEachToolAndBackAndIntoTheRoom()
+        {
+            MenuScene.Open();
+            MenuScene.Click("titleMenu/Opciones");
+            GameObject.Find("optionsMenu/nombreapellido_input").GetComponent<InputField>().text = "Ana Pérez";
+            MenuScene.Click("optionsMenu/Aplicar");
+            MenuScene.Click("optionsMenu/Volver");
+            bool Title() => Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5);
+
+            // The director interface is in the room; back in the Menu the room is left.
+            MenuScene.Click("titleMenu/Director");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Canvas/Controlador") != null, 5));
+            Assert.True(PhotonNetwork.InRoom);
+            MenuScene.Click("Canvas/Menu");
+            Assert.True(Title());
+            Assert.False(PhotonNetwork.InRoom);
+
+            // The animation composer needs no room: back in the Menu the client is still in the lobby.
+            MenuScene.Click("titleMenu/Compositor");
+            Assert.NotNull(GameObject.Find("Canvas/Animaciones"));
+            MenuScene.Click("Canvas/Menu");
+            Assert.True(Title());
+
+            MenuScene.Click("titleMenu/Avatares");
+            Assert.NotNull(GameObject.Find("avatarMenu/AvatarComposer"));
+            MenuScene.Click("avatarMenu/Volver");
+            MenuScene.Click("titleMenu/Entrar");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.FindGameObjectWithTag("Player") != null, 5));
         }
 
         [Fact]

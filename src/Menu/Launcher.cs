@@ -27,9 +27,13 @@ namespace Menu
         void Start()
         {
             _menuManager = GetComponent<MenuManager>();
-            // Skips connecting again when the menu is reopened while already connected.
+            // Back from another scene while connected: leaves the room, or asks for the lobby again.
             if (!PhotonNetwork.IsConnected)
                 PhotonNetwork.ConnectUsingSettings();
+            else if (PhotonNetwork.InRoom)
+                LeaveRoom();
+            else
+                OnConnectedToMaster();
             OptionsManager.LoadSettings();
         }
 
@@ -85,6 +89,7 @@ namespace Menu
 
         public void LeaveRoom()
         {
+            PhotonNetwork.LeaveRoom();
             _menuManager.OpenMenu("loading");
         }
 

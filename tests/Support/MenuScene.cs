@@ -1,0 +1,26 @@
+using Example;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Support
+{
+    /// <summary>The Menu scene as the program starts it, and clicks on the controls of any scene.</summary>
+    public static class MenuScene
+    {
+        public static void Open()
+        {
+            Scenes.Register();
+            SceneManager.LoadNow("Menu");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
+        }
+
+        /// <summary>Clicks the active control at the path (e.g. "titleMenu/Opciones"), then runs a frame.</summary>
+        public static void Click(string path)
+        {
+            Assert.True(ExecuteEvents.Execute(GameObject.Find(path), new PointerEventData(null), ExecuteEvents.pointerClickHandler));
+            Engine.Step();
+        }
+    }
+}

@@ -1,67 +1,58 @@
 using System.Linq;
-using System.Reflection;
 using Menu;
 using Photon.Pun;
-using Photon.Realtime;
+using Tests.Support;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Tests
 {
+    /// <summary>Job 2: the options menu of the Menu scene.</summary>
     public class OptionsManagerTests : AvatarTest
     {
         private static readonly string[] Inputs =
             {"nickname_input", "nombreapellido_input", "photonRoom_input", "agoraChannel_input", "agoraAppId_input", "agoraToken_input"};
 
-        private static object Field(OptionsManager o, string name)
-            => typeof(OptionsManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
-
-        /// <summary>The options panel as the Menu scene holds it, with its two preview templates.</summary>
-        private static OptionsManager Options()
+        /// <summary>Opens the options from the title menu.</summary>
+        private static Transform Options()
         {
-            var go = new GameObject("Options");
-            go.SetActive(false);
-            var options = go.AddComponent<OptionsManager>();
-            var dropdown = go.AddComponent<Dropdown>();
-            dropdown.captionText = new GameObject("Label").AddComponent<Text>();
-            void Set(string name, object value) => typeof(OptionsManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(options, value);
-            Set("avatarList", dropdown);
-            Set("avatarTemplateHombre", Preview().gameObject);
-            Set("avatarTemplateMujer", Preview().gameObject);
-            foreach (var input in Inputs) Set(input, new GameObject(input).AddComponent<InputField>());
-            go.SetActive(true);
-            Engine.Step();
-            return options;
+            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
+            MenuScene.Click("titleMenu/Opciones");
+            return GameObject.Find("optionsMenu").transform;
         }
 
-        private static Dropdown List(OptionsManager o) => (Dropdown) Field(o, "avatarList");
+        private static InputField Field(Transform o, string name) => o.Find(name).GetComponent<InputField>();
+        private static Dropdown List(Transform o) => o.Find("avatarList").GetComponent<Dropdown>();
 
         [Fact]
         public void LoadSettingsGivesDefaultsAndApplySavesEveryField()
         {
-            OptionsManager.LoadSettings();
+            MenuScene.Open();
             Assert.Matches("^TeamMember[0-9]{4}$", OptionsManager.nickname);
             Assert.Equal(new[] {"ProyectoElnevio", "DefaultChannel", ""},
                 new[] {OptionsManager.photonRoom, OptionsManager.agoraChannelName, OptionsManager.agoraAppId});
 
-            new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
             var options = Options();
-            Assert.Equal(OptionsManager.nickname, ((InputField) Field(options, "nickname_input")).text);
+            Assert.Equal(OptionsManager.nickname, Field(options, "nickname_input").text);
             var values = new[] {"Ana", "Ana Pérez", "Sala 1", "Canal 1", "app-1", "token-1"};
-            for (int i = 0; i < Inputs.Length; i++) ((InputField) Field(options, Inputs[i])).text = values[i];
+            for (int i = 0; i < Inputs.Length; i++) Field(options, Inputs[i]).text = values[i];
             List(options).value = 3;
-            options.Apply();
+            MenuScene.Click("optionsMenu/Aplicar");
 
             var keys = new[] {"nickname", "nombreapellido", "photonRoom", "channelName", "agoraAppId", "agoraToken"};
             Assert.Equal(values, keys.Select(k => PlayerPrefs.GetString(k)));
             Assert.Equal((3, "Diana", "Ana"), (PlayerPrefs.GetInt("avatar"), PlayerPrefs.GetString("avatarName"), PhotonNetwork.NickName));
 
+            // Started again, the options show the saved values and avatar, and Apply with no change keeps them.
+            Engine.Reset();
             OptionsManager.nickname = OptionsManager.photonRoom = OptionsManager.avatarListName = null;
             OptionsManager.avatarListValue = 0;
-            OptionsManager.LoadSettings();
-            Assert.Equal(("Ana", "Sala 1", 3, "Diana"),
-                (OptionsManager.nickname, OptionsManager.photonRoom, OptionsManager.avatarListValue, OptionsManager.avatarListName));
+            MenuScene.Open();
+            options = Options();
+            Assert.Equal(values, Inputs.Select(i => Field(options, i).text));
+            MenuScene.Click("optionsMenu/Aplicar");
+            Assert.Equal((3, "Diana"), (PlayerPrefs.GetInt("avatar"), PlayerPrefs.GetString("avatarName")));
         }
 
         [Fact]
@@ -69,10 +60,10 @@ namespace Tests
         {
             SaveCustom("Eva", 1, 1);
             SaveCustom("Leo", 0, 0);
-            new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
+            MenuScene.Open();
             var options = Options();
-            var hombre = (GameObject) Field(options, "avatarTemplateHombre");
-            var mujer = (GameObject) Field(options, "avatarTemplateMujer");
+            var hombre = options.Find("avatarTemplateHombre").gameObject;
+            var mujer = options.Find("avatarTemplateMujer").gameObject;
             var names = new[] {"Andres", "Bruno", "Carla", "Diana", "Eva", "Leo"};
             Assert.Equal(names, List(options).options.Select(o => o.text));
 
@@ -85,45 +76,56 @@ namespace Tests
                 else foreach (var p in Parts) Wears(shown.transform, i == 4 ? 1 : 0, p, i == 4 ? 1 : 0);
             }
 
-            // Back in the menu (the avatar list kept from the first visit, the new copy goes):
+            // Dragging over the shown avatar turns it.
+            Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+            Input.SetMouseButton(0, true);
+            Engine.RunFor(1);
+            Input.SetMouseButton(0, false);
+            Assert.Equal(20, hombre.transform.eulerAngles.y, 1);
+
+            // Back in the menu from a tool (the avatar list kept from the first visit, the new copy goes):
             // the same six entries, and a woman still shows on the woman's template.
-            Object.Destroy(options.gameObject);
-            var copy = new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
-            Engine.Step();
-            Assert.False(copy);
+            MenuScene.Click("optionsMenu/Volver");
+            MenuScene.Click("titleMenu/Compositor");
+            MenuScene.Click("Canvas/Menu");
             options = Options();
+            Assert.Single(Object.FindObjectsOfType<AvatarAvailableList>());
             Assert.Equal(names, List(options).options.Select(o => o.text));
             List(options).value = 3;
-            Assert.True(((GameObject) Field(options, "avatarTemplateMujer")).activeSelf);
+            Assert.True(options.Find("avatarTemplateMujer").gameObject.activeSelf);
         }
 
         [Fact]
         public void PlayerAvatarWearsTheAvatarChosenInOptions()
         {
             SaveCustom("Eva", 1, 1);
-            new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
-            var options = Options();
-            PhotonNetwork.ConnectUsingSettings();
-            Engine.Step();
-            PhotonNetwork.JoinOrCreateRoom("Sala", new RoomOptions(), TypedLobby.Default);
-            Assert.True(Engine.RunUntil(() => PhotonNetwork.InRoom, 1));
-            const string path = "PhotonPrefabs/Elegible_Avatars/Avatar Template";
+            GameObject Enter(int avatar)
+            {
+                MenuScene.Open();
+                var options = Options();
+                Field(options, "nombreapellido_input").text = "Ana Pérez";
+                List(options).value = avatar;
+                MenuScene.Click("optionsMenu/Aplicar");
+                MenuScene.Click("optionsMenu/Volver");
+                MenuScene.Click("titleMenu/Entrar");
+                GameObject player = null;
+                Assert.True(Engine.RunUntil(() => (player = GameObject.FindGameObjectWithTag("Player")) != null, 5));
+                return player;
+            }
 
-            List(options).value = 2;
-            options.Apply();
-            var player = PhotonNetwork.Instantiate(path, Vector3.zero, Quaternion.identity);
+            var player = Enter(2);
             Assert.All(new[] {"Body", "Head", "Hair", "Top", "Bottom", "Footwear", "EyeLeft"},
                 k => Assert.Equal("Carla", Part(player.transform, k).sharedMaterial.name));
 
-            List(options).value = 4;
-            options.Apply();
-            player = PhotonNetwork.Instantiate(path, Vector3.zero, Quaternion.identity);
+            // Started again with a custom avatar.
+            Engine.Reset();
+            player = Enter(4);
             foreach (var p in Parts) Wears(player.transform, 1, p, 1);
 
             // Another player's avatar is dressed by that player's own buffered RPC, never from here.
             var other = PhotonServer.PlayerJoins("Otro");
             Engine.Step();
-            var remote = PhotonServer.InstantiateFor(other, path, Vector3.zero, Quaternion.identity);
+            var remote = PhotonServer.InstantiateFor(other, "PhotonPrefabs/Elegible_Avatars/Avatar Template", Vector3.zero, Quaternion.identity);
             Assert.Null(Part(remote.transform, "Body").sharedMaterial);
         }
     }

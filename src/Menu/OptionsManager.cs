@@ -117,7 +117,7 @@ namespace Menu
 		// Carga vaors iniciales y actualiza el dropdown
 		void OnEnable() {
 			// OnEnable runs before Start on the first enable. Start then rebuilds the options and
-			// sets the dropdown back to 0.
+			// sets the saved index again.
 			nickname_input.text = nickname;
 			nombreapellido_input.text = nombreapellido;
 			photonRoom_input.text = photonRoom;
@@ -156,7 +156,7 @@ namespace Menu
 			// custom entries get indices at or past cantHombres + cantMujeres.
 			LoadCustomAvatarPreVisualization();
 			//Le asigno las opciones del dropdown de los avatar preestablecidos
-			avatarList.value = 0;
+			avatarList.value = avatarListValue;
 			UpdateSelection(avatarList);
 		}
 

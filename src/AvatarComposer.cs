@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class AvatarComposer : MonoBehaviour
 {
@@ -256,7 +257,16 @@ public class AvatarComposer : MonoBehaviour
         // Settings must hold the new avatar before GuardarAvatar reads it.
         settings.SetSettings(avatarDataCustom);
         GuardarAvatar();
+        SetupAvatar(avatarDataCustom);
         ventanaCrear.SetActive(false);
+    }
+
+    /// <summary>
+    /// For the create window's Hombre (0) and Mujer (1) buttons: creates the avatar with the typed name.
+    /// </summary>
+    public void CrearAvatar(int sexo)
+    {
+        CrearAvatar(nombreNuevo.GetComponent<InputField>().text, sexo);
     }
 
     public void ActiveDisplay(bool active)

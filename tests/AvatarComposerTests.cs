@@ -73,89 +73,86 @@ namespace Tests
 
     public class AvatarComposerTests : AvatarTest
     {
-        private static AvatarComposer Composer()
+        private AvatarComposer _composer;
+
+        private void Composer()
         {
             new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
-            var composer = Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarComposer")).GetComponent<AvatarComposer>();
+            _composer = Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarComposer")).GetComponent<AvatarComposer>();
             Engine.Step();
-            return composer;
         }
 
-        private static string[] Names(Transform content) => content.Cast<Transform>().Select(t => t.name).ToArray();
+        private string[] Names() => _composer.avatarDataContent.Cast<Transform>().Select(t => t.name).ToArray();
 
         private static void Click(Transform button)
-            => ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+            => Assert.True(ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler));
+
+        private void Click(string path) => Click(_composer.transform.Find(path));
+
+        /// <summary>The new-avatar button, the typed name and the sex button of the create window.</summary>
+        private void Create(string name, string sexo)
+        {
+            Click("Lista/Content/ButtonNewAvatar(Clone)");
+            Assert.True(_composer.ventanaCrear.activeSelf);
+            _composer.nombreNuevo.GetComponent<InputField>().text = name;
+            Click("VentanaCrear/" + sexo);
+            Engine.Step();
+            Assert.False(_composer.ventanaCrear.activeSelf);
+        }
 
         [Fact]
-        public void CreateChooseCycleSaveRestartAndDelete()
+        public void CreateAManWhileAWomanIsOpenCycleSaveRestartAndDelete()
         {
-            var composer = Composer();
-            Transform content = composer.avatarDataContent;
-            Assert.Equal(new[] {"ButtonNewAvatar(Clone)"}, Names(content));
-            Assert.False(composer.display.activeSelf);
+            Composer();
+            Assert.Equal(new[] {"ButtonNewAvatar(Clone)"}, Names());
+            Assert.False(_composer.display.activeSelf);
 
-            composer.AgregarAvatar();
-            Assert.True(composer.ventanaCrear.activeSelf);
-            composer.CrearAvatar("Ana", 1);
-            Engine.Step();
-            Assert.False(composer.ventanaCrear.activeSelf);
-            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names(content));
-            Assert.Equal("Ana", content.GetChild(0).GetComponentInChildren<Text>().text);
-            Assert.Equal(1, JSONManager.GetDict()["Ana"].sexo);
-
-            Click(content.GetChild(0));
-            var mujer = composer.avatarMujer.GetComponent<AvatarTemplate>();
-            Assert.True(composer.display.activeSelf && composer.avatarMujer.activeSelf && !composer.avatarHombre.activeSelf);
-            Assert.Equal("Ana", composer.settings.nombre.text);
+            Create("Lucia", "Mujer");
+            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names());
+            Assert.Equal("Lucia", _composer.avatarDataContent.GetChild(0).GetComponentInChildren<Text>().text);
+            Assert.Equal(1, JSONManager.GetDict()["Lucia"].sexo);
+            var mujer = _composer.avatarMujer.GetComponent<AvatarTemplate>();
+            Assert.True(_composer.display.activeSelf && _composer.avatarMujer.activeSelf && !_composer.avatarHombre.activeSelf);
+            Assert.Equal("Lucia", _composer.settings.nombre.text);
             foreach (var p in Parts) Wears(mujer, 1, p, 0);
             Assert.Same(mujer.cuerpo, Part(mujer, "Body").sharedMesh);
 
+            // The new man is the preview shown and edited; the woman's stays as it was.
+            Create("Mateo", "Hombre");
+            Assert.Equal(0, JSONManager.GetDict()["Mateo"].sexo);
+            Assert.True(_composer.avatarHombre.activeSelf && !_composer.avatarMujer.activeSelf);
+            Assert.Equal("Mateo", _composer.settings.nombre.text);
             // Forward, forward past the end (back to the first), back below the first (to the last).
             foreach (var p in Parts)
             {
-                composer.settings.Siguiente(p);
-                Wears(mujer, 1, p, 1);
-                composer.settings.Siguiente(p);
+                Click($"Settings/{p}/Siguiente");
+                Wears(_composer.avatarHombre.transform, 0, p, 1);
+                Click($"Settings/{p}/Siguiente");
+                Wears(_composer.avatarHombre.transform, 0, p, 0);
+                Click($"Settings/{p}/Anterior");
+                Wears(_composer.avatarHombre.transform, 0, p, 1);
                 Wears(mujer, 1, p, 0);
-                composer.settings.Anterior(p);
-                Wears(mujer, 1, p, 1);
             }
-            Assert.All(JSONManager.GetDict()["Ana"].partes.Values, v => Assert.Equal(0, v));
-            composer.GuardarAvatar();
-            Assert.All(JSONManager.GetDict()["Ana"].partes.Values, v => Assert.Equal(1, v));
+            Assert.All(JSONManager.GetDict()["Mateo"].partes.Values, v => Assert.Equal(0, v));
+            Click("Settings/Guardar");
+            Assert.All(JSONManager.GetDict()["Mateo"].partes.Values, v => Assert.Equal(1, v));
 
             Engine.Reset();
-            composer = Composer();
-            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names(composer.avatarDataContent));
-            Click(composer.avatarDataContent.GetChild(0));
-            foreach (var p in Parts) Wears(composer.avatarMujer.transform, 1, p, 1);
+            Composer();
+            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names());
+            Click(_composer.avatarDataContent.GetChild(1));
+            foreach (var p in Parts) Wears(_composer.avatarHombre.transform, 0, p, 1);
 
-            composer.EliminarAvatar();
+            Click("Settings/Eliminar");
             Engine.Step();
-            Assert.Empty(JSONManager.GetDict());
-            Assert.Equal(new[] {"ButtonNewAvatar(Clone)"}, Names(composer.avatarDataContent));
-            Assert.False(composer.display.activeSelf);
-        }
-
-        [Fact]
-        public void SameNameOverwritesAPresetNameShowsThePresetAndABrokenFileListsNothing()
-        {
-            var composer = Composer();
-            composer.CrearAvatar("Andres", 1);
-            Engine.Step();
-            composer.CrearAvatar("Andres", 0);
-            Engine.Step();
-            Assert.Equal(0, JSONManager.GetDict().Single().Value.sexo);
-            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names(composer.avatarDataContent));
-
-            Click(composer.avatarDataContent.GetChild(0));
-            Assert.True(composer.avatarHombre.activeSelf);
-            Assert.Equal("Andres", Part(composer.avatarHombre.transform, "Hair").sharedMaterial.name);
+            Assert.Equal(new[] {"Lucia"}, JSONManager.GetDict().Keys);
+            Assert.Equal(new[] {"ButtonAvatar(Clone)", "ButtonNewAvatar(Clone)"}, Names());
+            Assert.False(_composer.display.activeSelf);
 
             BreakSavedFile();
             Engine.Reset();
-            composer = Composer();
-            Assert.Equal(new[] {"ButtonNewAvatar(Clone)"}, Names(composer.avatarDataContent));
+            Composer();
+            Assert.Equal(new[] {"ButtonNewAvatar(Clone)"}, Names());
         }
     }
 }

@@ -130,6 +130,18 @@ namespace UnityEngine
             foreach (Transform t in transform.SelfAndDescendants().ToList()) t.gameObject.SendMessage(method, value, options);
         }
 
+        /// <summary>The one-argument overload (as a control's persistent call names it): this object, then its parents.</summary>
+        public void SendMessageUpwards(string method)
+        {
+            bool received = false;
+            for (Transform t = transform; t != null; t = t.parent)
+            {
+                received |= t.gameObject.Live.OfType<MonoBehaviour>().Any(mb => Engine.Method(mb.GetType(), method, 0) != null);
+                t.gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+            }
+            if (!received) Debug.LogError($"SendMessage {method} has no receiver!");
+        }
+
         // --- Finding objects -----------------------------------------------------------------
 
         /// <summary>Finds an active object by name, or by a path "a/b/c" from a root ("/a/b" too).</summary>

@@ -101,7 +101,7 @@ namespace Tests
             Assert.Equal(new[] { "Avatar", "Texto", "Genero", "Modo" }, p.Select(x => x.transform.Find("Nombre").GetComponent<TextMeshProUGUI>().text));
             Write(p[0], "Abogada");
             Write(p[1], "Buenos días");
-            Write(p[2], "Mujer");
+            Click(p[2].transform.Find("Segunda").gameObject);
             Click(b[1].gameObject);
             Assert.False(Go("Canvas/Acciones/PanelRaiz").activeSelf);
             Add("Acción Esperar");
@@ -119,7 +119,7 @@ namespace Tests
             Click("Canvas/Guardar");
             JToken saved = JToken.Parse(File.ReadAllText(Path.Combine(Guiones, "GuionPrueba.json")));
             Assert.Equal("Saludo", (string)saved[0]["description"]);
-            Assert.Equal("Buenos días", (string)saved[0]["data"]["texto"]);
+            Assert.Equal(("Buenos días", "Mujer"), ((string)saved[0]["data"]["texto"], (string)saved[0]["data"]["genero"]));
             Assert.Equal(new[] { 1f, 2f }, saved[1]["data"].Select(a => (float)a["data"]["tiempo"]));
 
             Click("Canvas/Acciones/PanelRaiz/Limpiar");
@@ -132,6 +132,7 @@ namespace Tests
             Assert.Equal("GuionPrueba", Get<TMP_InputField>("Canvas/Acciones/PanelRaiz/Nombre").text);
             Click(Buttons(Raiz)[0].gameObject);
             Assert.Equal("Buenos días", ((ParameterTextUI)Shown()[1]).GetMessage());
+            Assert.Equal(("M", 1), (Shown()[2].transform.Find("Segunda").GetComponent<TextMeshProUGUI>().text, ((ParameterTwoOptionUI)Shown()[2]).GetOptionSelected()));
             Assert.True(JToken.DeepEquals(saved, JToken.Parse(JsonConvert.SerializeObject(Raiz.ConvertAction()))));
 
             float start = Time.time;
@@ -298,7 +299,7 @@ namespace Tests
         }
 
         [Fact]
-        public void RoomViewerOrbitsPansAndZoomsWhilePressedAndResets()
+        public void TheViewOrbitsPansAndZoomsWhilePressedResetsAndMovesTheSelectedArm()
         {
             OpenScene();
             Transform cam = Go("Camara").transform;
@@ -333,40 +334,36 @@ namespace Tests
             Assert.Equal(80f, camera.fieldOfView);
 
             ExecuteEvents.Execute(view, new PointerEventData(null), ExecuteEvents.pointerUpHandler);
-            Get<RoomViewerController>("Camara").ResetView();
+            Click("Canvas/ReiniciarVista");
             Engine.RunFor(0.2f);
             Assert.NotEqual(new Vector3(0, 0, -10), cam.position);
             Engine.RunFor(0.2f);
             Assert.Equal(new Vector3(0, 0, -10), cam.position);
             Assert.Equal(Quaternion.identity, cam.rotation);
             Assert.Equal(60f, camera.fieldOfView, 3);
-            Assert.Empty(_errors);
-        }
 
-        [Fact]
-        public void ItemMovesOnTheGroundWithTheMouseOnlyWhileSelected()
-        {
-            OpenScene();
-            var item = Get<ItemMovment>("Sala/Brazo");
+            // The arm follows a left drag on the ground only between its move and release buttons.
+            Transform arm = Go("Sala/Brazo").transform;
+            Input.SetMouseButton(1, false);
             Input.mousePosition = new Vector3(100, 100);
             Input.SetMouseButton(0, true);
             Engine.Step();
             Input.mousePosition = new Vector3(150, 150);
             Engine.Step();
-            Assert.Equal(Vector3.zero, item.transform.position);
+            Assert.Equal(Vector3.zero, arm.position);
 
-            item.Select();
+            Click("Canvas/MoverBrazo");
             Input.SetMouseButton(0, false);
             Engine.Step();
             Input.SetMouseButton(0, true);
             Engine.Step();
             Input.mousePosition = new Vector3(160, 155);
             Engine.Step();
-            Assert.Equal(new Vector3(2, 0, 1), item.transform.position);
-            item.DeSelect();
+            Assert.Equal(new Vector3(2, 0, 1), arm.position);
+            Click("Canvas/SoltarBrazo");
             Input.mousePosition = new Vector3(0, 0);
             Engine.Step();
-            Assert.Equal(new Vector3(2, 0, 1), item.transform.position);
+            Assert.Equal(new Vector3(2, 0, 1), arm.position);
             Assert.Empty(_errors);
         }
     }

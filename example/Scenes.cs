@@ -23,7 +23,7 @@ namespace Example
             UnityEngine.SceneManagement.SceneManager.RegisterScene("Menu", BuildMenu);
             UnityEngine.SceneManagement.SceneManager.RegisterScene("Test", BuildTest);
             UnityEngine.SceneManagement.SceneManager.RegisterScene("Director", () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/DirectorInterfaz/EscenaDirector")));
-            UnityEngine.SceneManagement.SceneManager.RegisterScene("AnimationComposer", BuildAnimationComposer);
+            UnityEngine.SceneManagement.SceneManager.RegisterScene("AnimationComposer", () => UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AnimationComposer/AnimationComposer")));
         }
 
         public static GameObject Make(string name, Transform parent = null, params Type[] components)
@@ -97,13 +97,6 @@ namespace Example
 
             UnityEngine.Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarComposer"), menus["avatarMenu"].transform).name = "AvatarComposer";
             Control("avatarMenu", "Volver", () => menuManager.OpenMenu("title"));
-        }
-
-        /// <summary>The animation composer; its Menu button leads back to the Menu.</summary>
-        public static void BuildAnimationComposer()
-        {
-            var ui = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefabs/AnimationComposer/AnimationComposer")).GetComponentInChildren<ACUI.AnimatorComposerUI>();
-            ui.transform.Find("Menu").GetComponent<Button>().onClick.AddListener(ui.GoBackToMenu);
         }
 
         /// <summary>The room: the player's spawn, the director (PlayGuion), the speech and subtitle

@@ -25,10 +25,11 @@ namespace Tests
 
         void IObserver.Notify() => ends++;
 
-        /// <summary>The composer scene from its prefab; the test hears the end of each block.</summary>
+        /// <summary>The composer scene, opened from the title menu; the test hears the end of each block.</summary>
         void Scene()
         {
-            Object.Instantiate(Resources.Load<GameObject>("Prefabs/AnimationComposer/AnimationComposer"));
+            MenuScene.Open();
+            MenuScene.Click("titleMenu/Compositor");
             ui = AnimatorComposerUI.interfaceController;
             ui.animCompAvatar.Observer = this;
             animator = ui.animCompAvatar.GetComponent<Animator>();
@@ -145,10 +146,8 @@ namespace Tests
                 Click(ui.filtersBtn[9]);
                 Assert.Equal(new[] { "Saludo_Sentado", Saved[0], Saved[1] }, Hidden());
 
-                SceneManager.RegisterScene("Menu", () => { });
                 Click("Menu");
-                Engine.Step();
-                Assert.Equal("Menu", SceneManager.GetActiveScene().name);
+                Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
 
                 // After a restart, every listed animation plays to its end (at speed 3).
                 Engine.Reset();

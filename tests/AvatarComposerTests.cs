@@ -77,9 +77,9 @@ namespace Tests
 
         private void Composer()
         {
-            new GameObject("AvatarAvailableList", typeof(AvatarAvailableList));
-            _composer = Object.Instantiate(Resources.Load<GameObject>("AvatarComposer/AvatarComposer")).GetComponent<AvatarComposer>();
-            Engine.Step();
+            MenuScene.Open();
+            MenuScene.Click("titleMenu/Avatares");
+            _composer = GameObject.Find("avatarMenu/AvatarComposer").GetComponent<AvatarComposer>();
         }
 
         private string[] Names() => _composer.avatarDataContent.Cast<Transform>().Select(t => t.name).ToArray();

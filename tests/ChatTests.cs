@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using Director;
 using Example;
@@ -92,6 +93,8 @@ namespace Tests
             // A plain agent shows the reply's text as it comes; a reply without messages gets the fallback line.
             Assert.Equal("['saludo'] |;nombre|Ana|;", Say(agent, "/saludo{\"nombre\":\"Ana\"}"));
             Assert.Equal("No puedo formularte una respuesta acorde, disculpame", Say(agent, "hola"));
+            // A second server cannot take the port in use.
+            Assert.Throws<SocketException>(() => new RasaServer(5012));
             _rasa.Dispose();
             Assert.Null(Say(agent, "/saludo"));
 

@@ -55,13 +55,11 @@ namespace Rasa
         private readonly Dictionary<string, Tracker> _trackers = new Dictionary<string, Tracker>();
         public int Port { get; }
 
-        /// <summary>Listens on localhost:port at once; requests are answered on a background thread.
-        /// The address may be reused at once, so a server can start again right after another stopped.</summary>
+        /// <summary>Listens on localhost:port at once; requests are answered on a background thread.</summary>
         public RasaServer(int port = 5012)
         {
             Port = port;
             _listener = new TcpListener(IPAddress.Loopback, port);
-            _listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             _listener.Start();
             new Thread(Serve) { IsBackground = true, Name = "Rasa stand-in" }.Start();
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
@@ -140,40 +141,44 @@ namespace Tests
             var buildings = GameObject.FindGameObjectWithTag("BuildingManager").GetComponent<BuildingManager>();
             var agent = GameObject.Find("Arquitecto").GetComponent<ActivateTalkPanel>();
             OpenChat(agent, GameObject.Find("Director"));
-
-            // Without a whole position the command is dropped, silently.
-            Assert.Null(Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"tamanio_building\":\"6x8\"}"));
-            Assert.Equal("Ok, lo acabo de crear", Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"posicionY\":0,\"posicionZ\":2,\"tipo_building\":\"Agilebots/Materiales/Ladrillo\",\"tamanio_building\":\"6x8\"}"));
-            Transform casa = buildings.transform.Find("casa");
-            Assert.Equal(new Vector3(4, 0, 2), casa.position);
-
-            Assert.Equal("Ahi deberias poder verlo", Say(agent, "/agregar_piso{\"id\":\"casa\",\"cantidad\":1,\"tipo_room\":\"Agilebots/Materiales/Madera\"}"));
-            Transform floor = casa.Find("Floor1");
-            Assert.Equal(3, floor.localPosition.y);
-            Assert.Equal(new Vector3(6, 0, 0), floor.Find("Wall_1").localPosition);
-            Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
-
-            Assert.Equal("Consideralo listo", Say(agent, "/cambiar_material{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"pared\",\"material\":\"Agilebots/Materiales/Ladrillo\"}"));
-            Assert.Equal("Ladrillo", floor.Find("Wall_3/Panel_0").GetComponent<Renderer>().sharedMaterial.name);
-            Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
-
-            Assert.StartsWith("Genial", Say(agent, "/agregar_objeto{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"Mesa\",\"nombre_objeto\":\"Agilebots/Objetos/Mesa\",\"posicionX\":2,\"posicionY\":90,\"posicionZ\":3}"));
-            Assert.Equal(new Vector3(2, 0, 3), floor.Find("Mesa").localPosition);
-
-            Assert.Equal("Agregada la entrada al piso 1", Say(agent, "/agregar_puerta{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared0\",\"posicionX\":3}"));
-            Assert.NotNull(floor.Find("Wall_0/Door_0"));
-            // The wall opens around the door and keeps its paint.
-            Assert.Equal(2.5f, floor.Find("Wall_0/Panel_0").localScale.x, 3);
-            Assert.Equal("Ladrillo", floor.Find("Wall_0/Panel_1").GetComponent<Renderer>().sharedMaterial.name);
-            // A window has no answer.
-            Assert.Null(Say(agent, "/agregar_ventana{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared2\",\"posicionX\":3,\"posicionY\":1.5}"));
-            Assert.NotNull(floor.Find("Wall_2/Window_0"));
-
+            // Numbers are read with a point under a decimal-comma culture too.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("es-AR");
             string guion = Path.Combine(Root, "Assets", "Resources", "CustomActions", "TestChatGuion.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(guion));
-            File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
             try
             {
+                // Without a whole position the command is dropped, silently.
+                Assert.Null(Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"tamanio_building\":\"6x8\"}"));
+                Assert.Equal("Ok, lo acabo de crear", Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"posicionY\":0,\"posicionZ\":2,\"tipo_building\":\"Agilebots/Materiales/Ladrillo\",\"tamanio_building\":\"6x8.5\"}"));
+                Transform casa = buildings.transform.Find("casa");
+                Assert.Equal(new Vector3(4, 0, 2), casa.position);
+
+                Assert.Equal("Ahi deberias poder verlo", Say(agent, "/agregar_piso{\"id\":\"casa\",\"cantidad\":1,\"tipo_room\":\"Agilebots/Materiales/Madera\"}"));
+                Transform floor = casa.Find("Floor1");
+                Assert.Equal(3, floor.localPosition.y);
+                Assert.Equal(new Vector3(6, 0, 0), floor.Find("Wall_1").localPosition);
+                Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
+                Assert.Equal(8.5f, floor.Find("Ground").localScale.z);
+
+                Assert.Equal("Consideralo listo", Say(agent, "/cambiar_material{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"pared\",\"material\":\"Agilebots/Materiales/Ladrillo\"}"));
+                Assert.Equal("Ladrillo", floor.Find("Wall_3/Panel_0").GetComponent<Renderer>().sharedMaterial.name);
+                Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
+
+                Assert.StartsWith("Genial", Say(agent, "/agregar_objeto{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"Mesa\",\"nombre_objeto\":\"Agilebots/Objetos/Mesa\",\"posicionX\":2.5,\"posicionY\":90,\"posicionZ\":1.5}"));
+                Assert.Equal(new Vector3(2.5f, 0, 1.5f), floor.Find("Mesa").localPosition);
+
+                Assert.Equal("Agregada la entrada al piso 1", Say(agent, "/agregar_puerta{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared0\",\"posicionX\":3.5}"));
+                Assert.NotNull(floor.Find("Wall_0/Door_0"));
+                // The wall opens around the door and keeps its paint.
+                Assert.Equal(3f, floor.Find("Wall_0/Panel_0").localScale.x, 3);
+                Assert.Equal("Ladrillo", floor.Find("Wall_0/Panel_1").GetComponent<Renderer>().sharedMaterial.name);
+                // A window has no answer.
+                Assert.Null(Say(agent, "/agregar_ventana{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared2\",\"posicionX\":2.5,\"posicionY\":1.5}"));
+                Vector3 window = floor.Find("Wall_2/Window_0").localPosition;
+                Assert.Equal((2.5f, 1.5f), (window.x, window.y));
+
+                Directory.CreateDirectory(Path.GetDirectoryName(guion));
+                File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
                 Say(agent, "/comenzar_guion{\"id\":\"TestNoHay\"}");
                 Assert.Equal("Error, el guion especificado no existe", hint.text);
                 Say(agent, "/comenzar_guion{\"id\":\"TestChatGuion\"}");
@@ -182,6 +187,7 @@ namespace Tests
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 File.Delete(guion);
             }
         }

@@ -101,9 +101,9 @@ namespace Handlers
                 // The size slot has the form "AxB": the part before 'x' is the first size and the
                 // part after it the second. For example, "10x20" gives 10 and 20.
                 _buildingManager.createBuilding(pos, id, tipo_building, 
-                    float.Parse(tamanio_building.Substring(0,tamanio_building.IndexOf("x"))), 
+                    float.Parse(tamanio_building.Substring(0,tamanio_building.IndexOf("x")), CultureInfo.InvariantCulture), 
                     float.Parse(tamanio_building.Substring( tamanio_building.IndexOf("x") + 1,
-                        tamanio_building.Length - 1 - tamanio_building.IndexOf("x"))));
+                        tamanio_building.Length - 1 - tamanio_building.IndexOf("x")), CultureInfo.InvariantCulture));
                 _talkPanel.UpdateDisplay("bot", "Ok, lo acabo de crear", "text");
             }
             else if (texto.StartsWith("cambiar_material"))
@@ -129,9 +129,9 @@ namespace Handlers
                 string buildingId = slots.getValue("id");
                 int pisoNumero = int.Parse(slots.getValue("cantidad"));
                 string chatObjName = slots.getValue("tipo_objeto");
-                float xj = float.Parse(slots.getValue("posicionX"));
-                float zj = float.Parse(slots.getValue("posicionZ"));
-                float yj = float.Parse(slots.getValue("posicionY"));
+                float xj = float.Parse(slots.getValue("posicionX"), CultureInfo.InvariantCulture);
+                float zj = float.Parse(slots.getValue("posicionZ"), CultureInfo.InvariantCulture);
+                float yj = float.Parse(slots.getValue("posicionY"), CultureInfo.InvariantCulture);
                 string prefabName = slots.getValue("nombre_objeto");
                 // The coordinates are passed in x, z, y order with a scale of 1, 1, 1. Keep this
                 // aligned with addObjectToBuilding's parameters.
@@ -143,7 +143,7 @@ namespace Handlers
             {
                 string id = slots.getValue("id");
                 int pisoNumero = int.Parse(slots.getValue("cantidad"));
-                float xj = float.Parse(slots.getValue("posicionX")); 
+                float xj = float.Parse(slots.getValue("posicionX"), CultureInfo.InvariantCulture); 
                 string prefabName = slots.getValue("nombre_objeto");
                 // A door takes only an x position. The wall piece is loaded from a fixed resource
                 // path.
@@ -155,8 +155,8 @@ namespace Handlers
             {
                 string id = slots.getValue("id");
                 int pisoNumero = int.Parse(slots.getValue("cantidad"));
-                float xj = float.Parse(slots.getValue("posicionX"));
-                float yj = float.Parse(slots.getValue("posicionY"));
+                float xj = float.Parse(slots.getValue("posicionX"), CultureInfo.InvariantCulture);
+                float yj = float.Parse(slots.getValue("posicionY"), CultureInfo.InvariantCulture);
                 string prefabName = slots.getValue("nombre_objeto");
                 Debug.LogError("Falta corregir en el agileroom agilebot para poder usar el tamaño en x e y");
                 // The window size is fixed at 1 by 1, and this command sends no chat reply.

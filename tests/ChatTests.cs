@@ -184,6 +184,11 @@ namespace Tests
                 Say(agent, "/comenzar_guion{\"id\":\"TestChatGuion\"}");
                 Assert.True(Engine.RunUntil(() => buildings.transform.Find("escuela") != null, 5));
                 Assert.Equal(new Vector3(20, 0, 0), buildings.transform.Find("escuela").position);
+                // An unknown id after it shows the error and replays nothing.
+                Transform escuela = buildings.transform.Find("escuela");
+                Say(agent, "/comenzar_guion{\"id\":\"NoHayTal\"}");
+                Assert.Equal("Error, el guion especificado no existe", hint.text);
+                Assert.Same(escuela, buildings.transform.Find("escuela"));
             }
             finally
             {

@@ -173,7 +173,8 @@ namespace Handlers
                 string guionId = slots.getValue("id");
                 Debug.Log("Cargando Guion con Id: " + guionId);
                 mydirector.LoadGuion(guionId);
-                mydirector.PlayScript();
+                if (System.IO.File.Exists(System.IO.Path.Combine(System.IO.Directory.GetCurrentDirectory(), "Assets", "Resources", "CustomActions", guionId + ".json")))
+                    mydirector.PlayScript();
             }
         }
 

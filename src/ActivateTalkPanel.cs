@@ -8,6 +8,7 @@ using StorysUtils;
 using Handlers;
 using System.Linq;
 using RasaMessageSerializers;
+using Photon.Pun;
 
 // Se activa un canvas para hablar si estamos cerca de un agente y damos click al boton correspondiente
 public class ActivateTalkPanel : MonoBehaviour
@@ -139,10 +140,10 @@ public class ActivateTalkPanel : MonoBehaviour
         _sendButton.interactable = false;
     }
 
-    //Detecta si algun jugador esta cerca del agente
+    //Detecta si el jugador local esta cerca del agente
     protected virtual void OnTriggerEnter(Collider other)
     {
-        if (other.CompareTag("Player") && _player == null)
+        if (other.CompareTag("Player") && _player == null && other.GetComponent<PhotonView>().IsMine)
         {
             _player = other.gameObject;
             _agileBot = gameObject;

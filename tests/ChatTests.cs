@@ -44,6 +44,7 @@ namespace Tests
         {
             var player = new GameObject("Ana") { tag = "Player" };
             player.AddComponent<CapsuleCollider>();
+            player.AddComponent<PhotonView>();
             // Its own Start wants the networked avatar; the panel only flags it.
             player.AddComponent<Usuario>().enabled = false;
             player.transform.position = new Vector3(10, 0, 0);
@@ -140,7 +141,16 @@ namespace Tests
             TMP_Text hint = TestScene();
             var buildings = GameObject.FindGameObjectWithTag("BuildingManager").GetComponent<BuildingManager>();
             var agent = GameObject.Find("Arquitecto").GetComponent<ActivateTalkPanel>();
-            OpenChat(agent, GameObject.Find("Director"));
+            // A second user's avatar, spawned by her client, stands by the agent: it claims nothing.
+            var bea = PhotonServer.PlayerJoins("Bea");
+            Engine.Step();
+            GameObject beaAvatar = PhotonServer.InstantiateFor(bea, "PhotonPrefabs/Elegible_Avatars/Avatar Template", agent.transform.position, Quaternion.identity);
+            Engine.Step();
+            Assert.False(Shown(agent, "Canvas_Talk_Panel"));
+            GameObject director = GameObject.Find("Director");
+            OpenChat(agent, director);
+            Assert.True(director.GetComponent<Usuario>()._isTalking);
+            Assert.False(beaAvatar.GetComponent<Usuario>()._isTalking);
             // Numbers are read with a point under a decimal-comma culture too.
             var culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("es-AR");
@@ -176,6 +186,14 @@ namespace Tests
                 Assert.Null(Say(agent, "/agregar_ventana{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared2\",\"posicionX\":2.5,\"posicionY\":1.5}"));
                 Vector3 window = floor.Find("Wall_2/Window_0").localPosition;
                 Assert.Equal((2.5f, 1.5f), (window.x, window.y));
+
+                // She leaves while I talk: closing and talking again touch my avatar only.
+                PhotonServer.PlayerLeaves(bea);
+                Engine.RunFor(0.1f);
+                Click(agent, "Canvas_Chat/ScrollView/ButtonClose");
+                Assert.False(director.GetComponent<Usuario>()._isTalking);
+                OpenChat(agent, director);
+                Assert.True(director.GetComponent<Usuario>()._isTalking);
 
                 Directory.CreateDirectory(Path.GetDirectoryName(guion));
                 File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net.Sockets;
 using System.Reflection;
 using Director;
 using Example;
@@ -42,6 +44,7 @@ namespace Tests
         {
             var player = new GameObject("Ana") { tag = "Player" };
             player.AddComponent<CapsuleCollider>();
+            player.AddComponent<PhotonView>();
             // Its own Start wants the networked avatar; the panel only flags it.
             player.AddComponent<Usuario>().enabled = false;
             player.transform.position = new Vector3(10, 0, 0);
@@ -92,6 +95,8 @@ namespace Tests
             // A plain agent shows the reply's text as it comes; a reply without messages gets the fallback line.
             Assert.Equal("['saludo'] |;nombre|Ana|;", Say(agent, "/saludo{\"nombre\":\"Ana\"}"));
             Assert.Equal("No puedo formularte una respuesta acorde, disculpame", Say(agent, "hola"));
+            // A second server cannot take the port in use.
+            Assert.Throws<SocketException>(() => new RasaServer(5012));
             _rasa.Dispose();
             Assert.Null(Say(agent, "/saludo"));
 
@@ -136,49 +141,76 @@ namespace Tests
             TMP_Text hint = TestScene();
             var buildings = GameObject.FindGameObjectWithTag("BuildingManager").GetComponent<BuildingManager>();
             var agent = GameObject.Find("Arquitecto").GetComponent<ActivateTalkPanel>();
-            OpenChat(agent, GameObject.Find("Director"));
-
-            // Without a whole position the command is dropped, silently.
-            Assert.Null(Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"tamanio_building\":\"6x8\"}"));
-            Assert.Equal("Ok, lo acabo de crear", Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"posicionY\":0,\"posicionZ\":2,\"tipo_building\":\"Agilebots/Materiales/Ladrillo\",\"tamanio_building\":\"6x8\"}"));
-            Transform casa = buildings.transform.Find("casa");
-            Assert.Equal(new Vector3(4, 0, 2), casa.position);
-
-            Assert.Equal("Ahi deberias poder verlo", Say(agent, "/agregar_piso{\"id\":\"casa\",\"cantidad\":1,\"tipo_room\":\"Agilebots/Materiales/Madera\"}"));
-            Transform floor = casa.Find("Floor1");
-            Assert.Equal(3, floor.localPosition.y);
-            Assert.Equal(new Vector3(6, 0, 0), floor.Find("Wall_1").localPosition);
-            Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
-
-            Assert.Equal("Consideralo listo", Say(agent, "/cambiar_material{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"pared\",\"material\":\"Agilebots/Materiales/Ladrillo\"}"));
-            Assert.Equal("Ladrillo", floor.Find("Wall_3/Panel_0").GetComponent<Renderer>().sharedMaterial.name);
-            Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
-
-            Assert.StartsWith("Genial", Say(agent, "/agregar_objeto{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"Mesa\",\"nombre_objeto\":\"Agilebots/Objetos/Mesa\",\"posicionX\":2,\"posicionY\":90,\"posicionZ\":3}"));
-            Assert.Equal(new Vector3(2, 0, 3), floor.Find("Mesa").localPosition);
-
-            Assert.Equal("Agregada la entrada al piso 1", Say(agent, "/agregar_puerta{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared0\",\"posicionX\":3}"));
-            Assert.NotNull(floor.Find("Wall_0/Door_0"));
-            // The wall opens around the door and keeps its paint.
-            Assert.Equal(2.5f, floor.Find("Wall_0/Panel_0").localScale.x, 3);
-            Assert.Equal("Ladrillo", floor.Find("Wall_0/Panel_1").GetComponent<Renderer>().sharedMaterial.name);
-            // A window has no answer.
-            Assert.Null(Say(agent, "/agregar_ventana{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared2\",\"posicionX\":3,\"posicionY\":1.5}"));
-            Assert.NotNull(floor.Find("Wall_2/Window_0"));
-
+            // A second user's avatar, spawned by her client, stands by the agent: it claims nothing.
+            var bea = PhotonServer.PlayerJoins("Bea");
+            Engine.Step();
+            GameObject beaAvatar = PhotonServer.InstantiateFor(bea, "PhotonPrefabs/Elegible_Avatars/Avatar Template", agent.transform.position, Quaternion.identity);
+            Engine.Step();
+            Assert.False(Shown(agent, "Canvas_Talk_Panel"));
+            GameObject director = GameObject.Find("Director");
+            OpenChat(agent, director);
+            Assert.True(director.GetComponent<Usuario>()._isTalking);
+            Assert.False(beaAvatar.GetComponent<Usuario>()._isTalking);
+            // Numbers are read with a point under a decimal-comma culture too.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("es-AR");
             string guion = Path.Combine(Root, "Assets", "Resources", "CustomActions", "TestChatGuion.json");
-            Directory.CreateDirectory(Path.GetDirectoryName(guion));
-            File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
             try
             {
+                // Without a whole position the command is dropped, silently.
+                Assert.Null(Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"tamanio_building\":\"6x8\"}"));
+                Assert.Equal("Ok, lo acabo de crear", Say(agent, "/crear_building{\"id\":\"casa\",\"posicionX\":4,\"posicionY\":0,\"posicionZ\":2,\"tipo_building\":\"Agilebots/Materiales/Ladrillo\",\"tamanio_building\":\"6x8.5\"}"));
+                Transform casa = buildings.transform.Find("casa");
+                Assert.Equal(new Vector3(4, 0, 2), casa.position);
+
+                Assert.Equal("Ahi deberias poder verlo", Say(agent, "/agregar_piso{\"id\":\"casa\",\"cantidad\":1,\"tipo_room\":\"Agilebots/Materiales/Madera\"}"));
+                Transform floor = casa.Find("Floor1");
+                Assert.Equal(3, floor.localPosition.y);
+                Assert.Equal(new Vector3(6, 0, 0), floor.Find("Wall_1").localPosition);
+                Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
+                Assert.Equal(8.5f, floor.Find("Ground").localScale.z);
+
+                Assert.Equal("Consideralo listo", Say(agent, "/cambiar_material{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"pared\",\"material\":\"Agilebots/Materiales/Ladrillo\"}"));
+                Assert.Equal("Ladrillo", floor.Find("Wall_3/Panel_0").GetComponent<Renderer>().sharedMaterial.name);
+                Assert.Equal("Madera", floor.Find("Ground").GetComponent<Renderer>().sharedMaterial.name);
+
+                Assert.StartsWith("Genial", Say(agent, "/agregar_objeto{\"id\":\"casa\",\"cantidad\":1,\"tipo_objeto\":\"Mesa\",\"nombre_objeto\":\"Agilebots/Objetos/Mesa\",\"posicionX\":2.5,\"posicionY\":90,\"posicionZ\":1.5}"));
+                Assert.Equal(new Vector3(2.5f, 0, 1.5f), floor.Find("Mesa").localPosition);
+
+                Assert.Equal("Agregada la entrada al piso 1", Say(agent, "/agregar_puerta{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared0\",\"posicionX\":3.5}"));
+                Assert.NotNull(floor.Find("Wall_0/Door_0"));
+                // The wall opens around the door and keeps its paint.
+                Assert.Equal(3f, floor.Find("Wall_0/Panel_0").localScale.x, 3);
+                Assert.Equal("Ladrillo", floor.Find("Wall_0/Panel_1").GetComponent<Renderer>().sharedMaterial.name);
+                // A window has no answer.
+                Assert.Null(Say(agent, "/agregar_ventana{\"id\":\"casa\",\"cantidad\":1,\"nombre_objeto\":\"pared2\",\"posicionX\":2.5,\"posicionY\":1.5}"));
+                Vector3 window = floor.Find("Wall_2/Window_0").localPosition;
+                Assert.Equal((2.5f, 1.5f), (window.x, window.y));
+
+                // She leaves while I talk: closing and talking again touch my avatar only.
+                PhotonServer.PlayerLeaves(bea);
+                Engine.RunFor(0.1f);
+                Click(agent, "Canvas_Chat/ScrollView/ButtonClose");
+                Assert.False(director.GetComponent<Usuario>()._isTalking);
+                OpenChat(agent, director);
+                Assert.True(director.GetComponent<Usuario>()._isTalking);
+
+                Directory.CreateDirectory(Path.GetDirectoryName(guion));
+                File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
                 Say(agent, "/comenzar_guion{\"id\":\"TestNoHay\"}");
                 Assert.Equal("Error, el guion especificado no existe", hint.text);
                 Say(agent, "/comenzar_guion{\"id\":\"TestChatGuion\"}");
                 Assert.True(Engine.RunUntil(() => buildings.transform.Find("escuela") != null, 5));
                 Assert.Equal(new Vector3(20, 0, 0), buildings.transform.Find("escuela").position);
+                // An unknown id after it shows the error and replays nothing.
+                Transform escuela = buildings.transform.Find("escuela");
+                Say(agent, "/comenzar_guion{\"id\":\"NoHayTal\"}");
+                Assert.Equal("Error, el guion especificado no existe", hint.text);
+                Assert.Same(escuela, buildings.transform.Find("escuela"));
             }
             finally
             {
+                CultureInfo.CurrentCulture = culture;
                 File.Delete(guion);
             }
         }

@@ -22,7 +22,15 @@ namespace Example
                 return 2;
             }
             Directory.CreateDirectory(Path.Combine("Assets", "Resources", "TTS_Files"));
-            return Run(args[0]) ? 0 : 1;
+            // Quitting ends the chatbot servers that the Test scene started, however the run ends.
+            try
+            {
+                return Run(args[0]) ? 0 : 1;
+            }
+            finally
+            {
+                Application.Quit();
+            }
         }
 
         /// <summary>Menu -> connect -> room -> Test -> load and play the guion until it ends.</summary>

@@ -61,7 +61,7 @@ namespace Example
 
         /// <summary>The room: the player's spawn, the director (PlayGuion), the speech and subtitle
         /// objects, cameras, sound, the libraries the steps use, the dynamic-rooms builder, the
-        /// cash machine and the places and objects the guiones name.</summary>
+        /// chat agent and its servers, the cash machine and the places and objects the guiones name.</summary>
         public static void BuildTest()
         {
             Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
@@ -117,6 +117,8 @@ namespace Example
             var arquitecto = Make("Arquitecto").AddComponent<ActivateTalkPanel>();
             arquitecto.agilebot_charlatan = "agileroom";
             arquitecto.transform.position = new Vector3(-2, 0, 12);
+            // The chatbot servers the agents talk to: started at start, ended at quit.
+            Make("charlaTAN_SERVER", null, typeof(charlaTAN_SERVER));
 
             GameObject cajero = Resources.Load<GameObject>("Prefabs/Cajero/Cajero");
             if (cajero != null) UnityEngine.Object.Instantiate(cajero, new Vector3(6, 0, 4), Quaternion.identity).name = "Cajero";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>charlaTAN_SERVER with the cmd.exe and taskkill stand-ins on the PATH.</summary>
+    /// <summary>The Test scene's charlaTAN_SERVER with the cmd.exe and taskkill stand-ins on the PATH.</summary>
     public class ChatProcessTests : EngineTest
     {
         private static readonly HttpClient Http = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
@@ -33,17 +33,23 @@ namespace Tests
             int[] ports = { 5012, 5055, 5056 };
             try
             {
-                new GameObject("charlaTAN").AddComponent<charlaTAN_SERVER>();
-                Engine.Step();
+                // The program enters the room (the guion it is given does not exist).
+                Assert.True(Example.Program.Run("NoExiste", 30));
                 Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 30000));
                 Assert.False(Answers(5057));
+                Application.Quit();
+                Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 10000));
+
+                // Run whole, the program ends them itself.
+                Engine.Reset();
+                Assert.Equal(0, Example.Program.Main(new[] { "NoExiste" }));
+                Assert.False(SpinWait.SpinUntil(() => ports.Any(Answers), 3000));
             }
             finally
             {
                 Application.Quit();
                 Environment.SetEnvironmentVariable("PATH", path);
             }
-            Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 10000));
         }
     }
 }

@@ -61,7 +61,8 @@ namespace Example
 
         /// <summary>The room: the player's spawn, the director (PlayGuion), the speech and subtitle
         /// objects, cameras, sound, the libraries the steps use, the dynamic-rooms builder, the
-        /// chat agent and its servers, the cash machine and the places and objects the guiones name.</summary>
+        /// chat agent and its servers, the cash machine, the door, the picture viewer, the paintings
+        /// and the places and objects the guiones name.</summary>
         public static void BuildTest()
         {
             Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
@@ -77,6 +78,12 @@ namespace Example
             GameObject load = Make("BtnCargar", canvas.transform, typeof(Image), typeof(Button));
             GameObject subtitle = Make("Sugerencia", canvas.transform, typeof(TextMeshProUGUI), typeof(ScriptSugerencia));
             subtitle.tag = "SugerenciaGL";
+            // The picture viewer (hidden at start) and its close button.
+            GameObject visor = Make("Visor", canvas.transform, typeof(RawImage), typeof(SpriteRenderer));
+            visor.GetComponent<SpriteRenderer>().sprite = Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero);
+            var viewer = visor.AddComponent<Show_Image_Screen>();
+            viewer.close_button = Make("BtnCerrar", canvas.transform, typeof(Image), typeof(Button));
+            viewer.close_button.GetComponent<Button>().onClick.AddListener(viewer.ButtonCloseFuncionality);
 
             GameObject speech = new GameObject("AudioClipManager") { tag = "AudioClipManager" };
             speech.AddComponent<PhotonView>();
@@ -124,6 +131,15 @@ namespace Example
             if (cajero != null) UnityEngine.Object.Instantiate(cajero, new Vector3(6, 0, 4), Quaternion.identity).name = "Cajero";
 
             foreach (var (name, pos) in Places) Make(name).transform.position = pos;
+            // The door at "Puerta": its canvas shows while the player is near, its button opens it.
+            GameObject door = Make("Special_Door", GameObject.Find("Puerta").transform, typeof(BoxCollider));
+            door.GetComponent<BoxCollider>().isTrigger = true;
+            door.GetComponent<BoxCollider>().size = new Vector3(3, 2, 3);
+            var opener = door.AddComponent<Special_Door_Open>();
+            opener.canvas_Door = Make("Canvas", door.transform, typeof(Canvas)).GetComponent<Canvas>();
+            opener.canvas_Door.enabled = false;
+            Make("Abrir", opener.canvas_Door.transform, typeof(Image), typeof(Button)).GetComponent<Button>().onClick.AddListener(opener.Open_Door_Action);
+            foreach (Vector3 wall in Paintings) Make("Cuadro", null, typeof(Image), typeof(ScriptRandomCuadro)).transform.position = wall;
             foreach (var (name, prefab, pos) in Objects)
                 UnityEngine.Object.Instantiate(Resources.Load<GameObject>(prefab), pos, Quaternion.identity).name = name;
         }
@@ -138,6 +154,9 @@ namespace Example
             ("Archivador", "Prefabs/Objetos/Archivador", new Vector3(-12, 0, -9)),
             ("Carpeta", "Prefabs/Objetos/Carpeta", new Vector3(-8, 0.8f, -6)),
         };
+
+        /// <summary>The paintings on the walls, each with a random picture of ImagesPainting.</summary>
+        public static readonly Vector3[] Paintings = { new Vector3(-12, 1.5f, -13), new Vector3(-6, 1.5f, -13) };
 
         /// <summary>The named places of the room that the guiones refer to.</summary>
         public static readonly (string name, Vector3 position)[] Places =

@@ -99,83 +99,6 @@ namespace Tests
         }
 
         [Fact]
-        public void DoorCanvasShowsWhileThePlayerIsNearAndTheDoorTurns()
-        {
-            var door = new GameObject("Puerta");
-            door.transform.position = new Vector3(0, 0, 10);
-            var zona = door.AddComponent<BoxCollider>();
-            zona.isTrigger = true;
-            zona.size = new Vector3(3, 2, 3);
-            var canvas = new GameObject("Canvas").AddComponent<Canvas>();
-            canvas.enabled = false;
-            canvas.transform.SetParent(door.transform);
-            var puerta = door.AddComponent<Special_Door_Open>();
-            puerta.canvas_Door = canvas;
-            var abrir = new GameObject("Abrir").AddComponent<Button>();
-            abrir.transform.SetParent(canvas.transform);
-            abrir.onClick.AddListener(puerta.Open_Door_Action);
-
-            var caja = new GameObject("Caja").AddComponent<BoxCollider>();
-            caja.transform.position = door.transform.position;
-            GameObject avatar = Sala.Avatar(Vector3.zero);
-            Assert.False(canvas.enabled);
-            avatar.transform.position = door.transform.position;
-            Engine.Step();
-            Assert.True(canvas.enabled);
-            ExecuteEvents.Execute(abrir.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-            Assert.Equal(0, door.transform.eulerAngles.y);
-            Engine.Step();
-            Assert.Equal(180, door.transform.eulerAngles.y, 2);
-            avatar.transform.position = Vector3.zero;
-            Engine.Step();
-            Assert.False(canvas.enabled);
-        }
-
-        [Fact]
-        public void PictureExpandsScaledToTheScreenAndCloses()
-        {
-            var visor = new GameObject("Visor");
-            RawImage raw = visor.AddComponent<RawImage>();
-            visor.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.one / 2);
-            var cerrar = new GameObject("Cerrar");
-            cerrar.transform.SetParent(visor.transform);
-            var show = visor.AddComponent<Show_Image_Screen>();
-            show.close_button = cerrar;
-            cerrar.AddComponent<Button>().onClick.AddListener(show.ButtonCloseFuncionality);
-            Engine.Step();
-            Assert.False(raw.enabled || cerrar.activeSelf);
-
-            var foto = new Texture2D(2 * Screen.height, 60);
-            foto.SetPixels(Enumerable.Range(0, foto.width * 60).Select(i => i % foto.width < Screen.height ? Color.red : Color.blue).ToArray());
-            foto.Apply();
-            Show_Image_Screen.show_Image_Screen.SetTexture(foto);
-            Assert.True(raw.enabled && cerrar.activeSelf);
-            Assert.Same(foto, raw.texture);
-            Assert.Equal((Screen.height, 30), (foto.width, foto.height));
-            Assert.Equal(Color.red, foto.GetPixel(0, 29));
-            Assert.Equal(Color.blue, foto.GetPixel(Screen.height - 1, 0));
-            ExecuteEvents.Execute(cerrar, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-            Assert.False(raw.enabled || cerrar.activeSelf);
-        }
-
-        [Fact]
-        public void PaintingsTakeARandomPictureFromTheFolder()
-        {
-            Random.InitState(7);
-            Image[] cuadros = Enumerable.Range(0, 9).Select(i =>
-            {
-                var go = new GameObject("Cuadro");
-                Image image = go.AddComponent<Image>();
-                go.AddComponent<ScriptRandomCuadro>();
-                return image;
-            }).ToArray();
-            Engine.Step();
-            Assert.All(cuadros, c => Assert.Matches("^Cuadro[123]$", c.sprite.name));
-            Assert.True(cuadros.Select(c => c.sprite.name).Distinct().Count() > 1);
-            Assert.All(cuadros, c => Assert.Null(c.GetComponent<ScriptRandomCuadro>()));
-        }
-
-        [Fact]
         public void PreviewAvatarTurnsWhileDraggedOverIt()
         {
             var cam = new GameObject("Main Camera") { tag = "MainCamera" };
@@ -196,6 +119,67 @@ namespace Tests
             Input.mousePosition = new Vector3(10, 10);
             Engine.RunFor(0.2f);
             Assert.Equal(20, preview.transform.eulerAngles.y, 1);
+        }
+    }
+
+    /// <summary>The Test scene's door, picture viewer and paintings.</summary>
+    public class DeviceRoomSceneTests : GuionTest
+    {
+        private static void Press(GameObject button) => ExecuteEvents.Execute(button, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+
+        [Fact]
+        public void DoorCanvasShowsWhileThePlayerIsNearAndTheDoorTurns()
+        {
+            Transform door = Find("Puerta").transform.Find("Special_Door");
+            Canvas canvas = door.Find("Canvas").GetComponent<Canvas>();
+            new GameObject("Caja").AddComponent<BoxCollider>().transform.position = door.position;
+            Vector3 away = Player.transform.position;
+            Engine.Step();
+            Assert.False(canvas.enabled);
+            Player.transform.position = door.position;
+            Engine.Step();
+            Assert.True(canvas.enabled);
+            Press(canvas.transform.Find("Abrir").gameObject);
+            Assert.Equal(0, door.eulerAngles.y);
+            Engine.Step();
+            Assert.Equal(180, door.eulerAngles.y, 2);
+            Player.transform.position = away;
+            Engine.Step();
+            Assert.False(canvas.enabled);
+        }
+
+        [Fact]
+        public void PictureExpandsScaledToTheScreenAndCloses()
+        {
+            RawImage raw = Ui("Visor").GetComponent<RawImage>();
+            GameObject cerrar = Ui("BtnCerrar");
+            Assert.False(raw.enabled || cerrar.activeSelf);
+
+            var foto = new Texture2D(2 * Screen.height, 60);
+            foto.SetPixels(Enumerable.Range(0, foto.width * 60).Select(i => i % foto.width < Screen.height ? Color.red : Color.blue).ToArray());
+            foto.Apply();
+            Show_Image_Screen.show_Image_Screen.SetTexture(foto);
+            Assert.True(raw.enabled && cerrar.activeSelf);
+            Assert.Same(foto, raw.texture);
+            Assert.Equal((Screen.height, 30), (foto.width, foto.height));
+            Assert.Equal(Color.red, foto.GetPixel(0, 29));
+            Assert.Equal(Color.blue, foto.GetPixel(Screen.height - 1, 0));
+            Press(cerrar);
+            Assert.False(raw.enabled || cerrar.activeSelf);
+        }
+
+        [Fact]
+        public void PaintingsTakeARandomPictureFromTheFolder()
+        {
+            // The room loads again: its paintings choose anew.
+            Random.InitState(7);
+            UnityEngine.SceneManagement.SceneManager.LoadNow("Test");
+            Engine.Step();
+            Image[] cuadros = Object.FindObjectsOfType<Image>().Where(i => i.name == "Cuadro").ToArray();
+            Assert.Equal(2, cuadros.Length);
+            Assert.All(cuadros, c => Assert.Matches("^Cuadro[123]$", c.sprite.name));
+            Assert.NotEqual(cuadros[0].sprite.name, cuadros[1].sprite.name);
+            Assert.All(cuadros, c => Assert.Null(c.GetComponent<ScriptRandomCuadro>()));
         }
     }
 }

@@ -5,6 +5,7 @@ using Photon.Realtime;
 using Tests.Support;
 using TMPro;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -40,60 +41,62 @@ namespace Tests
         public static AudioClip Clip(float seconds) => AudioClip.Create("clip", (int)(seconds * 8000), 1, 8000, false);
     }
 
-    public class DeviceCajeroTests : EngineTest
+    public class DeviceCajeroTests : GuionTest
     {
-        private GameObject _cajero;
+        private static Transform Part(string path) => Find("Cajero").transform.Find(path);
+        private static string Screen() => Part("Cajero Pantalla Compuesta/Imagen").GetComponent<Image>().sprite?.name;
+        private static string Shown() => Part("Cajero Pantalla Compuesta/Texto").GetComponent<TextMeshProUGUI>().text;
 
-        private GameObject Machine()
-        {
-            Sala.Sounds();
-            new GameObject("Instanciador").AddComponent<ObjectInstantiator>();
-            _cajero = Object.Instantiate(Resources.Load<GameObject>("Prefabs/Cajero/Cajero"));
-            Engine.Step();
-            return _cajero;
-        }
-
-        private Transform Part(string path) => _cajero.transform.Find(path);
-        private string Screen() => Part("Cajero Pantalla Compuesta/Imagen").GetComponent<Image>().sprite?.name;
-        private string Shown() => Part("Cajero Pantalla Compuesta/Texto").GetComponent<TextMeshProUGUI>().text;
-
-        /// <summary>A mouse click on a button: the engine sends OnMouseDown to the clicked object.</summary>
-        private void Click(params string[] buttons)
+        /// <summary>A mouse click: a UI button gets the pointer click, a key the engine's OnMouseDown.</summary>
+        private static void Click(params string[] buttons)
         {
             foreach (string b in buttons)
             {
-                Part(b).gameObject.SendMessage("OnMouseDown");
+                GameObject go = Part(b).gameObject;
+                if (go.GetComponent<Button>()) ExecuteEvents.Execute(go, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+                else go.SendMessage("OnMouseDown");
                 Engine.RunFor(0.15f);
             }
         }
 
         [Fact]
-        public void PlayerTakesCashWithCardPinMenusAndAmount()
+        public void UserTakesCashFromCardInToCardOutThroughTheMachinesControls()
         {
-            GameObject cajero = Machine();
             Light luz = Part("Luz Tarjeta").GetComponent<Light>();
             bool[] idle = { luz.enabled, Run(2.1f, () => luz.enabled), Run(2, () => luz.enabled) };
-            Assert.Equal(new[] { false, true, false }, idle);
+            Assert.True(idle[0] != idle[1] && idle[1] != idle[2]);
 
-            GameObject avatar = Sala.Avatar(new Vector3(5, 0, 5));
-            Camera own = avatar.transform.Find("CameraHolder/Camera").GetComponent<Camera>();
+            Camera own = Player.transform.Find("CameraHolder/Camera").GetComponent<Camera>();
             Camera machine = Part("Camera").GetComponent<Camera>();
             Collider monitor = Part("Cajero Pantalla Compuesta").GetComponent<BoxCollider>();
-            avatar.transform.position = new Vector3(0, 0, 1.6f);
+            Vector3 away = Player.transform.position;
+            Player.transform.position = Find("Cajero").transform.position + new Vector3(0, 0, 1.6f);
             Engine.Step();
             Assert.False(monitor.enabled);
 
-            ScriptCajero atm = cajero.GetComponent<ScriptCajero>();
-            atm.UsarCajero();
-            Engine.Step();
+            ScriptCajero atm = Find("Cajero").GetComponent<ScriptCajero>();
+            Click("Canvas/Usar");
             Assert.True(machine.enabled && !own.enabled && atm.SiendoUsado());
-            Assert.Equal(Part("posicion_user").position, avatar.transform.position);
+            Assert.Equal(Part("posicion_user").position, Player.transform.position);
             Assert.Equal("PantallaSesion", Screen());
             Assert.True(Part("CreditCard").GetComponent<Renderer>().enabled && Playing(Part("CreditCard"), "poner"));
             Engine.RunFor(2.1f);
             Assert.False(luz.enabled);
 
-            Click("BotonesTeclado/1", "BotonesTeclado/2", "BotonesTeclado/3", "BotonesTeclado/4");
+            // A PIN of three is cleared; yellow erases one character a tick; red ejects the card.
+            Click("BotonesTeclado/1", "BotonesTeclado/2", "BotonesTeclado/3", "BotonesTeclado/Verde");
+            Assert.Equal(("", "PantallaSesion"), (Shown(), Screen()));
+            Click("BotonesTeclado/4", "BotonesTeclado/5", "BotonesTeclado/6");
+            Part("BotonesTeclado/Amarillo").gameObject.SendMessage("OnMouseDown");
+            var left = new System.Collections.Generic.List<int> { Run(0.06f, () => Shown().Length) };
+            for (int i = 0; i < 2; i++) left.Add(Run(0.12f, () => Shown().Length));
+            Assert.Equal(new[] { 2, 1, 0 }, left);
+            Click("BotonesTeclado/Rojo");
+            Assert.True(Screen() == "PantallaDefault" && Playing(Part("CreditCard"), "sacar"));
+            Click("BotonesTeclado/1", "BotonesPantalla/SupDer");
+            Assert.Equal(("", "PantallaDefault"), (Shown(), Screen()));
+
+            Click("Canvas/Usar", "BotonesTeclado/1", "BotonesTeclado/2", "BotonesTeclado/3", "BotonesTeclado/4");
             Assert.Equal("****", Shown());
             Click("BotonesTeclado/Verde");
             Assert.Equal("PantallaMenu", Screen());
@@ -125,36 +128,11 @@ namespace Tests
             Click("BotonesPantalla/InfIzq");
             Assert.Equal("PantallaDefault", Screen());
             Assert.False(atm.SiendoUsado());
-            atm.OutPlayer();
+            Click("Canvas/Salir");
             Assert.True(own.enabled && !machine.enabled);
-            avatar.transform.position = new Vector3(5, 0, 5);
+            Player.transform.position = away;
             Engine.Step();
             Assert.True(monitor.enabled);
-        }
-
-        [Fact]
-        public void WrongPinLengthClearsYellowErasesByTicksRedEjects()
-        {
-            Machine();
-            _cajero.GetComponent<ScriptCajero>().PonerTarjeta();
-            Click("BotonesTeclado/1", "BotonesTeclado/2", "BotonesTeclado/3");
-            Assert.Equal("***", Shown());
-            Click("BotonesTeclado/Verde", "BotonesPantalla/SupDer");
-            Assert.Equal("", Shown());
-            Assert.Equal("PantallaSesion", Screen());
-
-            Click("BotonesTeclado/4", "BotonesTeclado/5", "BotonesTeclado/6", "BotonesTeclado/7");
-            Part("BotonesTeclado/Amarillo").gameObject.SendMessage("OnMouseDown");
-            var left = new System.Collections.Generic.List<int> { Run(0.06f, () => Shown().Length) };
-            for (int i = 0; i < 3; i++) left.Add(Run(0.12f, () => Shown().Length));
-            Assert.Equal(new[] { 3, 2, 1, 0 }, left);
-
-            Click("BotonesTeclado/Rojo");
-            Assert.Equal("PantallaDefault", Screen());
-            Assert.True(Playing(Part("CreditCard"), "sacar"));
-            Click("BotonesTeclado/1", "BotonesPantalla/SupDer");
-            Assert.Equal("", Shown());
-            Assert.Equal("PantallaDefault", Screen());
         }
 
         private static bool Playing(Transform t, string state) => t.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(state);

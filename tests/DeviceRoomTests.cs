@@ -97,29 +97,6 @@ namespace Tests
             Engine.RunFor(1);
             Assert.Equal(270, cam.transform.localEulerAngles.x, 2);
         }
-
-        [Fact]
-        public void PreviewAvatarTurnsWhileDraggedOverIt()
-        {
-            var cam = new GameObject("Main Camera") { tag = "MainCamera" };
-            cam.AddComponent<Camera>();
-            cam.transform.position = new Vector3(0, 1, -3);
-            var preview = new GameObject("Avatar");
-            var cuerpo = preview.AddComponent<BoxCollider>();
-            cuerpo.center = Vector3.up;
-            cuerpo.size = new Vector3(1, 2, 1);
-            preview.AddComponent<Menu.RotateTeamMemberSelection>();
-
-            Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
-            Engine.RunFor(0.2f);
-            Assert.Equal(0, preview.transform.eulerAngles.y);
-            Input.SetMouseButton(0, true);
-            Engine.RunFor(1);
-            Assert.Equal(20, preview.transform.eulerAngles.y, 1);
-            Input.mousePosition = new Vector3(10, 10);
-            Engine.RunFor(0.2f);
-            Assert.Equal(20, preview.transform.eulerAngles.y, 1);
-        }
     }
 
     /// <summary>The Test scene's door, picture viewer and paintings.</summary>

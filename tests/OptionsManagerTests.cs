@@ -76,10 +76,15 @@ namespace Tests
                 else foreach (var p in Parts) Wears(shown.transform, i == 4 ? 1 : 0, p, i == 4 ? 1 : 0);
             }
 
-            // Dragging over the shown avatar turns it.
+            // Dragging over the shown avatar turns it; not without the button, nor off the avatar.
             Input.mousePosition = new Vector3(Screen.width / 2, Screen.height / 2);
+            Engine.RunFor(0.2f);
+            Assert.Equal(0, hombre.transform.eulerAngles.y);
             Input.SetMouseButton(0, true);
             Engine.RunFor(1);
+            Assert.Equal(20, hombre.transform.eulerAngles.y, 1);
+            Input.mousePosition = new Vector3(10, 10);
+            Engine.RunFor(0.2f);
             Input.SetMouseButton(0, false);
             Assert.Equal(20, hombre.transform.eulerAngles.y, 1);
 

@@ -74,8 +74,9 @@ namespace Tests
         [Fact]
         public void LoadingTheSameGuionAgainReplaysItWithAvatarsBackAtTheirStartAndNoRebuild()
         {
-            string id = Load(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"), Walk("Cliente", "Puerta"),
-                Step("Accion_DinamicRoom", "{\"accion\":\"UpdateNavMesh\"}"));
+            string rebake = Step("Accion_DinamicRoom", "{\"accion\":\"UpdateNavMesh\"}");
+            string id = Load(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"), Walk("Cliente", "Puerta"), rebake,
+                Step("Accion_SpawnObjeto", "{\"nombre\":\"Maceta\",\"path\":\"Prefabs/Objetos/Carpeta\",\"posicion\":{\"x\":1,\"y\":0,\"z\":1}}"));
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 10));
             Transform cliente = Find("Cliente").transform;
@@ -89,6 +90,11 @@ namespace Tests
             Assert.True(Vector3.Distance(cliente.position, Find("Puerta").transform.position) < 1.1f);
             Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Cliente");
             Assert.Equal(1, Find("PlayGuion").GetComponent<NavMeshSurface>().bakeCount);
+            Assert.Equal(new Vector3(1, 0, 1), Find("Maceta").transform.position);
+
+            // The next, different guion spawns and builds again.
+            Assert.True(Play(1, Spawn("Pablo", "{\"x\":-6,\"y\":0,\"z\":-7}"), rebake));
+            Assert.Equal(2, Find("PlayGuion").GetComponent<NavMeshSurface>().bakeCount);
         }
 
         [Fact]

@@ -436,6 +436,7 @@ namespace Director.Manager
             AudioManagerSequence.audManager.StopAll();
             pauseButton?.gameObject.SetActive(false);
             _executing = false;
+            resetting = false;
             GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<AudioClipManager>().ResetNextClip();
             _counter = 0;
         }

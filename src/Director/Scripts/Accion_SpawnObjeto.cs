@@ -100,8 +100,7 @@ namespace Director.Scripts
         {
             //##########################################################################################################
             // Si la accion tiene como padre un objeto pero el padre no esta asignado en la escena, no se ejecuta.
-            // Si se está reseteando la guion, esta funcionalidad no se ejecuta.
-            if (!_object || (_data.Padre != null && !_parent) || GuionLoader.Instance.resetting )
+            if (!_object || (_data.Padre != null && !_parent))
             {
                 Notify(); 
                 yield break;

@@ -49,7 +49,9 @@ namespace Tests
         {
             string Spawn(string name, string parent, string pos) => Step("Accion_SpawnObjeto",
                 $"{{\"nombre\":\"{name}\",\"path\":\"Prefabs/Objetos/Carpeta\",\"posicion\":{pos},\"rotacion\":{{\"x\":0,\"y\":45,\"z\":0}}{parent}}}");
-            Assert.True(Play(1, Spawn("Carpeta", ",\"padre\":\"Mesa\"", "{\"x\":0,\"y\":0.1,\"z\":0}"),
+            // A follow ends with the spawn it waits for.
+            string follow = Step("Accion_Seguimiento", "{\"avatar\":\"Director\",\"objetivo\":\"Carpeta\",\"condicion\":\"Accion_SpawnObjeto\"}");
+            Assert.True(Play(1, Step("Accion_Conjunta", $"[{follow},{Spawn("Carpeta", ",\"padre\":\"Mesa\"", "{\"x\":0,\"y\":0.1,\"z\":0}")}]"),
                 Spawn("Lampara", ",\"padre\":\"Ninguno\"", "{\"x\":0,\"y\":0,\"z\":0}"),
                 Spawn("Maceta", "", "{\"x\":1,\"y\":0,\"z\":1}")));
             Engine.Step();

@@ -141,12 +141,13 @@ namespace Director.Scripts
 
         public void InterceptObserver(Accion_Seguimiento traceAction)
         {
-            throw new System.NotImplementedException();
+            traceAction.SetObserverInterceptado(_observer);
+            _observer = traceAction;
         }
 
         public bool EvaluateCondition(string condition)
         {
-            throw new System.NotImplementedException();
+            return _data.Nombre == condition;
         }
         
         #region wip

@@ -59,6 +59,11 @@ namespace Tests
             Assert.True(Vector3.Dot(director.forward, toward) > 0.99f);
             Assert.True(Engine.RunUntil(() => Ended, 20));
             Assert.True(Vector3.Distance(cliente.position, Find("Puerta").transform.position) < 1.1f);
+
+            // Following a missing avatar ends at once, reporting once, and waits for no later step.
+            float t0 = Time.time;
+            Assert.True(Play(3, Step("Accion_Seguimiento", "{\"avatar\":\"Nadie\",\"objetivo\":\"Carpeta\",\"condicion\":\"Accion_Esperar\"}"), Wait(1), Wait(1)));
+            Assert.InRange(Time.time - t0, 1.95f, 2.2f);
         }
     }
 }

@@ -77,14 +77,16 @@ namespace Director.Scripts
             _objective = GameObject.Find(_data.Objetivo)?.transform;
             // Registers as an interceptor so later actions matching Interceptable have their
             // completion routed through here.
-            GuionLoader.Instance?.AddInterceptor(this);
+            if (_avatar && _objective) GuionLoader.Instance?.AddInterceptor(this);
         }
 
         public IEnumerator Execute()
         {
+            // Only its own completion is reported: nothing was intercepted.
             if (!_avatar || !_objective)
             {
-                Notify();
+                if (_observer == null) GuionLoader.SlPv.RPC("NotifyRPC", _executor, PhotonNetwork.LocalPlayer);
+                else _observer.Notify();
                 yield break;
             }
             if( _data.Modo != 0)

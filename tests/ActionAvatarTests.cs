@@ -17,10 +17,13 @@ namespace Tests
         [Fact]
         public void HablarPlaysTheLineOnTheAvatarWhileTheSubtitleShows()
         {
-            Start(Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Buenos días, soy la abogada\",\"genero\":\"Mujer\"}"));
+            // A missing avatar's line still uses up its clip.
+            Start(Step("Accion_Hablar", "{\"avatar\":\"Nadie\",\"texto\":\"Hola\",\"genero\":\"Hombre\"}"),
+                Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Buenos días, soy la abogada\",\"genero\":\"Mujer\"}"));
             var voice = Player.GetComponent<AudioSource>();
             var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TextMeshProUGUI>();
             Assert.True(RunUntilReal(() => voice.isPlaying));
+            Assert.Same(GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<Director.AudioClipManager>()._audioClips[1], voice.clip);
             float start = Time.time, length = voice.clip.length;
             var samples = new float[voice.clip.samples];
             voice.clip.GetData(samples, 0);

@@ -69,10 +69,11 @@ namespace Director.Scripts
 
         public IEnumerator Execute()
         {
-            // A missing avatar or AudioSource ends the step immediately, and its pre-generated
-            // clip is never taken from the queue.
+            // A missing avatar or AudioSource ends the step immediately; its pre-generated clip is
+            // still taken from the queue.
             if (!_audio)
             {
+                _audMang.GetNextClip();
                 Notify();
                 yield break;
             }

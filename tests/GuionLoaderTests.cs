@@ -69,6 +69,11 @@ namespace Tests
             Assert.Equal(Find("Puerta").transform.position, Find("Carpeta").transform.position);
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 0.6f));
+
+            // A skip past the end only logs its error: play works again.
+            Loader.SetSkippingCounter(7);
+            Loader.Skip();
+            Assert.True(Play(1, Wait(0.5f)));
         }
 
         [Fact]

@@ -344,6 +344,7 @@ namespace Director.Manager
             if(skippingCounter >= _actions.Count || skippingCounter < 1)
             {
                 Debug.LogError("La cantidad especificada excede la cantidad de acciones en el guion");
+                skipping = false;
                 return;
             }
 

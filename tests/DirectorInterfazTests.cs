@@ -145,6 +145,12 @@ namespace Tests
             Click("Canvas/Guardar");
             string unnamed = Path.GetFileName(Directory.GetFiles(Guiones).Except(_before).Single(f => !f.EndsWith("GuionPrueba.json")));
             Assert.Matches("^Guion_[0-9a-f]{8}-([0-9a-f]{4}-){3}[0-9a-f]{12}\\.json$", unnamed);
+
+            // A guion whose file went after the gallery listed it shows the loader's error.
+            Click("Canvas/Cargar");
+            File.Delete(Path.Combine(Guiones, unnamed));
+            Click(Go("Canvas/Galeria/Contenido").transform.Cast<Transform>().Single(t => t.GetComponent<ItemUI>().nameObject.text + ".json" == unnamed).gameObject);
+            Assert.Equal("Error, el guion especificado no existe", Get<TextMeshProUGUI>("Sugerencia").text);
             Assert.Empty(_errors);
         }
 

@@ -129,8 +129,8 @@ namespace Director.Manager
             // <El id es el nombre del archivo>
             if (!File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", ScriptsPath, guionID + ".json")))
             {
-                pauseButton.gameObject.SetActive(false);
-                pauseButton.sprite = !_paused ? pauseButtonState[1] : pauseButtonState[0];
+                pauseButton?.gameObject.SetActive(false);
+                if (pauseButton) pauseButton.sprite = !_paused ? pauseButtonState[1] : pauseButtonState[0];
                 _codeSuggestion.addPalabra("Error, el guion especificado no existe");
                 new WaitForSeconds(2);
                 return;

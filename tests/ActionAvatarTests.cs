@@ -109,6 +109,8 @@ namespace Tests
             Engine.RunFor(2);
             Assert.True(animator.GetCurrentAnimatorStateInfo(5).IsName("Agachado"));
             Assert.Equal(1, animator.GetLayerWeight(5));
+            // An unknown animation ends the step at once.
+            Assert.True(base.Play(0.2f, Play("Bailar", "")));
         }
 
         [Fact]

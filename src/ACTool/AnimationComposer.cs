@@ -55,13 +55,14 @@ namespace ACTool
 
         /// <summary>
         /// Queues the block; it starts at once when nothing plays or a locked pose is being held.
-        /// Blocks without clips are ignored.
+        /// Blocks without clips are ignored; one of an unknown animation also tells the Observer.
         /// </summary>
         public void AddBlock(Block block)
         {
             if (block == null || block.GetAnimationData() == null)
             {
                 Debug.LogWarning("Se ignoro un bloque sin animacion");
+                Observer?.Notify();
                 return;
             }
             List<AnimationAtomicData> clips = block.GetAtomicAnimFromData();

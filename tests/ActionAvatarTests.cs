@@ -52,8 +52,10 @@ namespace Tests
             // An avatar walked up to turns to face the walker.
             Assert.True(Vector3.Dot(cliente.forward, (Player.transform.position - cliente.position).normalized) > 0.99f);
 
-            // A missing avatar or place ends the step at once.
-            Assert.True(Play(0.2f, Walk("Nadie", "Escritorio"), Walk("Director", "Ninguna")));
+            // A missing avatar or place, or an avatar already within the step's distance on the
+            // ground, ends the step at once.
+            Assert.True(Play(0.2f, Walk("Nadie", "Escritorio"), Walk("Director", "Ninguna"), Spawn("Pablo", "{\"x\":-8.96,\"y\":0,\"z\":-6}"),
+                Walk("Pablo", "Mesa"), Step("Accion_MoverAvatar", "{\"avatar\":\"Pablo\",\"ubicacion\":\"Escritorio\",\"velocidad\":2,\"distancia\":3}")));
         }
 
         [Fact]

@@ -104,15 +104,16 @@ namespace Director.Scripts
             
             _avatarNavMesh.SetSpeed(_data.Velocidad);
 
-            // When already inside the stopping distance no path is requested, because arrival
-            // would never be reported again.
-            if (Vector3.Distance(_avatar.transform.position, _location.transform.position) < _avatarNavMesh.GetStoppingDistance())
+            // When already inside this step's stopping distance, measured on the ground as the
+            // agent does, the agent does not move and arrival would never be reported.
+            _avatarNavMesh.SetDestination(_location, _data.Distancia);
+            Vector3 target = _location.transform.position;
+            if (Vector3.Distance(_avatar.transform.position, new Vector3(target.x, _avatar.transform.position.y, target.z)) < _avatarNavMesh.GetStoppingDistance())
             {
                 Notify();
             }
             else
             {
-                _avatarNavMesh.SetDestination(_location, _data.Distancia);
                 // Registers this step so PlayerNavMesh calls Notify on arrival; Execute returns
                 // without waiting for it.
                 _avatarNavMesh.observer = this;

@@ -74,7 +74,7 @@ namespace Tests
             Assert.InRange(half, 0.1f * start, 0.9f * start);
             Assert.True(Engine.RunUntil(() => Ended, 3));
             Assert.InRange(Time.time - t0, 1.95f, 2.2f);
-            Assert.True(Vector3.Distance(florero.position, target.position) < 0.1f * start);
+            Assert.Equal(target.position, florero.position);
         }
 
         [Fact]

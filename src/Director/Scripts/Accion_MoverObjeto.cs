@@ -125,8 +125,8 @@ namespace Director.Scripts
                 }
 
                 // Factor grows from 0 to 0.06 over _time while being applied to the current
-                // position each frame, so the motion eases in and the object can end short of the
-                // target; at 60 fps with _time 2, halfway gives 0.03 per frame.
+                // position each frame, so the motion eases in; at 60 fps with _time 2, halfway
+                // gives 0.03 per frame. The end lands on the target.
                 float lerpFactor = (0.06f * elapsedTime) / _time;
                 _object.position = Vector3.Lerp(_object.position, _location.position, lerpFactor);
                 _object.rotation = Quaternion.Lerp(_object.rotation, _location.rotation, lerpFactor);
@@ -135,13 +135,13 @@ namespace Director.Scripts
                 yield return null;
             }
 
+            _object.SetPositionAndRotation(_location.position, _location.rotation);
             Notify(); //termina logica execute acorde a _time
         }
 
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
-            // Skip lands exactly on the target, unlike the eased path.
             _object.SetPositionAndRotation(_location.position, _location.rotation);
             Notify();
             yield break;

@@ -118,8 +118,9 @@ namespace Tests
         [Fact]
         public void SpawnAvatarPlacesTheAvatarAndTheCameramanIsUnseen()
         {
-            Assert.True(Play(1, Spawn("Cliente", "{\"x\":-6,\"y\":0,\"z\":-7},\"rotacion\":{\"x\":0,\"y\":90,\"z\":0}"), Spawn("Camarografo", "{\"x\":0,\"y\":0,\"z\":0}")));
-            Engine.RunFor(0.2f); // past the spawned avatars' Start: they keep their names
+            // The new avatar is ready for the next step.
+            Assert.True(Play(1, Spawn("Cliente", "{\"x\":-6,\"y\":0,\"z\":-7},\"rotacion\":{\"x\":0,\"y\":90,\"z\":0}"), Spawn("Camarografo", "{\"x\":0,\"y\":0,\"z\":0}"),
+                Step("Accion_Agarrar", "{\"avatar\":\"Cliente\",\"objeto\":\"Carpeta\",\"parteDelCuerpo\":\"ManoDerecha\",\"escala\":{\"x\":1,\"y\":1,\"z\":1}}")));
             GameObject cliente = Find("Cliente"), camarografo = Find("Camarografo");
             Assert.Equal(new Vector3(-6, 0, -7), cliente.transform.position);
             Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), cliente.transform.rotation) < 0.1f);

@@ -165,6 +165,8 @@ namespace Director.Scripts
                     .GetComponent<SkinnedMeshRenderer>().enabled = false;
             }
 
+            // The new avatar's components set themselves up in Start, on the next frame.
+            yield return null;
             Notify();
         }
         

@@ -81,9 +81,6 @@ public class AudioManagerSequence : MonoBehaviour
     {
         aud.Stop();
         audMusic.Stop();
-        // This unpauses audio without changing the saved state. The next UpdateSoundButton call
-        // reapplies it.
-        AudioListener.pause = false;
         btnSound.gameObject?.SetActive(false);
     }
 

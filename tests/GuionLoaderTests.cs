@@ -179,8 +179,12 @@ namespace Tests
             sound.btnSound.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(0, PlayerPrefs.GetInt("sound_state"));
             Assert.True(sources[1].isPlaying);
+            // Sound turned off stays off through the end and the next guion.
+            sound.btnSound.GetComponent<Button>().onClick.Invoke();
             Assert.True(Engine.RunUntil(() => Ended, 1));
             Assert.False(sources[1].isPlaying || sound.btnSound.gameObject.activeSelf);
+            Start(Wait(0.5f));
+            Assert.True(AudioListener.pause);
         }
     }
 }

@@ -17,10 +17,13 @@ namespace Tests
         [Fact]
         public void HablarPlaysTheLineOnTheAvatarWhileTheSubtitleShows()
         {
-            Start(Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Buenos días, soy la abogada\",\"genero\":\"Mujer\"}"));
+            // A missing avatar's line still uses up its clip.
+            Start(Step("Accion_Hablar", "{\"avatar\":\"Nadie\",\"texto\":\"Hola\",\"genero\":\"Hombre\"}"),
+                Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Buenos días, soy la abogada\",\"genero\":\"Mujer\"}"));
             var voice = Player.GetComponent<AudioSource>();
             var subtitle = GameObject.FindGameObjectWithTag("SugerenciaGL").GetComponent<TextMeshProUGUI>();
             Assert.True(RunUntilReal(() => voice.isPlaying));
+            Assert.Same(GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<Director.AudioClipManager>()._audioClips[1], voice.clip);
             float start = Time.time, length = voice.clip.length;
             var samples = new float[voice.clip.samples];
             voice.clip.GetData(samples, 0);
@@ -49,8 +52,10 @@ namespace Tests
             // An avatar walked up to turns to face the walker.
             Assert.True(Vector3.Dot(cliente.forward, (Player.transform.position - cliente.position).normalized) > 0.99f);
 
-            // A missing avatar or place ends the step at once.
-            Assert.True(Play(0.2f, Walk("Nadie", "Escritorio"), Walk("Director", "Ninguna")));
+            // A missing avatar or place, or an avatar already within the step's distance on the
+            // ground, ends the step at once.
+            Assert.True(Play(0.2f, Walk("Nadie", "Escritorio"), Walk("Director", "Ninguna"), Spawn("Pablo", "{\"x\":-8.96,\"y\":0,\"z\":-6}"),
+                Walk("Pablo", "Mesa"), Step("Accion_MoverAvatar", "{\"avatar\":\"Pablo\",\"ubicacion\":\"Escritorio\",\"velocidad\":2,\"distancia\":3}")));
         }
 
         [Fact]
@@ -106,13 +111,16 @@ namespace Tests
             Engine.RunFor(2);
             Assert.True(animator.GetCurrentAnimatorStateInfo(5).IsName("Agachado"));
             Assert.Equal(1, animator.GetLayerWeight(5));
+            // An unknown animation ends the step at once.
+            Assert.True(base.Play(0.2f, Play("Bailar", "")));
         }
 
         [Fact]
         public void SpawnAvatarPlacesTheAvatarAndTheCameramanIsUnseen()
         {
-            Assert.True(Play(1, Spawn("Cliente", "{\"x\":-6,\"y\":0,\"z\":-7},\"rotacion\":{\"x\":0,\"y\":90,\"z\":0}"), Spawn("Camarografo", "{\"x\":0,\"y\":0,\"z\":0}")));
-            Engine.RunFor(0.2f); // past the spawned avatars' Start: they keep their names
+            // The new avatar is ready for the next step.
+            Assert.True(Play(1, Spawn("Cliente", "{\"x\":-6,\"y\":0,\"z\":-7},\"rotacion\":{\"x\":0,\"y\":90,\"z\":0}"), Spawn("Camarografo", "{\"x\":0,\"y\":0,\"z\":0}"),
+                Step("Accion_Agarrar", "{\"avatar\":\"Cliente\",\"objeto\":\"Carpeta\",\"parteDelCuerpo\":\"ManoDerecha\",\"escala\":{\"x\":1,\"y\":1,\"z\":1}}")));
             GameObject cliente = Find("Cliente"), camarografo = Find("Camarografo");
             Assert.Equal(new Vector3(-6, 0, -7), cliente.transform.position);
             Assert.True(Quaternion.Angle(Quaternion.Euler(0, 90, 0), cliente.transform.rotation) < 0.1f);

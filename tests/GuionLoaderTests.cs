@@ -69,13 +69,19 @@ namespace Tests
             Assert.Equal(Find("Puerta").transform.position, Find("Carpeta").transform.position);
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 0.6f));
+
+            // A skip past the end only logs its error: play works again.
+            Loader.SetSkippingCounter(7);
+            Loader.Skip();
+            Assert.True(Play(1, Wait(0.5f)));
         }
 
         [Fact]
         public void LoadingTheSameGuionAgainReplaysItWithAvatarsBackAtTheirStartAndNoRebuild()
         {
-            string id = Load(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"), Walk("Cliente", "Puerta"),
-                Step("Accion_DinamicRoom", "{\"accion\":\"UpdateNavMesh\"}"));
+            string rebake = Step("Accion_DinamicRoom", "{\"accion\":\"UpdateNavMesh\"}");
+            string id = Load(Spawn("Cliente", "{\"x\":-12,\"y\":0,\"z\":-11}"), Walk("Cliente", "Puerta"), rebake,
+                Step("Accion_SpawnObjeto", "{\"nombre\":\"Maceta\",\"path\":\"Prefabs/Objetos/Carpeta\",\"posicion\":{\"x\":1,\"y\":0,\"z\":1}}"));
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 10));
             Transform cliente = Find("Cliente").transform;
@@ -89,6 +95,11 @@ namespace Tests
             Assert.True(Vector3.Distance(cliente.position, Find("Puerta").transform.position) < 1.1f);
             Assert.Single(Object.FindObjectsOfType<Transform>(), t => t.name == "Cliente");
             Assert.Equal(1, Find("PlayGuion").GetComponent<NavMeshSurface>().bakeCount);
+            Assert.Equal(new Vector3(1, 0, 1), Find("Maceta").transform.position);
+
+            // The next, different guion spawns and builds again.
+            Assert.True(Play(1, Spawn("Pablo", "{\"x\":-6,\"y\":0,\"z\":-7}"), rebake));
+            Assert.Equal(2, Find("PlayGuion").GetComponent<NavMeshSurface>().bakeCount);
         }
 
         [Fact]
@@ -168,8 +179,12 @@ namespace Tests
             sound.btnSound.GetComponent<Button>().onClick.Invoke();
             Assert.Equal(0, PlayerPrefs.GetInt("sound_state"));
             Assert.True(sources[1].isPlaying);
+            // Sound turned off stays off through the end and the next guion.
+            sound.btnSound.GetComponent<Button>().onClick.Invoke();
             Assert.True(Engine.RunUntil(() => Ended, 1));
             Assert.False(sources[1].isPlaying || sound.btnSound.gameObject.activeSelf);
+            Start(Wait(0.5f));
+            Assert.True(AudioListener.pause);
         }
     }
 }

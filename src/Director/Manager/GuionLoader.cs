@@ -129,8 +129,8 @@ namespace Director.Manager
             // <El id es el nombre del archivo>
             if (!File.Exists(Path.Combine(Directory.GetCurrentDirectory(), "Assets", "Resources", ScriptsPath, guionID + ".json")))
             {
-                pauseButton.gameObject.SetActive(false);
-                pauseButton.sprite = !_paused ? pauseButtonState[1] : pauseButtonState[0];
+                pauseButton?.gameObject.SetActive(false);
+                if (pauseButton) pauseButton.sprite = !_paused ? pauseButtonState[1] : pauseButtonState[0];
                 _codeSuggestion.addPalabra("Error, el guion especificado no existe");
                 new WaitForSeconds(2);
                 return;
@@ -344,6 +344,7 @@ namespace Director.Manager
             if(skippingCounter >= _actions.Count || skippingCounter < 1)
             {
                 Debug.LogError("La cantidad especificada excede la cantidad de acciones en el guion");
+                skipping = false;
                 return;
             }
 
@@ -436,6 +437,7 @@ namespace Director.Manager
             AudioManagerSequence.audManager.StopAll();
             pauseButton?.gameObject.SetActive(false);
             _executing = false;
+            resetting = false;
             GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<AudioClipManager>().ResetNextClip();
             _counter = 0;
         }

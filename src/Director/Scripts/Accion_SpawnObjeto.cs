@@ -100,8 +100,7 @@ namespace Director.Scripts
         {
             //##########################################################################################################
             // Si la accion tiene como padre un objeto pero el padre no esta asignado en la escena, no se ejecuta.
-            // Si se está reseteando la guion, esta funcionalidad no se ejecuta.
-            if (!_object || (_data.Padre != null && !_parent) || GuionLoader.Instance.resetting )
+            if (!_object || (_data.Padre != null && !_parent))
             {
                 Notify(); 
                 yield break;
@@ -142,12 +141,13 @@ namespace Director.Scripts
 
         public void InterceptObserver(Accion_Seguimiento traceAction)
         {
-            throw new System.NotImplementedException();
+            traceAction.SetObserverInterceptado(_observer);
+            _observer = traceAction;
         }
 
         public bool EvaluateCondition(string condition)
         {
-            throw new System.NotImplementedException();
+            return _data.Nombre == condition;
         }
         
         #region wip

@@ -106,10 +106,14 @@ namespace Example
         public static void BuildTest()
         {
             Make("AvatarAvailableList", null, typeof(AvatarAvailableList));
-            Make("RoomManager", null, typeof(RoomManager));
+            var room = Make("RoomManager", null, typeof(RoomManager)).GetComponent<RoomManager>();
             Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
 
             GameObject canvas = Make("Show_Image", null, typeof(Canvas));
+            // Back to the Menu (it leaves the room), and quit.
+            GoToScene menu = Make("BtnMenu", canvas.transform, typeof(Button), typeof(GoToScene)).GetComponent<GoToScene>();
+            menu.GetComponent<Button>().onClick.AddListener(() => menu.LoadScene("Menu"));
+            Make("BtnSalir", canvas.transform, typeof(Button)).GetComponent<Button>().onClick.AddListener(room.Quit);
             var pauseSprites = new[] { Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero), Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), Vector2.zero) };
             pauseSprites[0].name = "Pausar";
             pauseSprites[1].name = "Reanudar";

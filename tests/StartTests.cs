@@ -73,9 +73,9 @@ namespace Tests
             Assert.Equal("SalaKanban", PhotonNetwork.CurrentRoom.Name);
             Assert.Equal(2, PhotonNetwork.CurrentRoom.PlayerCount);
 
-            // Quit saves the settings before ending.
-            SceneManager.LoadNow("Menu");
-            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
+            // Back in the Menu the room is left; Quit saves the settings before ending.
+            MenuScene.Click("Show_Image/BtnMenu");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5));
             OptionsManager.nickname = "Bruno";
             MenuScene.Click("titleMenu/Salir");
             Assert.Equal("Bruno", PlayerPrefs.GetString("nickname"));
@@ -111,6 +111,10 @@ namespace Tests
             MenuScene.Click("avatarMenu/Volver");
             MenuScene.Click("titleMenu/Entrar");
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.FindGameObjectWithTag("Player") != null, 5));
+            OptionsManager.nickname = "Bruno";
+            MenuScene.Click("Show_Image/BtnSalir");
+            Assert.Equal("Bruno", PlayerPrefs.GetString("nickname"));
+            Assert.True(Engine.QuitRequested);
         }
 
         [Fact]

@@ -55,9 +55,9 @@ public class ActivateTalkPanel : MonoBehaviour
 
     void Start()
     {
-        // Each agent's Start clears the shared claim, so the claim is empty after the scene loads.
-        _player = null;
-        _agileBot = null;
+        // Only a claim whose agent is gone (its scene unloaded) is cleared: the claim is empty after
+        // the scene loads, and an agent spawned later leaves a live claim as it is.
+        if (_agileBot == null) _player = null;
         _isTalking = false;
         // Load Prefabs to display in Messages
         botBubble = Resources.Load<GameObject>("Chat Bubbles/BotBubble");
@@ -154,7 +154,7 @@ public class ActivateTalkPanel : MonoBehaviour
     {
         // Only the agent that claimed the player releases it. An open chat keeps the claim even
         // after the player walks away.
-        if (other.CompareTag("Player") && _player != null && gameObject.GetInstanceID() == _agileBot.GetInstanceID() && !_isTalking)
+        if (other.CompareTag("Player") && other.gameObject == _player && gameObject.GetInstanceID() == _agileBot.GetInstanceID() && !_isTalking)
         {
             displayButton(false);
             _player = null;

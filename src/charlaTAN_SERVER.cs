@@ -5,8 +5,8 @@ using System.Diagnostics;
 using System.IO;
 
 /// <summary>
-/// At startup this runs the chatbot command script and one action server per agent folder. On quit
-/// it kills them.
+/// At startup this runs the chatbot command script and one action server per agent folder. On quit,
+/// or when its scene unloads, it kills them.
 /// </summary>
 public class charlaTAN_SERVER : MonoBehaviour
 {
@@ -117,6 +117,12 @@ public class charlaTAN_SERVER : MonoBehaviour
         // This waits synchronously, so the caller blocks until taskkill finishes.
         processKiller.WaitForExit();
         processKiller.Dispose();
+    }
+
+    // A scene that unloads destroys this without OnApplicationQuit.
+    void OnDestroy()
+    {
+        OnApplicationQuit();
     }
 
     void OnApplicationQuit()

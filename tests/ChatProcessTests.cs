@@ -4,6 +4,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
+using Photon.Pun;
 using Tests.Support;
 using UnityEngine;
 using Xunit;
@@ -37,7 +38,14 @@ namespace Tests
                 Assert.True(Example.Program.Run("NoExiste", 30));
                 Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 30000));
                 Assert.False(Answers(5057));
-                Application.Quit();
+                // The room's scene ends them as it goes; entered again, it starts them afresh.
+                MenuScene.Click("Show_Image/BtnMenu");
+                Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5));
+                Assert.False(ports.Any(Answers));
+                MenuScene.Click("titleMenu/Entrar");
+                Assert.True(Engine.RunUntil(() => GameObject.Find("Director") != null, 5));
+                Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 30000));
+                MenuScene.Click("Show_Image/BtnSalir");
                 Assert.True(SpinWait.SpinUntil(() => !ports.Any(Answers), 10000));
 
                 // Run whole, the program ends them itself.

@@ -187,6 +187,13 @@ namespace Tests
                 Vector3 window = floor.Find("Wall_2/Window_0").localPosition;
                 Assert.Equal((2.5f, 1.5f), (window.x, window.y));
 
+                // She walks out of reach while my chat is closed: my button stays and my click opens it.
+                Click(agent, "Canvas_Chat/ScrollView/ButtonClose");
+                beaAvatar.transform.position = new Vector3(30, 0, 0);
+                Engine.Step();
+                Assert.True(Shown(agent, "Canvas_Talk_Panel"));
+                OpenChat(agent, director);
+                Assert.True(Shown(agent, "Canvas_Chat"));
                 // She leaves while I talk: closing and talking again touch my avatar only.
                 PhotonServer.PlayerLeaves(bea);
                 Engine.RunFor(0.1f);
@@ -196,7 +203,8 @@ namespace Tests
                 Assert.True(director.GetComponent<Usuario>()._isTalking);
 
                 Directory.CreateDirectory(Path.GetDirectoryName(guion));
-                File.WriteAllText(guion, "[{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
+                File.WriteAllText(guion, "[{\"key\":\"Accion_SpawnAvatar\",\"data\":{\"avatar\":\"Guia\",\"genero\":\"Mujer\",\"posicion\":{\"x\":-20,\"y\":0,\"z\":0},\"agilebot\":\"asistente\"}},"
+                    + "{\"key\":\"Accion_DinamicRoom\",\"data\":{\"accion\":\"CrearBuilding\",\"nombreObjeto\":\"escuela\",\"parX\":5,\"parZ\":5,\"escalaX\":20}}]");
                 Say(agent, "/comenzar_guion{\"id\":\"TestNoHay\"}");
                 Assert.Equal("Error, el guion especificado no existe", hint.text);
                 Say(agent, "/comenzar_guion{\"id\":\"TestChatGuion\"}");
@@ -207,6 +215,19 @@ namespace Tests
                 Say(agent, "/comenzar_guion{\"id\":\"NoHayTal\"}");
                 Assert.Equal("Error, el guion especificado no existe", hint.text);
                 Assert.Same(escuela, buildings.transform.Find("escuela"));
+                // The agent the guion spawned left my chat mine: it closes, I walk again and can talk to the new agent.
+                Click(agent, "Canvas_Chat/ScrollView/ButtonClose");
+                Assert.False(director.GetComponent<Usuario>()._isTalking);
+                director.transform.position = new Vector3(30, 0, 30);
+                Engine.Step();
+                var guia = GameObject.Find("Guia").GetComponent<ActivateTalkPanel>();
+                OpenChat(guia, director);
+                Assert.True(Shown(guia, "Canvas_Chat"));
+                // A scene loaded while I talk starts with no claim: its agent's chat opens.
+                SceneManager.LoadNow("Test");
+                Assert.True(Engine.RunUntil(() => GameObject.Find("Director") != null, 5));
+                OpenChat(agent = GameObject.Find("Arquitecto").GetComponent<ActivateTalkPanel>(), GameObject.Find("Director"));
+                Assert.True(Shown(agent, "Canvas_Chat"));
             }
             finally
             {

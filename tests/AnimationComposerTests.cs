@@ -16,7 +16,7 @@ namespace Tests
 {
     public class AnimationComposerTests : EngineTest, IObserver
     {
-        static readonly string[] Saved = { "Prueba_Guardada", "Prueba_Segunda" };
+        static readonly string[] Saved = { "Prueba_Guardada", "Prueba_Segunda", "Prueba_Otra" };
         static string File_(string name) => Path.Combine(Root, "Assets/Resources/ScriptableObjects/AC_Anims_data/Compuest/Base", name + ".json");
 
         AnimatorComposerUI ui;
@@ -136,6 +136,14 @@ namespace Tests
                 Click("Ejecutar");
                 Save(Saved[0]);
                 Assert.False(ui.animSaveContent.activeSelf);
+                // Saved again under another name, the first keeps its own button and library entry.
+                Click("AbrirGuardar");
+                Save(Saved[2]);
+                Click("Limpiar");
+                Engine.Step();
+                Pick(Saved[0]);
+                Assert.Equal(new[] { Saved[0] }, Picked());
+                Assert.Equal(Saved[0], AnimationLibrary.instanceLibrary.GetAnimationData(Saved[0])?.nombre);
                 Click("AbrirGuardar");
                 Click("Limpiar");
                 Pick("RightArm_Neutral_Saludar");
@@ -144,7 +152,7 @@ namespace Tests
                 Save(Saved[1]);
                 Assert.True(File.Exists(File_(Saved[0])) && File.Exists(File_(Saved[1])));
                 Click(ui.filtersBtn[9]);
-                Assert.Equal(new[] { "Saludo_Sentado", Saved[0], Saved[1] }, Hidden());
+                Assert.Equal(new[] { "Saludo_Sentado", Saved[0], Saved[2], Saved[1] }, Hidden());
 
                 Click("Menu");
                 Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));

@@ -223,6 +223,7 @@ namespace ACUI
 
             animSaveContent.SetActive(false);
 
+            animComp = Instantiate(animComp);
             animComp.name = animName;
             animComp.nombre = animName;
             

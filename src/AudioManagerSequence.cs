@@ -47,11 +47,10 @@ public class AudioManagerSequence : MonoBehaviour
 
     public void SoundOnOff()
     {
-        // The saved "sound_state" is 0 for sound on and 1 for paused. `off` flips alongside it but
-        // is not loaded from it, and it only gates PlayMusic.
+        // The saved "sound_state" is 0 for sound on and 1 for paused. `off` follows it and only
+        // gates PlayMusic.
         int toggle = PlayerPrefs.GetInt("sound_state");
         toggle = toggle == 0 ? 1 : 0;
-        off = !off;
         PlayerPrefs.SetInt("sound_state", toggle);
         UpdateSoundButton();
     }
@@ -66,6 +65,7 @@ public class AudioManagerSequence : MonoBehaviour
         }
 
         toggle = PlayerPrefs.GetInt("sound_state");
+        off = toggle == 1;
         // Pausing the listener silences every AudioSource in the scene, not only these two.
         AudioListener.pause = toggle == 1;
 

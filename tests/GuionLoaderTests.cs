@@ -185,6 +185,21 @@ namespace Tests
             Assert.False(sources[1].isPlaying || sound.btnSound.gameObject.activeSelf);
             Start(Wait(0.5f));
             Assert.True(AudioListener.pause);
+
+            // Started again with sound saved off, the music stays off until the toggle turns it on.
+            PlayerPrefs.SetString("nombreapellido", "Ana");
+            Engine.Reset();
+            MenuScene.Open();
+            MenuScene.Click("titleMenu/Entrar");
+            Assert.True(Engine.RunUntil(() => GameObject.FindGameObjectWithTag("Player") != null, 5));
+            sound = AudioManagerSequence.audManager;
+            sources = sound.GetComponents<AudioSource>();
+            Start(Wait(0.5f));
+            Assert.False(sources[1].isPlaying);
+            sound.btnSound.GetComponent<Button>().onClick.Invoke();
+            Assert.True(Engine.RunUntil(() => Ended, 1));
+            Start(Wait(0.5f));
+            Assert.True(sources[1].isPlaying);
         }
     }
 }

@@ -62,8 +62,8 @@ public class ScriptCelular : MonoBehaviour, IObserver
     // textMenus
     float inicY = -.05f;
     /// <summary>
-    /// Holds only menus built by CrearMenu; EliminarMenu searches just these for buttons pointing
-    /// at a removed menu.
+    /// Holds Principal and the menus built by CrearMenu; EliminarMenu searches these for buttons
+    /// pointing at a removed menu.
     /// </summary>
     List<GameObject> menus = new List<GameObject>();
 
@@ -81,6 +81,7 @@ public class ScriptCelular : MonoBehaviour, IObserver
         celularPantalla = gameObject.transform.Find("Camera/Celular").gameObject;
         
         menuEjemplo = celularPantalla.transform.Find("Principal").gameObject;
+        menus.Add(menuEjemplo);
 
         chatEjemplo = celularPantalla.transform.Find("Chat").gameObject;
         cajaDeTexto = celularPantalla.transform.Find("Input").gameObject;
@@ -260,6 +261,7 @@ public class ScriptCelular : MonoBehaviour, IObserver
 
         foreach (var item in botonesAMenuARemover)
         {
+            item.name = "_";
             Destroy(item);
         }
 

@@ -18,7 +18,8 @@ namespace Tests
             Transform phone = Player.transform.Find("Camera/Celular");
             Start(App("CrearMenu", "Banco"), App("CrearBoton", "Principal", "Banco"), App("CambiarAMenu", "Banco"),
                 App("EliminarBoton", "Principal", "Banco"), App("EliminarMenu", "Banco"),
-                App("CambiarAMenu", "Tienda"), App("CambiarAMenu", "Tienda"));
+                App("CambiarAMenu", "Tienda"), App("CrearMenu", "Tienda"), App("CrearBoton", "Principal", "Tienda"),
+                App("EliminarMenu", "Tienda"), App("CrearMenu", "Tienda"), App("CambiarAMenu", "Tienda"));
             Engine.Step();
             Transform banco = phone.Find("Banco");
             Assert.Equal("FondoBanco", banco.GetComponent<Image>().sprite.name);
@@ -27,12 +28,13 @@ namespace Tests
             Assert.True(phone.gameObject.activeSelf && phone.Find("Principal").gameObject.activeSelf);
             Assert.True(Engine.RunUntil(() => banco.gameObject.activeSelf, 1.1f));
             Assert.False(Ended);
-            // A switch to a missing menu, then one with no link from Principal, each end their step.
+            // A switch to a missing menu, then one to a new Tienda (the removed one's link went with it), each end their step.
             Assert.True(Engine.RunUntil(() => Ended, 6));
             Assert.False(phone.gameObject.activeSelf);
             Engine.Step();
             Assert.Null(phone.Find("Principal/Principal-Banco"));
             Assert.Null(phone.Find("Banco"));
+            Assert.Null(phone.Find("Principal/Principal-Tienda"));
         }
 
         [Fact]

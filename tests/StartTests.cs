@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Example;
 using ExitGames.Client.Photon;
 using Menu;
@@ -8,6 +9,7 @@ using Photon.Realtime;
 using TMPro;
 using Tests.Support;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -109,6 +111,33 @@ namespace Tests
             MenuScene.Click("titleMenu/Avatares");
             Assert.NotNull(GameObject.Find("avatarMenu/AvatarComposer"));
             MenuScene.Click("avatarMenu/Volver");
+            MenuScene.Click("titleMenu/Entrar");
+            Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.FindGameObjectWithTag("Player") != null, 5));
+
+            // After the director interface's visit a typed guion loads and plays in the room; the interface still loads from its gallery.
+            int thrown = 0;
+            Application.LogCallback log = (t, s, type) => thrown += type == LogType.Exception ? 1 : 0;
+            Application.logMessageReceived += log;
+            File.WriteAllText(Guion("TestMenu"), "[{\"key\":\"Accion_Esperar\",\"data\":{\"tiempo\":1}}]");
+            GameObject input = GameObject.Find("InputGuion");
+            input.GetComponent<InputField>().text = "TestMenu";
+            MenuScene.Click("Show_Image/BtnCargar");
+            File.Delete(Guion("TestMenu"));
+            MenuScene.Click("Show_Image/Btn_Pausar");
+            Assert.False(input.activeSelf);
+            Assert.True(Engine.RunUntil(() => input.activeSelf, 2));
+            MenuScene.Click("Show_Image/BtnMenu");
+            Assert.True(Title());
+            MenuScene.Click("titleMenu/Director");
+            Assert.True(Engine.RunUntil(() => GameObject.Find("Canvas/Controlador") != null, 5));
+            MenuScene.Click("Canvas/Cargar");
+            Assert.True(ExecuteEvents.Execute(GameObject.Find("Canvas/Galeria/Contenido").GetComponentsInChildren<DirectorInterfaz.ItemUI>()
+                .Single(i => i.nameObject.text == "Woo_Abogada").gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler));
+            Assert.Equal(32, GameObject.Find("Canvas/Acciones/PanelRaiz").GetComponent<DirectorInterfaz.PanelActions>().ConvertAction().Count);
+            Application.logMessageReceived -= log;
+            Assert.Equal(0, thrown);
+            MenuScene.Click("Canvas/Menu");
+            Assert.True(Title());
             MenuScene.Click("titleMenu/Entrar");
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.FindGameObjectWithTag("Player") != null, 5));
             OptionsManager.nickname = "Bruno";

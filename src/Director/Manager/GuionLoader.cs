@@ -166,7 +166,7 @@ namespace Director.Manager
                 // PlayScript waits on the preloading flag.
                 if(preload) StartCoroutine(PreLoadScript());
                 
-                DirectorInterfazController.Instance?.LoadGuion(_actions);
+                if (DirectorInterfazController.Instance != null) DirectorInterfazController.Instance.LoadGuion(_actions);
             }
         }
 

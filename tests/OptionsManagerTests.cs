@@ -98,6 +98,27 @@ namespace Tests
             Assert.Equal(names, List(options).options.Select(o => o.text));
             List(options).value = 3;
             Assert.True(options.Find("avatarTemplateMujer").gameObject.activeSelf);
+
+            // A woman made in the same visit is listed once, shows on her template, is applied and is still chosen after a restart.
+            MenuScene.Click("optionsMenu/Volver");
+            MenuScene.Click("titleMenu/Avatares");
+            MenuScene.Click("avatarMenu/AvatarComposer/Lista/Content/ButtonNewAvatar(Clone)");
+            GameObject.Find("avatarMenu/AvatarComposer").GetComponent<AvatarComposer>().nombreNuevo.GetComponent<InputField>().text = "Lucia";
+            MenuScene.Click("avatarMenu/AvatarComposer/VentanaCrear/Mujer");
+            MenuScene.Click("avatarMenu/AvatarComposer/Settings/Guardar");
+            MenuScene.Click("avatarMenu/Volver");
+            options = Options();
+            Assert.Equal(names.Append("Lucia"), List(options).options.Select(o => o.text));
+            List(options).value = 6;
+            foreach (var p in Parts) Wears(options.Find("avatarTemplateMujer"), 1, p, 0);
+            MenuScene.Click("optionsMenu/Aplicar");
+            Assert.Equal((6, "Lucia"), (PlayerPrefs.GetInt("avatar"), PlayerPrefs.GetString("avatarName")));
+            Engine.Reset();
+            OptionsManager.avatarListValue = 0;
+            MenuScene.Open();
+            options = Options();
+            Assert.Equal((6, "Lucia"), (List(options).value, List(options).captionText.text));
+            Assert.True(options.Find("avatarTemplateMujer").gameObject.activeSelf && !options.Find("avatarTemplateHombre").gameObject.activeSelf);
         }
 
         [Fact]

@@ -117,14 +117,16 @@ namespace Menu
 		// Carga vaors iniciales y actualiza el dropdown
 		void OnEnable() {
 			// OnEnable runs before Start on the first enable. Start then rebuilds the options and
-			// sets the saved index again.
+			// sets the saved index again; each later enable rebuilds them here, so the custom
+			// avatars made since are listed.
 			nickname_input.text = nickname;
 			nombreapellido_input.text = nombreapellido;
 			photonRoom_input.text = photonRoom;
 			agoraChannel_input.text = agoraChannelName;
 			agoraAppId_input.text = agoraAppId;
 			agoraToken_input.text = agoraToken;
-			avatarList.value = avatarListValue;
+			if (options.Count > 0) LoadAvatarPreVisualization();
+			else avatarList.value = avatarListValue;
 		}
 
 		// Guarda settings al destruirse
@@ -137,6 +139,7 @@ namespace Menu
 		public void LoadAvatarPreVisualization(){
 			// Preset options are listed men first, then women. UpdateSelection relies on this
 			// order and on the two counts.
+			options.Clear();
 			List<Transform> listH = new List<Transform>(AvatarAvailableList.avatarAvailableList.GetAvatarListH());
 			cantHombres = listH.Count;
 			List<Transform> listM = AvatarAvailableList.avatarAvailableList.GetAvatarListM();

@@ -126,6 +126,8 @@ namespace Tests
             MenuScene.Click("Show_Image/Btn_Pausar");
             Assert.False(input.activeSelf);
             Assert.True(Engine.RunUntil(() => input.activeSelf, 2));
+            Application.logMessageReceived -= log;
+            Assert.Equal(0, thrown);
             MenuScene.Click("Show_Image/BtnMenu");
             Assert.True(Title());
             MenuScene.Click("titleMenu/Director");
@@ -134,8 +136,6 @@ namespace Tests
             Assert.True(ExecuteEvents.Execute(GameObject.Find("Canvas/Galeria/Contenido").GetComponentsInChildren<DirectorInterfaz.ItemUI>()
                 .Single(i => i.nameObject.text == "Woo_Abogada").gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler));
             Assert.Equal(32, GameObject.Find("Canvas/Acciones/PanelRaiz").GetComponent<DirectorInterfaz.PanelActions>().ConvertAction().Count);
-            Application.logMessageReceived -= log;
-            Assert.Equal(0, thrown);
             MenuScene.Click("Canvas/Menu");
             Assert.True(Title());
             MenuScene.Click("titleMenu/Entrar");

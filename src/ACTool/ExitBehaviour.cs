@@ -25,9 +25,9 @@ namespace ACTool
                 return;
             if (!objeto)
             {
-                // Fraction of the current cycle, so a looping state signals near the end of its
-                // first pass, e.g. at normalizedTime 0.995.
-                if (stateInfo.normalizedTime % 1f > 0.99f)
+                // Signals near the end of the first pass (normalizedTime past 0.99), also when a
+                // frame steps over the end of the pass.
+                if (stateInfo.normalizedTime > 0.99f)
                 {
                     compositionController.SignalAnimationComplete();
                     _notified = true;

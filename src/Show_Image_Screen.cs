@@ -13,6 +13,10 @@ public class Show_Image_Screen : MonoBehaviour
 
     Sprite sprite_image;
     Texture2D texture_image;
+    // The last sprite made by SetTexture and the last scaled copy shown by SetRawImage(Inversed),
+    // destroyed when the next one replaces them.
+    Sprite sprite_creado;
+    Texture2D copia_image;
 
     void Start()
     {
@@ -66,11 +70,10 @@ public class Show_Image_Screen : MonoBehaviour
             if (widthOfraw > 0)
             {
                 height = texture2D.height;
-                // Portrait heights are capped by Screen.width, and landscape widths by
-                // Screen.height.
-                if (height > Screen.width)
+                // Portrait heights and landscape widths are both capped by Screen.height.
+                if (height > Screen.height)
                 {
-                    height = Screen.width;
+                    height = Screen.height;
                 }
                 float factor = heightOfraw / height;
                 width = widthOfraw / factor;
@@ -80,7 +83,12 @@ public class Show_Image_Screen : MonoBehaviour
         // The sprite is rebuilt from the texture's dimensions as they stand after the Bilinear
         // call.
         TextureScale.Bilinear(texture2D, (int)width, (int)height);
-        GetComponent<SpriteRenderer>().sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f), 100f);
+        if (sprite_creado != null)
+        {
+            Destroy(sprite_creado);
+        }
+        sprite_creado = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector2(0.5f, 0.5f), 100f);
+        GetComponent<SpriteRenderer>().sprite = sprite_creado;
 
         sprite_image = GetComponent<SpriteRenderer>().sprite;
         texture_image = sprite_image.texture;
@@ -118,20 +126,25 @@ public class Show_Image_Screen : MonoBehaviour
             if (widthOfraw > 0)
             {
                 height = heightOfraw;
-                if (height > Screen.width)
+                if (height > Screen.height)
                 {
-                    height = Screen.width;
+                    height = Screen.height;
                 }
                 float factor = heightOfraw / height;
                 width = widthOfraw / factor;
             }
         }
 
-        TextureScale.Bilinear(raw_image.texture.ToTexture2D(), (int)width, (int)height);
+        if (copia_image != null)
+        {
+            Destroy(copia_image);
+        }
+        copia_image = raw_image.texture.ToTexture2D();
+        TextureScale.Bilinear(copia_image, (int)width, (int)height);
 
 
-        // Shows the source RawImage's own texture, not the copy made by ToTexture2D.
-        this.raw_image.texture = raw_image.texture;
+        // Shows the scaled copy made by ToTexture2D, not the source RawImage's own texture.
+        this.raw_image.texture = copia_image;
         rectTransform.localEulerAngles = new Vector3(180, 0, 0);
 
         Show_Expand_Image();
@@ -161,18 +174,23 @@ public class Show_Image_Screen : MonoBehaviour
             if (widthOfraw > 0)
             {
                 height = heightOfraw;
-                if (height > Screen.width)
+                if (height > Screen.height)
                 {
-                    height = Screen.width;
+                    height = Screen.height;
                 }
                 float factor = heightOfraw / height;
                 width = widthOfraw / factor;
             }
         }
 
-        TextureScale.Bilinear(raw_image.texture.ToTexture2D(), (int)width, (int)height);
+        if (copia_image != null)
+        {
+            Destroy(copia_image);
+        }
+        copia_image = raw_image.texture.ToTexture2D();
+        TextureScale.Bilinear(copia_image, (int)width, (int)height);
 
-        this.raw_image.texture = raw_image.texture;
+        this.raw_image.texture = copia_image;
         rectTransform.localEulerAngles = new Vector3(0, 0, 0);
 
         Show_Expand_Image();

@@ -40,9 +40,8 @@ public class Special_Door_Open : MonoBehaviour
     }
     public void Open_Door()
     {
-        // Quaternion components are set directly, not as Euler angles. x and z copy the current
-        // quaternion's components.
-        Quaternion door_Rotation = new Quaternion(transform.rotation.x, 90, transform.rotation.z, 0);
+        // Turns the door to 90 degrees about Y; x and z keep the current Euler angles.
+        Quaternion door_Rotation = Quaternion.Euler(transform.eulerAngles.x, 90, transform.eulerAngles.z);
         transform.rotation = door_Rotation;
     }
 }

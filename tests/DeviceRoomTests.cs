@@ -119,7 +119,7 @@ namespace Tests
             Press(canvas.transform.Find("Abrir").gameObject);
             Assert.Equal(0, door.eulerAngles.y);
             Engine.Step();
-            Assert.Equal(180, door.eulerAngles.y, 2);
+            Assert.Equal(90, door.eulerAngles.y, 2);
             Player.transform.position = away;
             Engine.Step();
             Assert.False(canvas.enabled);
@@ -141,6 +141,18 @@ namespace Tests
             Assert.Equal((Screen.height, 30), (foto.width, foto.height));
             Assert.Equal(Color.red, foto.GetPixel(0, 29));
             Assert.Equal(Color.blue, foto.GetPixel(Screen.height - 1, 0));
+            // A tall picture fits the screen's height; a RawImage's picture shows as its scaled copy, the one before goes.
+            var alta = new Texture2D(60, 2 * Screen.height);
+            Show_Image_Screen.show_Image_Screen.SetTexture(alta);
+            Assert.Equal((30, Screen.height), (alta.width, alta.height));
+            var fuente = new GameObject("Fuente").AddComponent<RawImage>();
+            fuente.texture = new Texture2D(60, 2 * Screen.height);
+            Show_Image_Screen.show_Image_Screen.SetRawImage(fuente);
+            Texture copia = raw.texture;
+            Assert.Equal((30, Screen.height), (copia.width, copia.height));
+            Show_Image_Screen.show_Image_Screen.SetRawImageInversed(fuente);
+            Engine.Step();
+            Assert.True(copia == null && raw.texture != fuente.texture && raw.texture.height == Screen.height);
             Press(cerrar);
             Assert.False(raw.enabled || cerrar.activeSelf);
         }

@@ -225,9 +225,9 @@ public class MeshLoader : MonoBehaviour
                     break;
                 case "Color":
                 case "Vector":
-                    // Vector properties are read through GetColor and stored with colours as
-                    // Vector4.
-                    var v = (Vector4)m.GetColor(p);
+                    // Colours and vectors are read as stored, through GetVector, as LoadMaterial
+                    // sets them back with SetVector.
+                    var v = m.GetVector(p);
                     vecNames.Add(p);
                     vectores.Add(v);
                     break;

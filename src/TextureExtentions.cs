@@ -15,6 +15,7 @@ public static class TextureExtentions
         result.Apply();
         RenderTexture.active = null;
         rendererTexture.Release();
+        Object.Destroy(rendererTexture);
         return result;
     }
 }

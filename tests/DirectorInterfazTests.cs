@@ -205,6 +205,19 @@ namespace Tests
             Engine.Step();
             Assert.Equal(new[] { "Accion_Conjunta", "Accion_Cajero" }, Raiz.ConvertAction().Select(a => a.Key));
 
+            // A group's panel made after a removed panel still hides and shows its own parent.
+            Add("Acción Secuencial");
+            Click(Buttons(Raiz)[2].gameObject);
+            PanelActions g = Controller.GetComponentInParent<Canvas>().GetComponentsInChildren<PanelActions>().Last();
+            Add("Acción Conjunta");
+            Controller.RemovePanel(inner);
+            Click(Buttons(g)[0].gameObject);
+            Assert.False(g.gameObject.activeSelf);
+            Click(Controller.GetComponentInParent<Canvas>().GetComponentsInChildren<PanelActions>().Last().transform.Find("Volver").gameObject);
+            Assert.True(g.gameObject.activeSelf);
+            Click(g.transform.Find("Volver").gameObject);
+            Assert.True(Raiz.gameObject.activeSelf);
+
             Click("Canvas/Acciones/PanelRaiz/Limpiar");
             File.WriteAllText(Path.Combine(Guiones, "GuionAjeno.json"), "[{'key':'Accion_Volar','data':{}},{'key':'Accion_Esperar','data':{'tiempo':4}}]");
             Engine.Step();
@@ -247,10 +260,13 @@ namespace Tests
             p = Shown();
             Click(p[2].transform.Find("Marca").gameObject);
             Fill(p[5], "Entrada", "2");
+            Fill(p[3], "Entrada", "4");
+            Fill(p[3], "Entrada", "");
             var a = (Accion_ReproducirAnimacion.AccionReproducirAnimacionData)anim.GetInfoAction().Data;
             Assert.True(a.Loopear);
             Assert.False(a.Lock);
             Assert.Equal(2f, a.Aceleracion);
+            Assert.Equal(4, a.Loops);
 
             Engine.Step();
             ExecuteEvents.Execute(p[0].gameObject, new PointerEventData(null), ExecuteEvents.pointerEnterHandler);

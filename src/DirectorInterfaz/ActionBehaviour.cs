@@ -145,6 +145,9 @@ namespace DirectorInterfaz
             // have been extracted from this same class.
             foreach (FieldInfo field in data.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
+                // Only the field types that ExtractParameters turns into parameters take a place.
+                if (field.FieldType != typeof(Vector3) && field.FieldType != typeof(string) && field.FieldType != typeof(float) && field.FieldType != typeof(int) && field.FieldType != typeof(bool))
+                    continue;
                 defaultValues.Add(field.GetValue(data));
             }
 

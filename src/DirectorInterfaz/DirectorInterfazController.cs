@@ -315,10 +315,15 @@ namespace DirectorInterfaz
         /// <param name="panel">the panel where is contained the action</param>
         public void RemovePanel(PanelActions panel)
         {
-            // Removing from the list shifts the indices of later panels, while stored
-            // previous-panel indices are not updated.
+            // Removing from the list shifts the indices of later panels, so the stored indices
+            // past it move down one too.
+            int index = actionPanels.IndexOf(panel);
             actionPanels.Remove(panel);
-            Destroy(panel);
+            foreach (var p in actionPanels.Where(x => index >= 0 && x.GetPreviousPanel() > index))
+                p.SetPreviousPanel(p.GetPreviousPanel() - 1);
+            if (index >= 0 && _actualPanel > index) _actualPanel--;
+            if (index >= 0 && _lastPanel > index) _lastPanel--;
+            Destroy(panel.gameObject);
         }
         /// <summary>
         /// function that selects a panel

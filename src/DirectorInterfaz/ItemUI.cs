@@ -38,8 +38,8 @@ namespace DirectorInterfaz
         /// <param name="obj">the object to load in the gallery</param>
         public void SetupItem(Texture2D preview, Object obj)
         {
-            // The preview argument is not used and the sprite is always cleared.
-            previewObject.sprite = null;
+            // Without a preview texture the sprite is cleared.
+            previewObject.sprite = preview == null ? null : Sprite.Create(preview, new Rect(0, 0, preview.width, preview.height), new Vector2(0.5f, 0.5f));
             referenceObject = obj;
             nameObject.text = obj.name;
         }

@@ -30,7 +30,8 @@ namespace DirectorInterfaz
             if (parameter == null) return;
             paramNameTxt.text = parameter.paramName;
             paramInfoTxt.text = parameter.paramInfo;
-            // _data is not set from the default value; it is filled only once UpdateValue runs.
+            // _data is set from the default value too, in case writing the text raises no callback.
+            _data = parameter.defaultValue;
             input.text = parameter.defaultValue.ToString();
         }
         /// <summary>
@@ -38,9 +39,10 @@ namespace DirectorInterfaz
         /// </summary>
         public void UpdateValue()
         {
-            // float.Parse throws on empty or non-numeric text and uses the current culture's
-            // number format.
-            _data = float.Parse(input.text);
+            // Empty or non-numeric text keeps the last value; the current culture's number format
+            // is used.
+            if (float.TryParse(input.text, out var value))
+                _data = value;
         }
     }
 }

@@ -30,7 +30,8 @@ namespace DirectorInterfaz
             if (parameter == null) return;
             paramNameTxt.text = parameter.paramName;
             paramInfoTxt.text = parameter.paramInfo;
-            // _data is not set from the default value; it is filled only once UpdateValue runs.
+            // _data is set from the default value too, in case writing the text raises no callback.
+            _data = parameter.defaultValue;
             input.text = parameter.defaultValue.ToString();
         }
         /// <summary>
@@ -38,8 +39,9 @@ namespace DirectorInterfaz
         /// </summary>
         public void UpdateValue()
         {
-            // int.Parse throws on empty text, non-numeric text, or values outside the int range.
-            _data = int.Parse(input.text);
+            // Empty, non-numeric or out-of-range text keeps the last value.
+            if (int.TryParse(input.text, out var value))
+                _data = value;
         }
     }
 }

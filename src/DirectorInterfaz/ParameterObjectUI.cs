@@ -29,7 +29,7 @@ namespace DirectorInterfaz
             paramInfoTxt.text = parameter.paramInfo;
             _path = parameter.paramPath;
             // A default value is loaded as a resource path and stored as the data. A missing
-            // resource makes Set fail on null.
+            // resource shows the path itself as the name.
             if (!parameter.defaultValue.IsNullOrEmpty())
             {
                 Set(Resources.Load<Object>(parameter.defaultValue), parameter.defaultValue);
@@ -67,7 +67,7 @@ namespace DirectorInterfaz
         public void Set(Object obj, string customPath = null)
         {
             objSelected = obj;
-            objName.text = obj.name;
+            objName.text = obj == null ? customPath : obj.name;
             // The name text is made fully opaque, marking the field as filled in.
             objName.color = new Color(objName.color.r, objName.color.g, objName.color.b, 1f);
             // Without a custom path the data becomes the folder and object name. For example, the

@@ -46,10 +46,10 @@ namespace DirectorInterfaz
             // it was not set, the cast throws.
             var v = (Vector3)_data;
             // A lone "-" is skipped so that typing a negative number does not fail. Empty or other
-            // non-numeric text still makes float.Parse throw.
+            // non-numeric text keeps the last value.
             if (!xInput.text.StartsWith("-") || (xInput.text.StartsWith("-") && xInput.text.Length > 1))
             {
-                v.x = float.Parse(xInput.text);
+                if (float.TryParse(xInput.text, out var x)) v.x = x;
             }
             _data = v;
         }
@@ -61,7 +61,7 @@ namespace DirectorInterfaz
             var v = (Vector3)_data;
             if (!yInput.text.StartsWith("-") || (yInput.text.StartsWith("-") && yInput.text.Length > 1))
             {
-                v.y = float.Parse(yInput.text);
+                if (float.TryParse(yInput.text, out var y)) v.y = y;
             }
             _data = v;
         }
@@ -73,7 +73,7 @@ namespace DirectorInterfaz
             var v = (Vector3)_data;
             if (!zInput.text.StartsWith("-") || (zInput.text.StartsWith("-") && zInput.text.Length > 1))
             {
-                v.z = float.Parse(zInput.text);
+                if (float.TryParse(zInput.text, out var z)) v.z = z;
             }
             _data = v;
         }

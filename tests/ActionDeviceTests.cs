@@ -83,6 +83,10 @@ namespace Tests
             Assert.True(atm.SiendoUsado());
             Assert.True(Engine.RunUntil(() => Ended, 1));
             Assert.False(atm.SiendoUsado());
+
+            // A follow waiting for the machine passes over a step on a missing one.
+            string follow = Step("Accion_Seguimiento", "{\"avatar\":\"Director\",\"objetivo\":\"Cajero\",\"condicion\":\"Accion_Cajero\"}");
+            Assert.True(Play(1, Step("Accion_Conjunta", $"[{follow},{Step("Accion_Cajero", "{\"cajero\":\"Nadie\"}")},{Op("SacarTarjeta")}]")));
         }
     }
 }

@@ -74,6 +74,17 @@ namespace Tests
             Loader.SetSkippingCounter(7);
             Loader.Skip();
             Assert.True(Play(1, Wait(0.5f)));
+
+            // Steps on a missing avatar, machine or playlist are skipped past too.
+            Load(Step("Accion_Agarrar", "{\"avatar\":\"Nadie\",\"objeto\":\"Carpeta\"}"), Step("Accion_Cajero", "{\"cajero\":\"Nadie\",\"operacion\":\"CambiarPantalla\"}"),
+                Step("Accion_DarObjeto", "{\"avatarA\":\"Nadie\",\"avatarB\":\"Director\"}"), Step("Accion_Aplicacion", "{\"avatar\":\"Nadie\",\"accion\":\"CambiarAMenu\"}"),
+                Step("Accion_Dejar", "{\"avatar\":\"Nadie\",\"ubicacion\":\"Mesa\"}"), Step("Accion_Musica", "{\"nombrePlaylist\":\"Nadie\"}"), Wait(0.1f));
+            Loader.SetSkippingCounter(6);
+            Loader.Skip();
+            Engine.Step();
+            Ended = false;
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 0.5f));
         }
 
         [Fact]

@@ -153,6 +153,11 @@ namespace Director.Scripts
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
+            if(!_avatar || !_object)
+            {
+                Notify();
+                yield break;
+            }
             if(PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.AddNewObject(_data.Avatar, _data.ParteDelCuerpo);

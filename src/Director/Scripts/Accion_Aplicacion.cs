@@ -166,6 +166,11 @@ namespace Director.Scripts
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
+            if (!_phone)
+            {
+                Notify();
+                yield break;
+            }
             var waiting = _phone.waitingTime;
 
             _phone.waitingTime = 0;

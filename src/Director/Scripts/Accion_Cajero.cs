@@ -114,9 +114,9 @@ namespace Director.Scripts
         }
         public bool EvaluateCondition(string condition)
         {
-            // Uses the found object's name rather than the configured name, so it needs a machine
-            // that was found.
-            return _atmCode.name == condition;
+            // Uses the found object's name rather than the configured name, so a machine that was
+            // not found never matches.
+            return _atmCode && _atmCode.name == condition;
         }
         /// <summary>
         /// Only a screen change leaves lasting state worth restoring; buttons and card moves are
@@ -125,7 +125,7 @@ namespace Director.Scripts
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
-            if (_operation == "CambiarPantalla")
+            if (_operation == "CambiarPantalla" && _atmCode)
             {
                 _atmCode.CambiarPantalla(_data.Adicional);
             }

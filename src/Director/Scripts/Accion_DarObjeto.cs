@@ -104,7 +104,15 @@ namespace Director.Scripts
 
             // Unequip must come first, since the item it returns is what gets equipped on B.
             var item = _avatarA.DesequiparObjeto(_data.ParteDelCuerpo);
-            _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
+            // With nothing on A's part nothing is handed over, and B's record is taken back.
+            if (item != null)
+            {
+                _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
+            }
+            else if ((object)PhotonNetwork.LocalPlayer == _executor)
+            {
+                GuionLoader.Instance.RemoveNewObject(_data.AvatarB, _data.ParteDelCuerpo);
+            }
             Notify();
         }
         public bool Pause()
@@ -133,19 +141,31 @@ namespace Director.Scripts
             return _data.AvatarA == condition;
         }
         /// <summary>
-        /// Same transfer as Execute, without the camera change. There is no check for missing
-        /// avatars here, so a failed lookup in Configure ends in an exception.
+        /// Same transfer as Execute, without the camera change.
         /// </summary>
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
+            if (!_avatarA || !_avatarB)
+            {
+                Notify();
+                yield break;
+            }
             if ((object)PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.AvatarA, _data.ParteDelCuerpo);
                 GuionLoader.Instance.AddNewObject(_data.AvatarB, _data.ParteDelCuerpo);
             }
             var item = _avatarA.DesequiparObjeto(_data.ParteDelCuerpo);
-            _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
+            // With nothing on A's part nothing is handed over, and B's record is taken back.
+            if (item != null)
+            {
+                _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
+            }
+            else if ((object)PhotonNetwork.LocalPlayer == _executor)
+            {
+                GuionLoader.Instance.RemoveNewObject(_data.AvatarB, _data.ParteDelCuerpo);
+            }
             Notify();
             yield break;
         }

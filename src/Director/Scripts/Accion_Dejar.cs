@@ -144,12 +144,16 @@ namespace Director.Scripts
             return _data.Avatar == condition;
         }
         /// <summary>
-        /// Same placement as Execute, without the camera change and with no check for a missing
-        /// avatar or location.
+        /// Same placement as Execute, without the camera change.
         /// </summary>
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
+            if (!_avatar || !_location)
+            {
+                Notify();
+                yield break;
+            }
             if ((object)PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.Avatar, _data.ParteDelCuerpo);

@@ -98,8 +98,11 @@ namespace Director.Scripts
         public IEnumerator Skip()
         {
             new WaitForFixedUpdate();
-            // Unlike Execute, Skip does not check for a missing playlist and throws when none was
-            // loaded.
+            if (!_musicQueue)
+            {
+                Notify();
+                yield break;
+            }
             var rand = Random.Range(0, _musicQueue.musicList.Count);
             AudioManagerSequence.audManager.PlayCustomMusic(_musicQueue.musicList[rand]);
             Notify();

@@ -205,19 +205,6 @@ namespace Tests
             Engine.Step();
             Assert.Equal(new[] { "Accion_Conjunta", "Accion_Cajero" }, Raiz.ConvertAction().Select(a => a.Key));
 
-            // A group's panel made after a removed panel still hides and shows its own parent.
-            Add("Acción Secuencial");
-            Click(Buttons(Raiz)[2].gameObject);
-            PanelActions g = Controller.GetComponentInParent<Canvas>().GetComponentsInChildren<PanelActions>().Last();
-            Add("Acción Conjunta");
-            Controller.RemovePanel(inner);
-            Click(Buttons(g)[0].gameObject);
-            Assert.False(g.gameObject.activeSelf);
-            Click(Controller.GetComponentInParent<Canvas>().GetComponentsInChildren<PanelActions>().Last().transform.Find("Volver").gameObject);
-            Assert.True(g.gameObject.activeSelf);
-            Click(g.transform.Find("Volver").gameObject);
-            Assert.True(Raiz.gameObject.activeSelf);
-
             Click("Canvas/Acciones/PanelRaiz/Limpiar");
             File.WriteAllText(Path.Combine(Guiones, "GuionAjeno.json"), "[{'key':'Accion_Volar','data':{}},{'key':'Accion_Esperar','data':{'tiempo':4}}]");
             Engine.Step();

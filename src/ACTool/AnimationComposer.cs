@@ -105,7 +105,7 @@ namespace ACTool
                 return;
             foreach (int layer in _previousWeights.Keys)
             {
-                if (_animator.GetCurrentAnimatorStateInfo(layer).normalizedTime % 1f > 0.99f)
+                if (_animator.GetCurrentAnimatorStateInfo(layer).normalizedTime > 0.99f)
                     _endedLayers.Add(layer);
             }
             if (_endedLayers.Count < _previousWeights.Count)

@@ -24,7 +24,7 @@ namespace Tests
                 Wait(1),
                 Step("Accion_DarObjeto", "{\"avatarA\":\"Director\",\"avatarB\":\"Cliente\",\"parteDelCuerpo\":\"Cabeza\"" + Place + "}"),
                 Wait(1),
-                Step("Accion_Dejar", "{\"avatar\":\"Director\",\"ubicacion\":\"Mesa\",\"parteDelCuerpo\":\"ManoDerecha\",\"offset\":{\"x\":-8,\"y\":0.9,\"z\":-6},\"escala\":{\"x\":1,\"y\":1,\"z\":1}}"),
+                Step("Accion_Dejar", "{\"avatar\":\"Director\",\"ubicacion\":\"Mesa\",\"parteDelCuerpo\":\"ManoDerecha\",\"offset\":{\"x\":0,\"y\":0.1,\"z\":0},\"escala\":{\"x\":1,\"y\":1,\"z\":1}}"),
                 Wait(1));
             Engine.RunFor(0.5f);
             GameObject headset = Find("Auriculares"), menu = Find("Carta_Menu");
@@ -37,7 +37,7 @@ namespace Tests
             Assert.Same(Find("Cliente").transform.Find(Head), headset.transform.parent);
             Engine.RunFor(1);
             Assert.Same(Find("Mesa").transform, menu.transform.parent);
-            Assert.Equal(new Vector3(-8, 0.9f, -6), menu.transform.position);
+            Assert.True(Vector3.Distance(new Vector3(-8, 0.9f, -6), menu.transform.position) < 1e-4f);  // 0.1 above the table
 
             // The end deletes what was handed to an avatar and still held; what was left stays.
             Assert.True(Engine.RunUntil(() => Ended, 2));

@@ -107,11 +107,9 @@ namespace Director.Scripts
             if (item != null)
             {
                 var t = item.transform;
-                // Parenting happens before positioning, but SetPositionAndRotation sets world
-                // values, so Offset works as a world position, not one relative to the location.
-                // Escala, by contrast, is local to the new parent.
+                // Offset is relative to the location, and Escala local to the new parent.
                 t.SetParent(_location);
-                t.SetPositionAndRotation(_data.Offset, _rotation);
+                t.SetPositionAndRotation(_location.TransformPoint(_data.Offset), _rotation);
                 t.localScale = _data.Escala;
             }
             Notify();
@@ -164,7 +162,7 @@ namespace Director.Scripts
             {
                 var t = item.transform;
                 t.SetParent(_location);
-                t.SetPositionAndRotation(_data.Offset, _rotation);
+                t.SetPositionAndRotation(_location.TransformPoint(_data.Offset), _rotation);
                 t.localScale = _data.Escala;
             }
             Notify();

@@ -46,9 +46,10 @@ public class charlaTAN_SERVER : MonoBehaviour
         }
         charlatan = new Process();
         charlatan.StartInfo.FileName = "cmd.exe";
-        // The paths are quoted so that spaces survive cmd parsing. The batch file receives the
+        // The paths are quoted so that spaces survive cmd parsing; "call" keeps cmd from dropping
+        // the first and last quote of a command that begins with one. The batch file receives the
         // venv activate path, then the charlaTAN folder.
-        charlatan.StartInfo.Arguments = "/c " + batchFilePath + " \"" + _venvPath + "\" \"" + _charlaTan + "\"";
+        charlatan.StartInfo.Arguments = "/c call \"" + batchFilePath + "\" \"" + _venvPath + "\" \"" + _charlaTan + "\"";
         charlatan.StartInfo.UseShellExecute = true;
         charlatan.Start();
         yield return new WaitUntil(() => charlatan.HasExited);
@@ -81,7 +82,7 @@ public class charlaTAN_SERVER : MonoBehaviour
         rasaActions.Add(new Process());
         rasaActions[index].StartInfo.FileName = "cmd.exe";
         // The port is 5055 + index: the first agent gets 5055 and the third gets 5057.
-        rasaActions[index].StartInfo.Arguments = "/c " + batchFilePath + " \"" + venvPath + "\" \"" + agentPath + "\" " + (5055 + index);
+        rasaActions[index].StartInfo.Arguments = "/c call \"" + batchFilePath + "\" \"" + venvPath + "\" \"" + agentPath + "\" " + (5055 + index);
         rasaActions[index].StartInfo.UseShellExecute = true;
         rasaActions[index].Start();
         // The coroutine returns without waiting, so all action servers run at the same time.
@@ -93,7 +94,7 @@ public class charlaTAN_SERVER : MonoBehaviour
     {
         if (rasaToTrain == null) rasaToTrain = new Process();
         rasaToTrain.StartInfo.FileName = "cmd.exe";
-        rasaToTrain.StartInfo.Arguments = "/c " + batchFilePath + " \"" + _venvPath + "\" \"" + _charlaTan + "\" " + agileName;
+        rasaToTrain.StartInfo.Arguments = "/c call \"" + batchFilePath + "\" \"" + _venvPath + "\" \"" + _charlaTan + "\" " + agileName;
         rasaToTrain.StartInfo.UseShellExecute = true;
         rasaToTrain.Start();
         // After training exits, the process is disposed and cleared so the next call creates a

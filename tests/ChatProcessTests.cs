@@ -32,6 +32,7 @@ namespace Tests
             string path = Environment.GetEnvironmentVariable("PATH");
             Environment.SetEnvironmentVariable("PATH", Path.Combine(Root, "stubs", "windows") + Path.PathSeparator + path);
             int[] ports = { 5012, 5055, 5056 };
+            string spaced = Path.Combine(Path.GetTempPath(), "room tests " + Guid.NewGuid().ToString("N"));
             try
             {
                 // The program enters the room (the guion it is given does not exist).
@@ -52,10 +53,20 @@ namespace Tests
                 Engine.Reset();
                 Assert.Equal(0, Example.Program.Main(new[] { "NoExiste" }));
                 Assert.False(SpinWait.SpinUntil(() => ports.Any(Answers), 3000));
+
+                // Run from a folder whose path has a space (the project's data and stand-ins linked in it), they start too.
+                Directory.CreateDirectory(spaced);
+                foreach (string d in new[] { "Assets", "stubs" }) Directory.CreateSymbolicLink(Path.Combine(spaced, d), Path.Combine(Root, d));
+                Directory.SetCurrentDirectory(spaced);
+                Engine.Reset();
+                Assert.True(Example.Program.Run("NoExiste", 30));
+                Assert.True(SpinWait.SpinUntil(() => ports.All(Answers), 30000));
             }
             finally
             {
                 Application.Quit();
+                Directory.SetCurrentDirectory(Root);
+                if (Directory.Exists(spaced)) Directory.Delete(spaced, true);
                 Environment.SetEnvironmentVariable("PATH", path);
             }
         }

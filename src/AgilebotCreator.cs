@@ -7,7 +7,13 @@ public class AgilebotCreator : MonoBehaviour
      /// <summary>
      /// Resources.Load needs the prefab under a Resources folder at Prefabs/ChatTemplates.
      /// </summary>
-     private GameObject _chatTemplateUI = Resources.Load<GameObject>("Prefabs/ChatTemplates/ChatTemplateUI");
+     private GameObject _chatTemplateUI;
+
+    // The engine refuses loading in a field initializer, so the template is loaded here.
+    void Awake()
+    {
+        _chatTemplateUI = Resources.Load<GameObject>("Prefabs/ChatTemplates/ChatTemplateUI");
+    }
 
 
     public void createAgileBot(GameObject gameObject, Vector3 posicion)

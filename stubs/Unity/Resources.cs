@@ -30,6 +30,7 @@ namespace UnityEngine
 
         public static Object Load(string path, Type type)
         {
+            RefuseInConstructor();
             string full = Path.Combine(Root, path.Replace('\\', '/'));
             string dir = Path.GetDirectoryName(full), stem = Path.GetFileName(full);
             if (!Directory.Exists(dir)) return null;
@@ -44,6 +45,7 @@ namespace UnityEngine
         /// <summary>Every asset of the type in the folder and its subfolders.</summary>
         public static Object[] LoadAll(string path, Type type)
         {
+            RefuseInConstructor();
             string dir = Path.Combine(Root, path.Replace('\\', '/'));
             if (!Directory.Exists(dir))
             {
@@ -53,6 +55,13 @@ namespace UnityEngine
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).Where(f => !f.EndsWith(".meta"))
                 .OrderBy(f => f, StringComparer.Ordinal)
                 .Select(f => LoadFile(f, type)).Where(o => o != null).ToArray();
+        }
+
+        /// <summary>As the engine, loading is refused from a MonoBehaviour's constructor or field initializers.</summary>
+        private static void RefuseInConstructor()
+        {
+            if (new System.Diagnostics.StackTrace().GetFrames().Any(f => f.GetMethod() is ConstructorInfo c && !c.IsStatic && typeof(MonoBehaviour).IsAssignableFrom(c.DeclaringType)))
+                throw new UnityException("Load is not allowed to be called from a MonoBehaviour constructor (or instance field initializer), call it in Awake or Start instead.");
         }
 
         public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);

@@ -22,7 +22,7 @@ namespace SoldaVex.Scripts.ObjectLoader
             }
             // The name is looked up again after instantiation, so a name already in the scene may
             // return another object.
-            GameObject objeto = GameObject.Find(nombre + "(Clone)");// Se lo busca
+            GameObject objeto = GameObject.Find(nombre);// Se lo busca
             objeto.name = objeto.name.Replace("(Clone)", "").Trim();// Se cambia el nombre                                     
 
             return objeto;

@@ -143,5 +143,7 @@ public class Usuario : MonoBehaviour
             blend = 0;
             blendIncrementa = false;
         }
+        _head.SetBlendShapeWeight(0, blend);
+        _teeth.SetBlendShapeWeight(0, blend);
     }
 }

@@ -62,7 +62,7 @@ namespace Menu
                 // it.
                 RoomOptions roomOptions = new RoomOptions { CleanupCacheOnLeave = false, CustomRoomProperties = new Hashtable { { "Gamemode", RealtimeRoom } }, CustomRoomPropertiesForLobby = new[] { "Gamemode" } };
                 // Falls back to a fixed room name when none is configured.
-                if (OptionsManager.photonRoom == null)
+                if (string.IsNullOrEmpty(OptionsManager.photonRoom))
                     OptionsManager.photonRoom = "SalaKanban";
                 PhotonNetwork.JoinOrCreateRoom(OptionsManager.photonRoom, roomOptions, TypedLobby.Default);
                 _menuManager.OpenMenu("loading");
@@ -79,10 +79,11 @@ namespace Menu
         public override void OnCreateRoomFailed(short returnCode, string message)
         {
             // Compares against the server's message text exactly. Any other failure is ignored and
-            // the current menu stays. The join uses the room remembered from the lobby list.
+            // the current menu stays. The join uses the room remembered from the lobby list, or the
+            // configured one before any list.
             if(message.Equals("A game with the specified id already exist."))
             {
-                PhotonNetwork.JoinRoom(_roomInfoZulliger.Name);
+                PhotonNetwork.JoinRoom(_roomInfoZulliger != null ? _roomInfoZulliger.Name : OptionsManager.photonRoom);
                 _menuManager.OpenMenu("loading");
             }
         }

@@ -11,6 +11,7 @@ namespace Menu{
 				return;
 			Vector3 target;
 			target = Input.mousePosition;
+			target.z = Camera.main.WorldToScreenPoint(transform.position).z;
 			target = Camera.main.ScreenToWorldPoint (target);
 			target -= transform.position;
 			// Rotates only around Y while the left button is held over a collider. The step scales

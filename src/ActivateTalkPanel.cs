@@ -356,15 +356,15 @@ public class ActivateTalkPanel : MonoBehaviour
 
     private IEnumerator PostRequest(string url, string jsonBody)
     {
-        UnityWebRequest request = new UnityWebRequest(url, "POST");
+        using UnityWebRequest request = new UnityWebRequest(url, "POST");
         System.Text.UTF8Encoding encoding = new System.Text.UTF8Encoding();
         byte[] bodyRaw = encoding.GetBytes(jsonBody);
         request.uploadHandler = new UploadHandlerRaw(bodyRaw);
         request.downloadHandler = new DownloadHandlerBuffer();
         request.SetRequestHeader("Content-Type", "application/json");
-        // Only connection errors stop here. HTTP error statuses still go on to parse the body.
+        // Connection errors and HTTP error statuses stop here.
         yield return request.SendWebRequest();
-        if (request.result == UnityWebRequest.Result.ConnectionError)
+        if (request.result == UnityWebRequest.Result.ConnectionError || request.result == UnityWebRequest.Result.ProtocolError)
             Debug.Log("Error While Sending: " + request.error);
         else
         {
@@ -430,8 +430,8 @@ public class ActivateTalkPanel : MonoBehaviour
                     break;
                 }
                 // Each slot must contain a "|", or indexing [1] throws.
-                string slotName = slot.Split('|')[0];
-                string slotValue = slot.Split('|')[1];
+                string slotName = slot.Split('|')[0].Replace("\\", "\\\\").Replace("\"", "\\\"");
+                string slotValue = slot.Split('|')[1].Replace("\\", "\\\\").Replace("\"", "\\\"");
                 result += "{\"name\":\"" + slotName + "\",\"value\":\"" + slotValue + "\"},";
             }
             //We remove the last comma

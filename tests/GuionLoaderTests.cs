@@ -35,6 +35,10 @@ namespace Tests
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 1));
             Assert.True(field.gameObject.activeSelf);
+
+            // A step of an unknown key ends the preload too: the steps before it play.
+            Start(Wait(0.5f), Step("Accion_Desconocida", "{}"));
+            Assert.True(Engine.RunUntil(() => Logs.Contains("No se encontro la accion"), 2));
         }
 
         [Fact]

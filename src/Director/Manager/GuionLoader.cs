@@ -219,7 +219,7 @@ namespace Director.Manager
             {
                 preloadStatus++;
                 SlPv.RPC("PreloadStats", RpcTarget.All, preloadStatus,_actions.Count);
-                yield return accion.PreLoad();
+                yield return accion?.PreLoad();
             }
 
             preloading = false;

@@ -46,6 +46,10 @@ namespace Tests
         {
             var pause = Ui("Btn_Pausar").GetComponent<Button>();
             var view = Player.transform.Find("Camera").GetComponent<Camera>();
+            // Pressed while the speech still preloads, it leaves the guion to start after it.
+            Start(Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Hola\",\"genero\":\"Hombre\"}"));
+            pause.onClick.Invoke();
+            Assert.True(RunUntilReal(() => Ended));
             Start(Walk("Director", "Escritorio", 2, 3));
             Engine.RunFor(0.5f);
             pause.onClick.Invoke();

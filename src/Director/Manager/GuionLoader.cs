@@ -444,18 +444,19 @@ namespace Director.Manager
 
         public void PauseGuion()
         {
-            SlPv.RPC("PauseGuionRPC", RpcTarget.All);
+            SlPv.RPC("PauseGuionRPC", RpcTarget.All, PhotonNetwork.LocalPlayer);
         }
 
         /// <summary>
-        /// When nothing is executing the pause button acts as a play button.
+        /// When nothing is executing, or the preload still holds the start, the pause button acts as
+        /// a play button, on the client that pressed it only.
         /// </summary>
         [PunRPC]
-        public void PauseGuionRPC()
+        public void PauseGuionRPC(Player presser)
         {
-            if (!_executing)
+            if (!_executing || preloading)
             {
-                PlayScript();
+                if (presser.IsLocal) PlayScript();
                 return;
             }
             _paused = !_paused;

@@ -106,7 +106,8 @@ namespace Director.Manager
             if (_counter >= _actions.Count - 1)
             {
                 DeleteAddedObjects();
-                SlPv.RPC("EndGuionRPC", RpcTarget.All);
+                if (offline) EndGuionRPC();
+                else SlPv.RPC("EndGuionRPC", RpcTarget.All);
                 return;
             }
 
@@ -144,7 +145,8 @@ namespace Director.Manager
             
             if (SceneManager.GetActiveScene().name == "Test")
             {
-                SlPv.RPC("LoadGuionRPC", RpcTarget.All);
+                if (offline) LoadGuionRPC();
+                else SlPv.RPC("LoadGuionRPC", RpcTarget.All);
             }
             
             // <Resetear el guion si se quiere volver a cargar el echo anteriormente>
@@ -218,13 +220,15 @@ namespace Director.Manager
             foreach (IAccion accion in from action in _actions select _componentManager.GetComponent(action,this))
             {
                 preloadStatus++;
-                SlPv.RPC("PreloadStats", RpcTarget.All, preloadStatus,_actions.Count);
+                if (offline) PreloadStats(preloadStatus, _actions.Count);
+                else SlPv.RPC("PreloadStats", RpcTarget.All, preloadStatus,_actions.Count);
                 yield return accion?.PreLoad();
             }
 
             preloading = false;
             preloadStatus = 0;
-            SlPv.RPC("PreloadStats", RpcTarget.All, 1,0);
+            if (offline) PreloadStats(1, 0);
+            else SlPv.RPC("PreloadStats", RpcTarget.All, 1,0);
             // If playback was requested while preloading, it starts now.
             if (_executing) PlayScript();
         }
@@ -500,7 +504,8 @@ namespace Director.Manager
         {
             foreach (var item in addedObjects)
             {
-                SlPv.RPC("DeleteObject", RpcTarget.All,item.Item1,item.Item2);
+                if (offline) DeleteObject(item.Item1, item.Item2);
+                else SlPv.RPC("DeleteObject", RpcTarget.All,item.Item1,item.Item2);
             }
             addedObjects.Clear();
             new WaitForSeconds(2);
@@ -567,7 +572,8 @@ namespace Director.Manager
                 return;
             }
             if (pauseButton) pauseButton.sprite = _paused ? pauseButtonState[1] : pauseButtonState[0];
-            SlPv.RPC("PlayScriptRPC", RpcTarget.All);
+            if (offline) PlayScriptRPC();
+            else SlPv.RPC("PlayScriptRPC", RpcTarget.All);
             PlayAction(_actions[_counter]);
         }
         

@@ -84,7 +84,8 @@ namespace Director
                     _pv.RPC("Suscribe", executor, PhotonNetwork.LocalPlayer);
                 }
                 
-                using (Process myProcess = new Process()) 
+                // The process is disposed once it has exited, in RegisterAudioClip.
+                Process myProcess = new Process();
                 {
                     myProcess.StartInfo.UseShellExecute = false;
                     myProcess.StartInfo.FileName = _pythonScriptPath;
@@ -102,7 +103,7 @@ namespace Director
                     myProcess.Start();
                     string path = Path.Combine(OutputFilePath, $"output{id}.wav");
                     WaitUntil wait = new WaitUntil(() => myProcess.HasExited);
-                    StartCoroutine(RegisterAudioClip(executor, path, genero));
+                    StartCoroutine(RegisterAudioClip(executor, path, genero, myProcess, wait));
                 }
             }
             catch(Exception e)
@@ -124,13 +125,13 @@ namespace Director
         }
 
         /// <summary>
-        /// Polls until the external tool writes the file, then loads it with the decoder chosen by
-        /// gender.
+        /// Waits until the external tool exits, so its file is whole (or missing if it failed, and
+        /// then no clip is added), then loads it with the decoder chosen by gender.
         /// </summary>
-        private IEnumerator RegisterAudioClip(Player executor, String path, string genero)
+        private IEnumerator RegisterAudioClip(Player executor, String path, string genero, Process process, WaitUntil waitForExit)
         {
-            WaitUntil waitForFile = new WaitUntil(() => File.Exists(path));
-            yield return waitForFile;
+            yield return waitForExit;
+            process.Dispose();
  
             AudioType type;
             if (genero == "Mujer")

@@ -111,6 +111,9 @@ namespace Director.Scripts
             if (!_phoneA)
             {
                 Debug.LogError("El avatar " + _data.Avatar + " no existe o no tiene el scriptCelular");
+                // As in Skip, a text's clip made in PreLoad is taken off the queue.
+                if (_data.TipoMsg == "Texto")
+                    GameObject.FindGameObjectWithTag("AudioClipManager").GetComponent<AudioClipManager>().GetNextClip();
                 Notify();
                 yield break;
             }

@@ -35,6 +35,10 @@ namespace Tests
             Loader.PlayScript();
             Assert.True(Engine.RunUntil(() => Ended, 1));
             Assert.True(field.gameObject.activeSelf);
+
+            // A step of an unknown key ends the preload too: the steps before it play.
+            Start(Wait(0.5f), Step("Accion_Desconocida", "{}"));
+            Assert.True(Engine.RunUntil(() => Logs.Contains("No se encontro la accion"), 2));
         }
 
         [Fact]
@@ -42,6 +46,10 @@ namespace Tests
         {
             var pause = Ui("Btn_Pausar").GetComponent<Button>();
             var view = Player.transform.Find("Camera").GetComponent<Camera>();
+            // Pressed while the speech still preloads, it leaves the guion to start after it.
+            Start(Step("Accion_Hablar", "{\"avatar\":\"Director\",\"texto\":\"Hola\",\"genero\":\"Hombre\"}"));
+            pause.onClick.Invoke();
+            Assert.True(RunUntilReal(() => Ended));
             Start(Walk("Director", "Escritorio", 2, 3));
             Engine.RunFor(0.5f);
             pause.onClick.Invoke();

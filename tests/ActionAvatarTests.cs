@@ -76,6 +76,8 @@ namespace Tests
             Assert.True(Play(1, Place("MoverRotar", "Puerta", "Escritorio")));
             Assert.Equal(Find("Puerta").transform.position, avatar.position);
             Assert.True(Vector3.Dot(avatar.forward, Toward(avatar, "Escritorio")) > 0.999f);
+            // A missing avatar ends the step at once.
+            Assert.True(Play(0.2f, Step("Accion_Posicionar", "{\"avatar\":\"Nadie\",\"accion\":\"Mover\",\"ubicacionMover\":\"Mesa\"}")));
         }
 
         [Fact]

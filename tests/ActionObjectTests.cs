@@ -77,6 +77,17 @@ namespace Tests
             Assert.True(Engine.RunUntil(() => Ended, 3));
             Assert.InRange(Time.time - t0, 1.95f, 2.2f);
             Assert.Equal(target.position, florero.position);
+
+            // Half a second gets there over the half second, not by a jump at its end.
+            float far = Vector3.Distance(florero.position, Find("Puerta").transform.position);
+            Start(Step("Accion_MoverObjeto", "{\"objeto\":\"Carpeta\",\"ubicacion\":\"Puerta\",\"tiempo\":0.5}"));
+            Engine.RunFor(0.4f);
+            Assert.True(Vector3.Distance(florero.position, Find("Puerta").transform.position) < 0.3f * far);
+            Assert.True(Engine.RunUntil(() => Ended, 0.2f));
+            // A missing object answers a follow's condition with no.
+            string Move(string obj) => Step("Accion_MoverObjeto", $"{{\"objeto\":\"{obj}\",\"ubicacion\":\"Mesa\",\"tiempo\":0}}");
+            string follow = Step("Accion_Seguimiento", "{\"avatar\":\"Director\",\"objetivo\":\"Carpeta\",\"condicion\":\"Accion_MoverObjeto\"}");
+            Assert.True(Play(1, Step("Accion_Conjunta", $"[{follow},{Move("Nada")},{Move("Carpeta")}]")));
         }
 
         [Fact]
@@ -90,6 +101,18 @@ namespace Tests
             Assert.InRange(Time.time - t0, 2, 2.2f);
 
             Assert.True(Play(0.2f, Step("Accion_ReproducirAnimacionObjeto", "{\"objeto\":\"Nada\",\"animacion\":\"Abrir\"}")));
+
+            // Skipped while its state plays, the step ends once: that state's exit does not end
+            // the step played after the skip.
+            Start(Step("Accion_ReproducirAnimacionObjeto", "{\"objeto\":\"Archivador\",\"animacion\":\"Abrir\"}"), Wait(0.1f), Wait(3));
+            Engine.RunFor(0.5f);
+            Loader.SetSkippingCounter(2);
+            Loader.Skip();
+            Engine.RunFor(0.1f);
+            t0 = Time.time;
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 4));
+            Assert.InRange(Time.time - t0, 2.95f, 3.2f);
         }
 
         [Fact]

@@ -74,6 +74,19 @@ namespace Tests
             Loader.SetSkippingCounter(7);
             Loader.Skip();
             Assert.True(Play(1, Wait(0.5f)));
+
+            // Steps whose avatar or object is missing are skipped as well.
+            Load(Walk("Nadie", "Mesa"), Step("Accion_MoverObjeto", "{\"objeto\":\"Nada\",\"ubicacion\":\"Mesa\",\"tiempo\":0}"),
+                Step("Accion_Posicionar", "{\"avatar\":\"Nadie\",\"accion\":\"Mover\",\"ubicacionMover\":\"Mesa\"}"),
+                Step("Accion_ReproducirAnimacion", "{\"avatar\":\"Nadie\",\"animacion\":\"Bailar\"}"),
+                Step("Accion_Sentarse", "{\"avatar\":\"Nadie\",\"objeto\":\"Silla\"}"),
+                Step("Accion_Seguimiento", "{\"avatar\":\"Nadie\",\"objetivo\":\"Carpeta\"}"), Wait(0.5f));
+            Loader.SetSkippingCounter(6);
+            Loader.Skip();
+            Engine.RunFor(0.2f);
+            Ended = false;
+            Loader.PlayScript();
+            Assert.True(Engine.RunUntil(() => Ended, 0.6f));
         }
 
         [Fact]

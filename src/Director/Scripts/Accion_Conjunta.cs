@@ -70,6 +70,8 @@ namespace Director.Scripts
                 // returns at once and completion arrives through Notify.
                 Manager.GuionLoader.Instance.StartCoroutine(action.Execute());
             }
+            // With no children there is nothing to wait for.
+            if (_data.Count == 0) Notify();
             yield break;
         }
         public bool Pause()
@@ -89,9 +91,10 @@ namespace Director.Scripts
             {
                 // Counts the children that have reported. With 3 children, only the third call
                 // passes on. The counter is never reset, so a second run of the same instance
-                // would not report again. With zero children nothing ever reports.
+                // would not report again. With zero children the one call from Execute or Skip
+                // passes on.
                 _notifications++;
-                if (_data.Count != _notifications) return;
+                if (_data.Count != _notifications && _data.Count > 0) return;
             }
 
             if (_observer != null)
@@ -119,6 +122,7 @@ namespace Director.Scripts
             {
                 Manager.GuionLoader.Instance.StartCoroutine(action.Skip());
             }
+            if (_data.Count == 0) Notify();
             yield break;
         }
     }

@@ -68,8 +68,8 @@ namespace Director.Scripts
             _location = GameObject.Find(_data.Ubicacion);
             paused = false;
 
-            // On a missing avatar or location the step only logs; Execute then sees the missing
-            // reference and completes at once.
+            // On a missing avatar or location the step only logs; Execute and Skip then see the
+            // missing reference and complete at once.
             if (!_avatar)
             {
                 Debug.LogError("Accion Mover Avatar: Error Avatar \"" + _data.Avatar + "\" no encontrado");
@@ -171,7 +171,12 @@ namespace Director.Scripts
 
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
+            if (!_avatar || !_location)
+            {
+                Notify();
+                yield break;
+            }
             // Both components are off during the teleport so the agent does not pull the transform
             // back onto its previous path.
             _avatar.GetComponent<NavMeshAgent>().enabled = false;

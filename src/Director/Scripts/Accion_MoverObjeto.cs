@@ -73,7 +73,7 @@ namespace Director.Scripts
 
 
             // A zero time snaps straight to the target; any other value, negative included, goes
-            // through MoveSmoothly, and a negative one ends there without moving.
+            // through MoveSmoothly, and a negative one lands there at once.
             if (_time == 0) //sin tiempo esperar
             {
                 _object.position = _location.position;
@@ -110,8 +110,7 @@ namespace Director.Scripts
 
         public bool EvaluateCondition(string condition)
         {
-            // Throws when the object was not found in Configure.
-            return _object.name == condition;
+            return _object && _object.name == condition;
         }
 
         private IEnumerator MoveSmoothly() //bloquea logica execute durante lerp con _time
@@ -124,10 +123,10 @@ namespace Director.Scripts
                     yield return new WaitForSeconds(0.25f);
                 }
 
-                // Factor grows from 0 to 0.06 over _time while being applied to the current
-                // position each frame, so the motion eases in; at 60 fps with _time 2, halfway
-                // gives 0.03 per frame. The end lands on the target.
-                float lerpFactor = (0.06f * elapsedTime) / _time;
+                // Each frame covers this frame's share of the time left, so the object moves evenly
+                // and reaches the target as _time runs out; at 60 fps with _time 2, halfway gives
+                // 1/60 of the distance left per frame. The end lands on the target.
+                float lerpFactor = Time.deltaTime / (_time - elapsedTime);
                 _object.position = Vector3.Lerp(_object.position, _location.position, lerpFactor);
                 _object.rotation = Quaternion.Lerp(_object.rotation, _location.rotation, lerpFactor);
                 // Pausing does not advance elapsedTime, so the total time moving stays _time.
@@ -141,7 +140,12 @@ namespace Director.Scripts
 
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
+            if (!_object || !_location)
+            {
+                Notify();
+                yield break;
+            }
             _object.SetPositionAndRotation(_location.position, _location.rotation);
             Notify();
             yield break;

@@ -73,8 +73,7 @@ namespace Director.Scripts
         {
             _executor = executor;
             _observer = observer;
-            // A missing avatar is only logged here; Execute then dereferences _avatar and expects
-            // it found.
+            // A missing avatar is only logged here; Execute then completes at once.
             _avatar = GameObject.Find(_data.Avatar);
             if (!_avatar)
             {
@@ -85,7 +84,11 @@ namespace Director.Scripts
 
         public IEnumerator Execute()
         {
-
+            if (!_avatar)
+            {
+                Notify();
+                yield break;
+            }
             NavMeshAgent avatarNavMesh = _avatar.GetComponent<NavMeshAgent>();
 
             // Esperar a detenerse
@@ -180,7 +183,7 @@ namespace Director.Scripts
 
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
             yield return this.Execute();
 
         }

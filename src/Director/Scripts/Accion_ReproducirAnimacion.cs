@@ -170,9 +170,9 @@ namespace Director.Scripts
         
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
             // Clearing first stops the animation; Notify then reports completion itself.
-            _animationComposer.ClearAnims();
+            _animationComposer?.ClearAnims();
             Notify();
             yield break;
         }

@@ -22,6 +22,7 @@ namespace Director.Scripts
         private ExitBehaviour[] _exitBehaviours;
         private Player _executor;
         private IObserver _observer;
+        private bool _skipped;
 
         // Top-Level Story Action
         public string Type => "Accion_ReproducirAnimacionObjeto";
@@ -117,18 +118,28 @@ namespace Director.Scripts
         public void SignalAnimationComplete()
         {
             // Unhooks the behaviours so later exits of the same Animator do not notify this action
-            // again.
+            // again. A skipped step has notified already.
             foreach (var animationExit in _exitBehaviours)
             {
                 animationExit.compositionController = null;
             }
-            this.Notify();
+            if (!_skipped) this.Notify();
         }
 
 
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
+            // The behaviours are pointed at this skipped step, so the exit of a state triggered
+            // before the skip only unhooks them and does not notify again.
+            _skipped = true;
+            if (_exitBehaviours != null)
+            {
+                foreach (var animationExit in _exitBehaviours)
+                {
+                    animationExit.compositionController = this;
+                }
+            }
             this.Notify();
             yield break;
         }

@@ -67,18 +67,24 @@ namespace Director.Scripts
                 // observer.
                 GuionLoader.Instance.TestIntercept(a);
             }
-            // Resets the position so a reconfigured sequence starts again at the first child.
+            // Resets the position and the skip so a reconfigured sequence starts again at the first
+            // child and executes it.
             _notifications = 0;
+            skipping = false;
             _executor = executor;
             _observer = observer;
         }
         
         public IEnumerator Execute()
         {
-            // An empty list never notifies the parent from Execute.
+            // An empty list notifies the parent at once.
             if(_notifications >= 0 && _notifications < _data.Count)
             {
                 GuionLoader.Instance.StartCoroutine(_data[_notifications].Execute());
+            }
+            else if (_data.Count == 0)
+            {
+                Notify();
             }
             yield break;
         }
@@ -134,7 +140,14 @@ namespace Director.Scripts
             skipping = true;
             // Skips only the current child; the rest follow through Notify because skipping is now
             // set.
-            GuionLoader.Instance.StartCoroutine(_data[_notifications].Skip());
+            if (_notifications < _data.Count)
+            {
+                GuionLoader.Instance.StartCoroutine(_data[_notifications].Skip());
+            }
+            else if (_data.Count == 0)
+            {
+                Notify();
+            }
             yield break;
         }
 

@@ -160,6 +160,9 @@ namespace Director.Scripts
 
         public IEnumerator Skip()
         {
+            // Without avatar or objective nothing is intercepted, so it reports its own end as
+            // Execute does.
+            if (!_avatar || !_objective) yield return Execute();
             yield break;
         }
     }

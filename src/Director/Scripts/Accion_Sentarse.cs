@@ -139,7 +139,7 @@ namespace Director.Scripts
         
         public bool EvaluateCondition(string condition)
         {
-            return _avatar.name == condition;
+            return _avatar && _avatar.name == condition;
         }
         
         private IEnumerator WaitUntilStop()
@@ -155,6 +155,11 @@ namespace Director.Scripts
         }
         public IEnumerator Skip()
         {
+            if (!_avatar || !_chair)
+            {
+                Notify();
+                yield break;
+            }
             yield return WaitUntilStop();
             _animationComposer.ClearAnims();
             _animationComposer.Observer = this;

@@ -207,7 +207,7 @@ namespace Director.Scripts
 
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
             yield return Execute();
         }
 

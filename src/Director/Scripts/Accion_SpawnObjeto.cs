@@ -153,7 +153,7 @@ namespace Director.Scripts
         #region wip
         public IEnumerator Skip()
         {
-            new WaitForFixedUpdate();
+            yield return new WaitForFixedUpdate();
             yield return Execute();
         }
         #endregion

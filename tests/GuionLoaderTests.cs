@@ -83,16 +83,21 @@ namespace Tests
             Loader.Skip();
             Assert.True(Play(1, Wait(0.5f)));
 
-            // Steps on a missing avatar, machine or playlist are skipped past too.
+            // Steps whose avatar, object, machine, phone or playlist is missing are skipped past too.
             Load(Step("Accion_Agarrar", "{\"avatar\":\"Nadie\",\"objeto\":\"Carpeta\"}"), Step("Accion_Cajero", "{\"cajero\":\"Nadie\",\"operacion\":\"CambiarPantalla\"}"),
                 Step("Accion_DarObjeto", "{\"avatarA\":\"Nadie\",\"avatarB\":\"Director\"}"), Step("Accion_Aplicacion", "{\"avatar\":\"Nadie\",\"accion\":\"CambiarAMenu\"}"),
-                Step("Accion_Dejar", "{\"avatar\":\"Nadie\",\"ubicacion\":\"Mesa\"}"), Step("Accion_Musica", "{\"nombrePlaylist\":\"Nadie\"}"), Wait(0.1f));
-            Loader.SetSkippingCounter(6);
+                Step("Accion_Dejar", "{\"avatar\":\"Nadie\",\"ubicacion\":\"Mesa\"}"), Step("Accion_Musica", "{\"nombrePlaylist\":\"Nadie\"}"),
+                Walk("Nadie", "Mesa"), Step("Accion_MoverObjeto", "{\"objeto\":\"Nada\",\"ubicacion\":\"Mesa\",\"tiempo\":0}"),
+                Step("Accion_Posicionar", "{\"avatar\":\"Nadie\",\"accion\":\"Mover\",\"ubicacionMover\":\"Mesa\"}"),
+                Step("Accion_ReproducirAnimacion", "{\"avatar\":\"Nadie\",\"animacion\":\"Bailar\"}"),
+                Step("Accion_Sentarse", "{\"avatar\":\"Nadie\",\"objeto\":\"Silla\"}"),
+                Step("Accion_Seguimiento", "{\"avatar\":\"Nadie\",\"objetivo\":\"Carpeta\"}"), Wait(0.5f));
+            Loader.SetSkippingCounter(12);
             Loader.Skip();
-            Engine.Step();
+            Engine.RunFor(0.2f);
             Ended = false;
             Loader.PlayScript();
-            Assert.True(Engine.RunUntil(() => Ended, 0.5f));
+            Assert.True(Engine.RunUntil(() => Ended, 0.6f));
         }
 
         [Fact]

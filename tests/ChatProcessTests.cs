@@ -41,7 +41,7 @@ namespace Tests
                 Assert.False(Answers(5057));
                 // The room's scene ends them as it goes; entered again, it starts them afresh.
                 MenuScene.Click("Show_Image/BtnMenu");
-                Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5));
+                Assert.True(MenuScene.BackAtTitle());
                 Assert.DoesNotContain(ports, Answers);
                 MenuScene.Click("titleMenu/Entrar");
                 Assert.True(Engine.RunUntil(() => GameObject.Find("Director") != null, 5));

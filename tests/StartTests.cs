@@ -77,7 +77,7 @@ namespace Tests
 
             // Back in the Menu the room is left; Quit saves the settings before ending.
             MenuScene.Click("Show_Image/BtnMenu");
-            Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5));
+            Assert.True(MenuScene.BackAtTitle());
             OptionsManager.nickname = "Bruno";
             MenuScene.Click("titleMenu/Salir");
             Assert.Equal("Bruno", PlayerPrefs.GetString("nickname"));
@@ -92,21 +92,20 @@ namespace Tests
             GameObject.Find("optionsMenu/nombreapellido_input").GetComponent<InputField>().text = "Ana Pérez";
             MenuScene.Click("optionsMenu/Aplicar");
             MenuScene.Click("optionsMenu/Volver");
-            bool Title() => Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5);
 
             // The director interface is in the room; back in the Menu the room is left.
             MenuScene.Click("titleMenu/Director");
             Assert.True(Engine.RunUntil(() => GameObject.Find("Canvas/Controlador") != null, 5));
             Assert.True(PhotonNetwork.InRoom);
             MenuScene.Click("Canvas/Menu");
-            Assert.True(Title());
+            Assert.True(MenuScene.BackAtTitle());
             Assert.False(PhotonNetwork.InRoom);
 
             // The animation composer needs no room: back in the Menu the client is still in the lobby.
             MenuScene.Click("titleMenu/Compositor");
             Assert.NotNull(GameObject.Find("Canvas/Animaciones"));
             MenuScene.Click("Canvas/Menu");
-            Assert.True(Title());
+            Assert.True(MenuScene.BackAtTitle());
 
             MenuScene.Click("titleMenu/Avatares");
             Assert.NotNull(GameObject.Find("avatarMenu/AvatarComposer"));
@@ -129,7 +128,7 @@ namespace Tests
             Application.logMessageReceived -= log;
             Assert.Equal(0, thrown);
             MenuScene.Click("Show_Image/BtnMenu");
-            Assert.True(Title());
+            Assert.True(MenuScene.BackAtTitle());
             MenuScene.Click("titleMenu/Director");
             Assert.True(Engine.RunUntil(() => GameObject.Find("Canvas/Controlador") != null, 5));
             MenuScene.Click("Canvas/Cargar");
@@ -137,7 +136,7 @@ namespace Tests
                 .Single(i => i.nameObject.text == "Woo_Abogada").gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler));
             Assert.Equal(32, GameObject.Find("Canvas/Acciones/PanelRaiz").GetComponent<DirectorInterfaz.PanelActions>().ConvertAction().Count);
             MenuScene.Click("Canvas/Menu");
-            Assert.True(Title());
+            Assert.True(MenuScene.BackAtTitle());
             MenuScene.Click("titleMenu/Entrar");
             Assert.True(Engine.RunUntil(() => SceneManager.GetActiveScene().name == "Test" && GameObject.FindGameObjectWithTag("Player") != null, 5));
             OptionsManager.nickname = "Bruno";

@@ -1,4 +1,5 @@
 using Example;
+using Photon.Pun;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -15,6 +16,9 @@ namespace Tests.Support
             SceneManager.LoadNow("Menu");
             Assert.True(Engine.RunUntil(() => GameObject.Find("titleMenu") != null, 5));
         }
+
+        /// <summary>Waits until the title menu shows again with the client back in the lobby.</summary>
+        public static bool BackAtTitle() => Engine.RunUntil(() => GameObject.Find("titleMenu") != null && PhotonNetwork.InLobby, 5);
 
         /// <summary>Clicks the active control at the path (e.g. "titleMenu/Opciones"), then runs a frame.</summary>
         public static void Click(string path)

@@ -254,7 +254,7 @@ public class ActivateTalkPanel : MonoBehaviour
     protected virtual void AddChatComponent(GameObject chatBubbleObject, string message, string sender)
     {
         // Here we set the maximum width of the panel, to add padding to the panel
-        int columnWidth = (int)Math.Ceiling(((float)_contentDisplayObject.transform.GetComponent<RectTransform>().rect.width - 40) / 10d);
+        int columnWidth = (int)Math.Ceiling((_contentDisplayObject.transform.GetComponent<RectTransform>().rect.width - 40) / 10d);
         Text chatPanel = chatBubbleObject.AddComponent<Text>();
 
         // This panel contains the text with the message to be displayed
@@ -315,7 +315,7 @@ public class ActivateTalkPanel : MonoBehaviour
         allMessagesHeight += _messagePadding + (int)chatBubblePos.sizeDelta.y;
 
         // Set the position in the Y (vertical) axis
-        chatBubblePos.anchoredPosition3D = new Vector3((float)messagePosX, -allMessagesHeight, 0f);
+        chatBubblePos.anchoredPosition3D = new Vector3(messagePosX, -allMessagesHeight, 0f);
 
         // Past 340, the content grows to the running height plus padding and scrolls to the
         // bottom.

@@ -107,17 +107,17 @@ namespace Eventos
 
         public void RemoveTaskLog(string kanbanId, string columnId, string taskId)
         {
-            int indexColumnLog = SearchForLogIndex(0, (log) => {
+            int indexTaskLog = SearchForLogIndex(0, (log) => {
                 return log.Contains("AgregarTarea") && log.Contains(kanbanId) && log.Contains(columnId) 
                     && log.Contains(taskId);
             });
 
-            if (indexColumnLog == -1)
+            if (indexTaskLog == -1)
             {
                 return;
             }
 
-            _logger.RemoveAt(indexColumnLog);
+            _logger.RemoveAt(indexTaskLog);
         }
 
         public int AmountLogs()

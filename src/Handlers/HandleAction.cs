@@ -60,13 +60,13 @@ namespace Handlers
         /// </summary>
         public string extraerEntidad(string texto, string entidad)
         {
-            int entityEntityIndexPosition = texto.IndexOf(";" + entidad);
-            if (entityEntityIndexPosition == -1)
+            int entityIndexPosition = texto.IndexOf(";" + entidad);
+            if (entityIndexPosition == -1)
             {
                 Debug.LogError("No se encontro la entidad " + entidad);
                 return null;
             }
-            int beginIndexAux = texto.IndexOf("|" , entityEntityIndexPosition) + 1;
+            int beginIndexAux = texto.IndexOf("|" , entityIndexPosition) + 1;
             int endIndex = texto.IndexOf("|", beginIndexAux);
             return texto.Substring(beginIndexAux, endIndex - beginIndexAux);
         }

@@ -1,4 +1,3 @@
-using classDataDirector = Director.InfoAccion;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

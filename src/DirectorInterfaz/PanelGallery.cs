@@ -66,10 +66,10 @@ namespace DirectorInterfaz
             if (path.IsNullOrEmpty())
                 return;
             var objs = Resources.LoadAll<Object>(path).ToList();
-            foreach (var Object in objs)
+            foreach (var obj in objs)
             {
                 var item = Instantiate(itemPrefab, content);
-                item.SetupItem(null, Object);
+                item.SetupItem(null, obj);
                 item.itemEvent = SelectGalleryObject;
             }
         }

@@ -83,11 +83,11 @@ namespace DirectorInterfaz
             {
                 // Only the first UI prefab whose type matches is used. A parameter type with no
                 // matching prefab is skipped, so the returned list can be shorter than the input.
-                foreach (var parametersUI in parametersUIs)
+                foreach (var parameterUIPrefab in parametersUIs)
                 {
-                    if (parametersUI.type != parameterBase.paramType)
+                    if (parameterUIPrefab.type != parameterBase.paramType)
                         continue;
-                    var paramUI = Instantiate(parametersUI, parameterPanel.GetContent());
+                    var paramUI = Instantiate(parameterUIPrefab, parameterPanel.GetContent());
                     paramUI.SetupData(parameterBase);
                     // Parameter widgets start hidden and are shown only when their action is
                     // selected.

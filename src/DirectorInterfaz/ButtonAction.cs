@@ -175,8 +175,7 @@ namespace DirectorInterfaz
                      parameterValues.Add(parameterUI.GetData());
                  }
         
-                 object result = Activator.CreateInstance(_dataClass, parameterValues.ToArray());
-                 actionInfo.Data = result;
+                 actionInfo.Data = Activator.CreateInstance(_dataClass, parameterValues.ToArray());
 
              }
              else

@@ -62,8 +62,7 @@ namespace DirectorInterfaz
             
                 // Horizontal is negated and vertical is not. Axis values are added as world units
                 // with no speed factor.
-                var vector = new Vector3(-horizontal, vertical, 0);
-                transform.position += vector;
+                transform.position += new Vector3(-horizontal, vertical, 0);
             }
 
             if (Input.GetMouseButton(0))

@@ -165,10 +165,9 @@ namespace DirectorInterfaz
         private void LoadTypes()
         {
             _actionTypes= new Dictionary<string, Type>();
-            Type type = typeof(IAccion);
             // Every concrete IAccion in the assembly is instantiated once, so each must have a
             // parameterless constructor; a later class with the same Type replaces an earlier one.
-            var types = typeof(IAccion).Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && t.IsClass && !t.IsAbstract);
+            var types = typeof(IAccion).Assembly.GetTypes().Where(t => typeof(IAccion).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract);
             
             foreach (Type t in types)
             {

@@ -96,7 +96,7 @@ namespace Director.Scripts
 
             // Only the executing player updates the loader's record of added objects, so it
             // changes once and not on every client. The equip itself runs on every client.
-            if ((object)PhotonNetwork.LocalPlayer == _executor)
+            if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.AvatarA, _data.ParteDelCuerpo);
                 GuionLoader.Instance.AddNewObject(_data.AvatarB, _data.ParteDelCuerpo);
@@ -109,7 +109,7 @@ namespace Director.Scripts
             {
                 _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
             }
-            else if ((object)PhotonNetwork.LocalPlayer == _executor)
+            else if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.AvatarB, _data.ParteDelCuerpo);
             }
@@ -151,7 +151,7 @@ namespace Director.Scripts
                 Notify();
                 yield break;
             }
-            if ((object)PhotonNetwork.LocalPlayer == _executor)
+            if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.AvatarA, _data.ParteDelCuerpo);
                 GuionLoader.Instance.AddNewObject(_data.AvatarB, _data.ParteDelCuerpo);
@@ -162,7 +162,7 @@ namespace Director.Scripts
             {
                 _avatarB.EquiparObjeto(item, _data.Offset, _rotation, _data.Escala, _data.ParteDelCuerpo);
             }
-            else if ((object)PhotonNetwork.LocalPlayer == _executor)
+            else if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.AvatarB, _data.ParteDelCuerpo);
             }

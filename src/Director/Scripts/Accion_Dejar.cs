@@ -97,7 +97,7 @@ namespace Director.Scripts
             }
             // Only the executing player updates the loader's record, so it is not repeated once
             // per client.
-            if ((object)PhotonNetwork.LocalPlayer == _executor)
+            if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.Avatar, _data.ParteDelCuerpo);
             }
@@ -152,7 +152,7 @@ namespace Director.Scripts
                 Notify();
                 yield break;
             }
-            if ((object)PhotonNetwork.LocalPlayer == _executor)
+            if (PhotonNetwork.LocalPlayer == _executor)
             {
                 GuionLoader.Instance.RemoveNewObject(_data.Avatar, _data.ParteDelCuerpo);
             }

@@ -108,8 +108,8 @@ namespace Director.Scripts
                 switch(_data.Accion)
                 {
                     case "Rotar":
-                        Transform target2 = GameObject.Find(_data.UbicacionRotar).transform;
-                        _avatar.transform.LookAt(target2);
+                        Transform rotationTarget = GameObject.Find(_data.UbicacionRotar).transform;
+                        _avatar.transform.LookAt(rotationTarget);
                         break;
                     case "Mover":
                         Transform target = GameObject.Find(_data.UbicacionMover).transform;

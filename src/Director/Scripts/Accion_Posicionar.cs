@@ -116,7 +116,7 @@ namespace Director.Scripts
                         // Only x and z come from the target; the avatar keeps its own height. For
                         // example, target (3, 0, 5) with avatar y 1.2 gives (3, 1.2, 5).
                         Vector3 posicion = new Vector3(target.position.x, _avatar.transform.position.y, target.position.z);
-                        _avatar.transform.SetPositionAndRotation(posicion, Quaternion.Euler(new Vector3(0, 0, 0)));
+                        _avatar.transform.SetPositionAndRotation(posicion, Quaternion.identity);
                         break;
                     default:
                         Transform target_aux = GameObject.Find(_data.UbicacionMover).transform;

@@ -312,9 +312,9 @@ namespace Director.Manager
             StartCoroutine(_executingAction.Execute());
         }
 
-        public void AddInterceptor(Accion_Seguimiento acse)
+        public void AddInterceptor(Accion_Seguimiento interceptor)
         {
-            interceptores.Add(acse);
+            interceptores.Add(interceptor);
         }
         /// <summary>
         /// At most one waiting interceptor is attached per action, and it is consumed once
@@ -324,10 +324,10 @@ namespace Director.Manager
         {
             for (int it = 0; it != interceptores.Count; it++)
             {
-                Accion_Seguimiento DirS = interceptores[it];
-                if (DirS.Interceptable(ac))
+                Accion_Seguimiento interceptor = interceptores[it];
+                if (interceptor.Interceptable(ac))
                 {
-                    ac.InterceptObserver(DirS);
+                    ac.InterceptObserver(interceptor);
                     interceptores.RemoveAt(it);
                     return;
                 }

@@ -15,9 +15,9 @@ namespace Director
 
         public int GetAmountClips() => _audioClips.Count;
 
-        public void AddClip(AudioClip clipId)
+        public void AddClip(AudioClip clip)
         {
-            _audioClips.Add(clipId);
+            _audioClips.Add(clip);
         }
 
         /// <summary>

@@ -147,10 +147,10 @@ namespace Director
                 yield return web.SendWebRequest();
                 if (!web.isNetworkError && !web.isHttpError)
                 {
-                    AudioClip cli = DownloadHandlerAudioClip.GetContent(web);
-                    if (cli != null)
+                    AudioClip clip = DownloadHandlerAudioClip.GetContent(web);
+                    if (clip != null)
                     {
-                        _clipManager.AddClip(cli);
+                        _clipManager.AddClip(clip);
                     }
                 }
 

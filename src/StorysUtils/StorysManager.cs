@@ -71,13 +71,13 @@ namespace StorysUtils
             for (int i = 0; i < intents.Length; i++)
             {
                 //salteo la muestra de intents equivalente a la cantidad iterada
-                string[] intnts = intents.Skip(i).ToArray();
+                string[] suffix = intents.Skip(i).ToArray();
                 for (int j = 0; j < _stories.Count; j++)
                 {
                     Story story = _stories.ElementAt(j);
-                    if (story.matchTheBeginning(intnts))
+                    if (story.matchTheBeginning(suffix))
                     {
-                        return story.getStep(intnts.Length-1).getResponse();
+                        return story.getStep(suffix.Length-1).getResponse();
                     }    
                 }
             }

@@ -40,7 +40,7 @@ namespace StorysUtils
         /// <summary>
         /// Adds a whole story unless one with the same name already exists.
         /// </summary>
-        public void addStoryStep(Story story){
+        public void addStory(Story story){
             Story storyFind = _stories.Find(storyF=> storyF.getName()==story.getName());
             if(storyFind==null)
                 _stories.Add(story);

@@ -32,8 +32,7 @@ namespace Director.Scripts
                 var infoData = JsonConvert.DeserializeObject<InfoAccion[]>(value.ToString());
                 foreach (var item in infoData)
                 {
-                    var acc = factory.GetComponent(item, this);
-                    _data.Add(acc);
+                    _data.Add(factory.GetComponent(item, this));
                 }
             }
         }

@@ -39,8 +39,7 @@ namespace Director.Scripts
                 {
                     // Children are created with this as parent, and Configure passes this as their
                     // observer, so every child completion comes back to Notify.
-                    var c = cm.GetComponent(a, this);
-                    _data.Add(c);
+                    _data.Add(cm.GetComponent(a, this));
                 }
             }
         }

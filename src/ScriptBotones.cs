@@ -27,7 +27,7 @@ public class ScriptBotones : MonoBehaviour
         if (resalte != 0)
         {
             resalte -= 1;
-            this.Invoke("Activar", (float)(0.3));
+            this.Invoke("Activar", 0.3f);
 
         }
 
@@ -37,7 +37,7 @@ public class ScriptBotones : MonoBehaviour
     public void Activar()
     {
         rend.enabled = true;
-        this.Invoke("Desactivar", (float)(0.3));
+        this.Invoke("Desactivar", 0.3f);
     }
 
     //Para resaltarlos. El boton parpadea la cantidad de veces indicada
@@ -47,7 +47,7 @@ public class ScriptBotones : MonoBehaviour
         resalte = veces;
         if (veces != 0)
         {
-            this.Invoke("Desactivar", (float)(0.3));
+            this.Invoke("Desactivar", 0.3f);
 
         }
     }

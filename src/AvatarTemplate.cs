@@ -123,9 +123,9 @@ public class AvatarTemplate : MonoBehaviour
         // or component is missing, or the name is not a predefined avatar on this client.
         var view = PhotonView.Find(avatarId);
         if (view == null) return;
-        var pv = view.GetComponent<AvatarTemplate>();
-        if (pv == null || AvatarAvailableList.avatarAvailableList.GetAvatar(chosenAvatar) == null) return;
-        pv.LoadPredefinedAvatar(chosenAvatar);
+        var template = view.GetComponent<AvatarTemplate>();
+        if (template == null || AvatarAvailableList.avatarAvailableList.GetAvatar(chosenAvatar) == null) return;
+        template.LoadPredefinedAvatar(chosenAvatar);
     }
     
     [PunRPC]
@@ -134,9 +134,9 @@ public class AvatarTemplate : MonoBehaviour
         // Same lookup as above. The dictionary is applied as received.
         var view = PhotonView.Find(avatarId);
         if (view == null) return;
-        var pv = view.GetComponent<AvatarTemplate>();
-        if (pv == null) return;
-        pv.LoadCustomAvatar(modelValues);
+        var template = view.GetComponent<AvatarTemplate>();
+        if (template == null) return;
+        template.LoadCustomAvatar(modelValues);
     }
 
     /// <summary>

@@ -181,8 +181,7 @@ public class AvatarTemplate : MonoBehaviour
             {
                 if (child.GetComponent<SkinnedMeshRenderer>() != null)
                 {
-                    var actualBoneSMR = child.GetComponent<SkinnedMeshRenderer>();
-                    dict.Add(childKey, actualBoneSMR);
+                    dict.Add(childKey, child.GetComponent<SkinnedMeshRenderer>());
                 }
             }
         }

@@ -62,8 +62,8 @@ public class AvatarComposer : MonoBehaviour
     {
         if (key == "Skin")
         {
-            List<Material[]> dict = AvatarAssets.GetSkinAssets(sexo);
-            int count = dict.Count;
+            List<Material[]> assets = AvatarAssets.GetSkinAssets(sexo);
+            int count = assets.Count;
             if (index >= count)
             {
                 index = 0;
@@ -71,29 +71,29 @@ public class AvatarComposer : MonoBehaviour
 
             // Skin material 1 goes to the face and 0 to the body. For eyes, element 1 is passed as
             // the right mesh and element 0 as the left.
-            avatar.SetCustomSkin(dict[index][1], dict[index][0]);
+            avatar.SetCustomSkin(assets[index][1], assets[index][0]);
         }
         else if (key == "Eyes")
         {
-            List<DatosMesh[]> dict = AvatarAssets.GetEyesAssets(sexo);
-            int count = dict.Count;
+            List<DatosMesh[]> assets = AvatarAssets.GetEyesAssets(sexo);
+            int count = assets.Count;
             if (index >= count)
             {
                 index = 0;
             }
 
-            avatar.SetCustomEyes(dict[index][1].mesh, dict[index][0].mesh, dict[index][0].material);
+            avatar.SetCustomEyes(assets[index][1].mesh, assets[index][0].mesh, assets[index][0].material);
         }
         else
         {
-            List<DatosMesh> dict = AvatarAssets.GetAssets(key, sexo);
-            int count = dict.Count;
+            List<DatosMesh> assets = AvatarAssets.GetAssets(key, sexo);
+            int count = assets.Count;
             if (index >= count)
             {
                 index = 0;
             }
 
-            avatar.SetCustomModel(dict[index].mesh, dict[index].material, key);
+            avatar.SetCustomModel(assets[index].mesh, assets[index].material, key);
         }
 
         return index;
@@ -107,36 +107,36 @@ public class AvatarComposer : MonoBehaviour
     {
         if (bodyPart == "Skin")
         {
-            List<Material[]> dict = AvatarAssets.GetSkinAssets(sexo);
-            int count = dict.Count;
+            List<Material[]> assets = AvatarAssets.GetSkinAssets(sexo);
+            int count = assets.Count;
             if (index < 0)
             {
                 index = count - 1;
             }
 
-            avatar.SetCustomSkin(dict[index][1], dict[index][0]);
+            avatar.SetCustomSkin(assets[index][1], assets[index][0]);
         }
         else if (bodyPart == "Eyes")
         {
-            List<DatosMesh[]> dict = AvatarAssets.GetEyesAssets(sexo);
-            int count = dict.Count;
+            List<DatosMesh[]> assets = AvatarAssets.GetEyesAssets(sexo);
+            int count = assets.Count;
             if (index < 0)
             {
                 index = count - 1;
             }
 
-            avatar.SetCustomEyes(dict[index][1].mesh, dict[index][0].mesh, dict[index][0].material);
+            avatar.SetCustomEyes(assets[index][1].mesh, assets[index][0].mesh, assets[index][0].material);
         }
         else
         {
-            var dict = AvatarAssets.GetAssets(bodyPart, sexo);
-            int count = dict.Count;
+            var assets = AvatarAssets.GetAssets(bodyPart, sexo);
+            int count = assets.Count;
             if (index < 0)
             {
                 index = count - 1;
             }
 
-            avatar.SetCustomModel(dict[index].mesh, dict[index].material, bodyPart);
+            avatar.SetCustomModel(assets[index].mesh, assets[index].material, bodyPart);
         }
 
         return index;

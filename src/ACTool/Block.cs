@@ -25,7 +25,7 @@ namespace ACTool
             this._isLoop = _isLoop;
             this._loopCounter = _loopCounter;
             // A looping block is never locked: the lock flag is kept only when looping is off.
-            this._isLock = !this._isLoop && _isLock ? true : false;
+            this._isLock = !this._isLoop && _isLock;
             this._speed = _speed;
             this._intensity = _intensity;
         }
@@ -35,7 +35,7 @@ namespace ACTool
             this._animData = animData;
             this._isLoop = _isLoop;
             this._loopCounter = _loopCounter;
-            this._isLock = !this._isLoop && _isLock ? true : false;
+            this._isLock = !this._isLoop && _isLock;
             this._speed = _speed;
             this._intensity = _intensity;
         }

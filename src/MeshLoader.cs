@@ -99,9 +99,8 @@ public class MeshLoader : MonoBehaviour
             tangents = mesh.tangentes
         };
     }
-    public void SaveMesh(Mesh meshSave, string path, string nombre = "Mesh")
+    public void SaveMesh(Mesh mesh, string path, string nombre = "Mesh")
     {
-        Mesh mesh = meshSave;
         MeshAGuardar m = new MeshAGuardar();
         m.setVert(mesh.vertices);
         m.setTriangulos(mesh.triangles);
@@ -190,22 +189,21 @@ public class MeshLoader : MonoBehaviour
     }
     public void SaveMaterial(Material mat, string path, string nombre = "Material")
     {
-        var m = mat;
         List<int> textNames = new List<int>();
         List<int> vecNames = new List<int>();
         List<int> floatNames = new List<int>();
         List<Vector4> vectores = new List<Vector4>();
         List<float> floats = new List<float>();
-        var shad = m.shader;
+        var shad = mat.shader;
         for (int i = 0; i < shad.GetPropertyCount(); i++)
         {
             var p = shad.GetPropertyNameId(i);
-            var tipo = m.shader.GetPropertyType(i);
+            var tipo = mat.shader.GetPropertyType(i);
             // Property types other than these are not saved.
             switch (tipo.ToString())
             {
                 case "Texture":
-                    var t = m.GetTexture(p) as Texture2D;
+                    var t = mat.GetTexture(p) as Texture2D;
                     // Here continue skips to the next shader property, so non-Texture2D textures
                     // are never listed.
                     if (t == null)
@@ -227,13 +225,13 @@ public class MeshLoader : MonoBehaviour
                 case "Vector":
                     // Colours and vectors are read as stored, through GetVector, as LoadMaterial
                     // sets them back with SetVector.
-                    var v = m.GetVector(p);
+                    var v = mat.GetVector(p);
                     vecNames.Add(p);
                     vectores.Add(v);
                     break;
                 case "Float":
                 case "Range":
-                    var f = m.GetFloat(p);
+                    var f = mat.GetFloat(p);
                     floatNames.Add(p);
                     floats.Add(f);
                     break;

@@ -137,8 +137,8 @@ public class MeshLoader : MonoBehaviour
         {
             // Only IDs listed in textNames are read. Each one must have a texture file written by
             // SaveMaterial, or ReadAllText throws.
-            var json0 = File.ReadAllText(Path.Combine(path, string.Format("{0}-Textura-{1}.json", nombre, item)));
-            var t = JsonUtility.FromJson<TexturaAGuardar>(json0);
+            var jsonTextura = File.ReadAllText(Path.Combine(path, string.Format("{0}-Textura-{1}.json", nombre, item)));
+            var t = JsonUtility.FromJson<TexturaAGuardar>(jsonTextura);
 
             // If no format name matches, RGB24 is used. LoadImage then sizes the texture to the
             // PNG's own dimensions.
@@ -237,13 +237,13 @@ public class MeshLoader : MonoBehaviour
                     break;
             }
         }
-        MaterialAGuardar mat0 = new MaterialAGuardar();
-        mat0.textNames = textNames.ToArray();
-        mat0.vecNames = vecNames.ToArray();
-        mat0.vectors = vectores.ToArray();
-        mat0.floatNames = floatNames.ToArray();
-        mat0.floats = floats.ToArray();
-        File.WriteAllText(Path.Combine(path, nombre + ".json"), JsonUtility.ToJson(mat0));
+        MaterialAGuardar materialAGuardar = new MaterialAGuardar();
+        materialAGuardar.textNames = textNames.ToArray();
+        materialAGuardar.vecNames = vecNames.ToArray();
+        materialAGuardar.vectors = vectores.ToArray();
+        materialAGuardar.floatNames = floatNames.ToArray();
+        materialAGuardar.floats = floats.ToArray();
+        File.WriteAllText(Path.Combine(path, nombre + ".json"), JsonUtility.ToJson(materialAGuardar));
     }
 
 

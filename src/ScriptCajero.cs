@@ -241,14 +241,14 @@ public class ScriptCajero : MonoBehaviour
     }
 
     /// <summary>
-    /// `str` names a method on this component. Invoke with delay 0 runs it on a later update, not
+    /// `boton` names a method on this component. Invoke with delay 0 runs it on a later update, not
     /// before this returns. An empty string is ignored.
     /// </summary>
-    public void ApretarBoton(string str)
+    public void ApretarBoton(string boton)
     {
-        if (str != "")
+        if (boton != "")
         {
-            Invoke(str, 0);
+            Invoke(boton, 0);
         }
 
     }

@@ -137,7 +137,7 @@ namespace ACTool
                         {
                             AnimationCompuestData animCompAux = new AnimationCompuestData();
                             
-                            var reader = new StreamReader(File.OpenRead(Path.Combine(filePath)));
+                            var reader = new StreamReader(File.OpenRead(filePath));
                             // Line format written by SetupNewAnimationCompuest: a first line
                             // "//AnimDBName:<name>", then three lines per clip giving name,
                             // trigger and layer, in that order.
